@@ -1,0 +1,101 @@
+using System;
+using System.Xml;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input; 
+using Microsoft.Xna.Framework.Content;
+
+using prirotra.Game2D;
+
+namespace prirotra
+{
+	/// <summary>
+	/// Grid is indexed [column, row].
+	/// </summary>
+	public class GridBitstringLayer : GridLayer
+	{
+		public bool[,] Grid { get; protected set; }
+
+		public GridBitstringLayer( OgmoLevel level, XmlNode node, OgmoLayer.Types type ) : base( level, node, type )
+		{
+			if (type == OgmoLayer.Types.Bitstring)
+			{
+				// The width comes from the first row, and every row must match it. Only '1' is
+				// solid; any other character is empty.
+				var rows = node.InnerText.Split( '\n' );
+
+				Grid = new bool[rows[0].Length, rows.Length];
+				for (int row = 0; row < rows.Length; row++)
+				{
+					if (rows[row].Length != Grid.GetLength( 0 ))
+					{
+						throw new Exception( "Width of Grid Bitstring incorrect!" );
+					}
+
+					for (int col = 0; col < rows[row].Length; col++)
+					{
+						Grid[col, row] = (rows[row][col] == '1');
+					}
+				}
+			}
+			else if (type == OgmoLayer.Types.TrimmedBitstring)
+			{
+				throw new NotImplementedException();
+			}
+			else if (type == OgmoLayer.Types.Rectangles || type == OgmoLayer.Types.GridRectangles)
+			{
+				// Rectangle types are accepted only for GridRectLayer, which builds Grid from its
+				// rects.
+				if (!(this is GridRectLayer))
+				{
+					throw new Exception( "Only for deriving GridRectLayer classes" );
+				}
+			}
+			else
+			{
+				throw new Exception( type + " is not a Grid layer type." );
+			}
+		}
+
+		/// <summary>
+		/// Reports each solid cell singly, as 1x1 in cells or as grid-sized in pixels.
+		/// </summary>
+		public override void Foreach( GridLayer.GridEnumeration run, bool valuesAreGridBased = true )
+		{
+			if (valuesAreGridBased)
+			{
+				for (int x = 0; x < Grid.GetLength( 0 ); x++)
+				{
+					for (int y = 0; y < Grid.GetLength( 1 ); y++)
+					{
+						if (Grid[x, y])
+						{
+							run( x, y, 1, 1 );
+						}
+					}
+				}
+			}
+			else
+			{
+				for (int x = 0; x < Grid.GetLength( 0 ); x++)
+				{
+					for (int y = 0; y < Grid.GetLength( 1 ); y++)
+					{
+						if (Grid[x, y])
+						{
+							run( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
+						}
+					}
+				}
+			}
+		}
+
+
+
+		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
+		{
+			throw new NotImplementedException( "Grid collision not implented yet" );
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Reflection;
+using prirotra.Tools;
+
+namespace prirotra.Interface
+{
+	public class MemberFlowBox : FlowBox, ISavable
+	{
+		public static ISavableCtor GetConstructor()
+		{
+			return m => FlowBox.Load(m, null);
+		}
+
+		private object val;
+		private EventObject get;
+		private EventObject getObj;
+		private ObjectEvent set;
+
+		public MemberInfo MemberInfo { get; private set; }
+
+		private Type outtype;
+		public Type OutputType
+		{
+			get
+			{
+				return outtype;
+			}
+			set
+			{
+				outtype = value;
+
+				if (Output != null)
+				{
+					Output.OutputType = outtype;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A getter, when present, refreshes the cached value on each read.
+		/// </summary>
+		public object Value
+		{
+			get
+			{
+				if (get != null)
+				{
+					val = get();
+				}
+
+				return val;
+			}
+			set
+			{
+				// Requires an exact type match: a subtype or null value fails, and null throws in
+				// GetType.
+				if (value.GetType() != OutputType)
+				{
+					throw new Exception("Can't set different type");
+				}
+
+				if (set != null)
+				{
+					set(value);
+				}
+
+				val = value;
+			}
+		}
+
+		public MemberFlowBox(FlowBoxTypes varType, string description, Type type, object defaultValue) : base(varType, description, o => (o as MemberFlowBox)?.Value, new InputFlowPort("Set", "", type))
+		{
+			val = defaultValue;
+			// Setting OutputType also updates the output port once it exists.
+			OutputType = type;
+		}
+
+		/// <summary>
+		/// Assumes every port is an input port; any other port type throws here.
+		/// </summary>
+		public object[] GetInputs()
+		{
+			object[] objs = new object[PortCount];
+
+			for (int i = 0; i < PortCount; i++)
+			{
+				objs[i] = (GetPort(i) as InputFlowPort).GetInput();
+			}
+
+			return objs;
+		}
+	}
+}

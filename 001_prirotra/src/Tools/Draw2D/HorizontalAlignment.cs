@@ -1,0 +1,23 @@
+namespace Tools.Draw2D
+{
+    /// <summary>
+    /// Horizontal alignment modes controlling how the borders are centered around their element.
+    /// </summary>
+    public enum HorizontalAlignment : byte
+    {
+        /// <summary>
+        /// Left alignment, vertical border edge 'after' its element edge.
+        /// </summary>
+        Left,
+
+        /// <summary>
+        /// Right alignment, vertical border edge 'before' its element edge.
+        /// </summary>
+        Right,
+
+        /// <summary>
+        /// Center alignment, vertical border edge centered around the element.
+        /// </summary>
+        Centre
+    }
+}

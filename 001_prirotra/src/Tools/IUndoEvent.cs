@@ -1,0 +1,11 @@
+namespace prirotra.Tools
+{
+    /// <summary>
+    /// Action that can be undone and redone.
+    /// </summary>
+    interface IUndoEvent
+    {
+        void Undo();
+        void Redo();
+    }
+}
