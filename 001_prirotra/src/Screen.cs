@@ -5,7 +5,6 @@ using System;
 
 using prirotra.Tools;
 using SDL2;
-using prirotra.Objects.Behaviors.Text;
 
 namespace prirotra
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace prirotra.Tools {
-    public delegate float PathnodeEval(Pathnode A, Pathnode B);
 
     public class Pathnode {
         public Pathnode(Vector3 position) {
