@@ -7,8 +7,7 @@ using prirotra.Tools;
 using prirotra.Game2D;
 using prirotra.Game3D;
 using prirotra.Interface;
-using prirotra.Shaders;
-using Math = prirotra.Tools.Math;
+using static prirotra.Shaders;
 
 namespace prirotra
 {

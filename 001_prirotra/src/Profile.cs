@@ -206,7 +206,7 @@ namespace prirotra
                 {
                     str += "_";
                 }
-                Draw2D.DrawStringWithBorder(Game.sb, font, str, position, textColor, borderColor);
+                prirotra.Draw2D.DrawStringWithBorder(Game.sb, font, str, position, textColor, borderColor);
                 Game.sb.End();
             }
 

@@ -23,7 +23,7 @@ namespace prirotra
         {
             // Any type other than Uniform goes to Owner.Flux with Args. X is drawn before Y from
             // the same generator, so swapping them changes which value each axis gets.
-            if (Type == Types.Uniform)
+            if (Type == RndType.Random)
                 return new Point2(Owner.Random.Next(Min.X, Max.X), Owner.Random.Next(Min.Y, Max.Y));
             else
                 return new Point2(Owner.Flux.Next(Min.X, Max.X, Args), Owner.Flux.Next(Min.Y, Max.Y,Args));
@@ -36,7 +36,7 @@ namespace prirotra
             int mX = Math.Min(limitX, Max.X);
             int mY = Math.Min(limitY, Max.Y);
 
-            if (Type == Types.Uniform)
+            if (Type == RndType.Random)
                 return new Point2(Owner.Random.Next(Min.X, mX), Owner.Random.Next(Min.Y, mY));
             else
                 return new Point2(Owner.Flux.Next(Min.X, mX, Args), Owner.Flux.Next(Min.Y, mY,Args));
@@ -56,7 +56,7 @@ namespace prirotra
 
         public override Point3 Next()
         {
-            if (Type == Types.Uniform)
+            if (Type == RndType.Random)
                 return new Point3(Owner.Random.Next(Min.X, Max.X),
                                   Owner.Random.Next(Min.Y, Max.Y),
                                   Owner.Random.Next(Min.Z, Max.Z));
@@ -73,7 +73,7 @@ namespace prirotra
             int mY = Math.Min(limitY, Max.Y);
             int mZ = Math.Min(limitZ, Max.Z);
 
-            if (Type == Types.Uniform)
+            if (Type == RndType.Random)
                 return new Point3(Owner.Random.Next(Min.X, mX),
                                   Owner.Random.Next(Min.Y, mY),
                                   Owner.Random.Next(Min.Z, mZ));

@@ -146,7 +146,7 @@ namespace prirotra.Game2D
 
 			Vector3 zoomScale;
 
-			if( Screen.ScalingMode == ScreenScalingMode.StretchScale )
+			if( Screen.ScalingMode == ScalingMode.Scale )
 				zoomScale = new Vector3( Zoom, Zoom, 1 );
 			else
 			{
@@ -209,7 +209,7 @@ namespace prirotra.Game2D
 		public Point2 Center
 		{
 			// With no Frame, the centre of the game screen is used instead.
-			get { return Frame != null ? Frame.Center : Screen.GameCenter; }
+			get { return Frame != null ? (Point2)Frame.Center : Screen.GameCenter; }
 		}
 
 		public List<Animation> AnimationQue = new List<Animation>();
@@ -462,7 +462,7 @@ namespace prirotra.Game2D
 			// The half-extent is Center divided by Zoom. With Center (640, 360) and Zoom 2, the
 			// view spans 640×360 world units around Position.
 			var rat = new Vector2(res.X/Zoom, res.Y/Zoom);
-			if (Screen.ScalingMode != ScreenScalingMode.StretchScale)
+			if (Screen.ScalingMode != ScalingMode.Scale)
 			{
 				rat *= 1f/Frame.Collection.Scale;
 			}
@@ -565,7 +565,7 @@ namespace prirotra.Game2D
 						Camera.Position = Vector2.SmoothStep(StartPos, TargetPos, prc);
 						break;
 					case AnimationType.Inertia:
-						Camera.Position = Camera.Position.Inertia(TargetPos, Speed);
+						Camera.Position = VectorExtensions.Inertia(Camera.Position, TargetPos, Speed);
 						break;
 					case AnimationType.Instant:
 						Camera.Position = TargetPos;
@@ -600,7 +600,7 @@ namespace prirotra.Game2D
 				// it.
 				if (
 					Type == AnimationType.Instant || (Mode == AnimationMode.Time && prc >= 1) ||
-					(Mode == AnimationMode.Speed && Camera.Position.Manhattan(TargetPos) < 1 && (TargetZoom == -1 || Math.Abs(Camera.Zoom - TargetZoom) <= 0.01)))
+					(Mode == AnimationMode.Speed && VectorExtensions.Manhattan(Camera.Position, TargetPos) < 1 && (TargetZoom == -1 || Math.Abs(Camera.Zoom - TargetZoom) <= 0.01)))
 					tryFinish();
 			}
 			public float GetProgress()

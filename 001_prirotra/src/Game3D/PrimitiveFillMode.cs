@@ -7,6 +7,7 @@ namespace prirotra.Game3D
     {
         Solid,
         SemiTransparent,
-        Invisible
+        Invisible,
+        Wireframe
     }
 }

@@ -83,7 +83,7 @@ namespace prirotra.Interface
             : this(name, description, output, null, ports)
         { }
         public FlowBox(string name, string description, ObjectFlowConstructor output, FlowBox[] rows, FlowPort[] ports)
-            : this(FlowBoxTypes.User, name, description, output, rows, ports)
+            : this(FlowBoxTypes.CustomType, name, description, output, rows, ports)
         { }
 
         public FlowBox(FlowBoxTypes type, string description, ObjectFlowConstructor output = null, params FlowBox[] rows)
@@ -488,7 +488,7 @@ namespace prirotra.Interface
         {
             // Values of 100 and above mark user-defined boxes, which Load receives through
             // customType instead.
-            if (type >= FlowBoxTypes.User)
+            if (type >= FlowBoxTypes.CustomType)
                 throw new Exception("Type 100 and above is reserved for custom types, which can't be created here.");
 
             switch (type)

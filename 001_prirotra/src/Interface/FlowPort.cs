@@ -196,7 +196,7 @@ namespace prirotra.Interface
 
             if (createConnectionPort == this)
             {
-                Draw2D.DrawLine(sb, ConnectionBox.AbsBounds.Center, createPos, Color.Red, 2f);
+                Draw2D.DrawLine(sb, ConnectionBox.AbsBounds.Center.ToVector2(), createPos, Color.Red, 2f);
                 sb.DrawString(Style.FontDefault, createText, createPos, Color.White);
             }
 

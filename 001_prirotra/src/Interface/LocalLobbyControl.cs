@@ -1,5 +1,4 @@
 using System;
-using prirotra.Input;
 using prirotra.Tools;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -76,6 +76,25 @@ namespace prirotra.Interface
 		}
 
 		/// <summary>
+		/// A box bound to a member (field or property) of the object getTarget returns: reading Value
+		/// gets the member, setting it sets the member.
+		/// </summary>
+		public MemberFlowBox(string name, string description, Type type, Func<object> getTarget, MemberInfo member) : this(FlowBoxTypes.CustomType, description, type, null)
+		{
+			MemberInfo = member;
+			CustomName = name;
+			getObj = () => getTarget();
+			get = () => member is PropertyInfo ? (member as PropertyInfo).GetValue(getObj()) : (member as FieldInfo).GetValue(getObj());
+			set = v =>
+			{
+				if (member is PropertyInfo)
+					(member as PropertyInfo).SetValue(getObj(), v);
+				else
+					(member as FieldInfo).SetValue(getObj(), v);
+			};
+		}
+
+		/// <summary>
 		/// Assumes every port is an input port; any other port type throws here.
 		/// </summary>
 		public object[] GetInputs()

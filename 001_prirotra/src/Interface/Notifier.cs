@@ -61,7 +61,7 @@ namespace prirotra.Interface
                 Game.sb.Begin();
                 // Anchored to the bottom-right corner with a 10 pixel margin; msgOffset is the
                 // text size.
-                Draw2D.DrawStringWithBorder(Game.sb, Game.DefaultFont, currentMsg, (Vector2)Screen.GameSize - new Vector2(10, 10) + pos, color, bgColor, msgOffset);
+                prirotra.Draw2D.DrawStringWithBorder(Game.sb, Game.DefaultFont, currentMsg, (Vector2)Screen.GameSize - new Vector2(10, 10) + pos, color, bgColor, msgOffset);
                 Game.sb.End();
             }
 

@@ -28,7 +28,7 @@ namespace prirotra.Interface
 		public bool HasObject { get; private set; }
 
 		public ObjectBrowserFlowBox(string description)
-			: base(FlowBoxTypes.OBJECTBROWSERFLOWBOX, description, null, new InputFlowPort("Object", "", typeof(object)))
+			: base(FlowBoxTypes.ObjBrowser, description, null, new InputFlowPort("Object", "", typeof(object)))
 		{
 			objInput = GetPort(0) as InputFlowPort;
 			objInput.OnConnectionChanged += objChanged;

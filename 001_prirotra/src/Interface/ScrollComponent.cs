@@ -48,7 +48,7 @@ namespace prirotra.Interface
             }
             else
             {
-                bool containsH = bar.Contains(pointer.Position), containsV = vbar.Contains(pointer.Position);
+                bool containsH = bar.Contains((Point)pointer.Position), containsV = vbar.Contains((Point)pointer.Position);
                 if (containsH || containsV)
                 {
                     drag = true;
@@ -88,11 +88,11 @@ namespace prirotra.Interface
                 Rectangle r = Parent.AbsBoundsInternal;
                 Rectangle bar = this.bgBar(true, ref r), vbar = this.bgBar(false, ref r);
 
-                if (bar.Contains(pointer.Position))
+                if (bar.Contains((Point)pointer.Position))
                 {
                     X = MathHelper.Clamp((float)(pointer.Position.X - r.X) / (bgBarWidth(ref r)), 0, 1);
                 }
-                else if (vbar.Contains(pointer.Position))
+                else if (vbar.Contains((Point)pointer.Position))
                 {
                     Y = MathHelper.Clamp((float)(pointer.Position.Y - r.Y) / (bgBarHeight(ref r)), 0, 1);
                 }

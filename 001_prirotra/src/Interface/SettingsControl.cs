@@ -19,7 +19,7 @@ namespace prirotra.Interface
         {
             // The width is fixed at 650; 150 of it goes to the tab buttons and the rest, less
             // padding, to the sub panel.
-            Size = new Point2(650, this.DefaultWidthL);
+            Size = new Point2(650, Control.DefaultWidthL);
             /// The total width of this menu should not change
             this.AnchorResizes = false;
 

@@ -30,7 +30,7 @@ namespace prirotra.Tools
         /// Writes only the ID. The object's own data must follow in the same order the constructor
         /// reads it.
         /// </summary>
-        public static void WriteID(ISavable obj, BinaryWriter msg)
+        public static void WriteID(this ISavable obj, BinaryWriter msg)
         {
             char id;
             var type = obj.GetType();
@@ -39,7 +39,7 @@ namespace prirotra.Tools
 
             msg.Write(id);
         }
-        public static bool IsSavable(ISavable obj) 
+        public static bool IsSavable(this ISavable obj) 
         {
             // Matches the exact runtime type only. Subclasses of a registered type are not treated
             // as savable.
