@@ -36,6 +36,33 @@ namespace prirotra
 
 		public abstract void LoadContent();
 
+		/// <summary>
+		/// Where cell (x, y) of the layer grid lies in the level.
+		/// </summary>
+		protected Rectangle CellRect( int x, int y )
+		{
+			return new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
+		}
+
+		/// <summary>
+		/// The tileset part of the tile in column tx, row ty; tiles are TileSep apart.
+		/// </summary>
+		protected Rectangle SourceOf( int tx, int ty )
+		{
+			return new Rectangle( tx * (Tile.TileSize.X + Tile.TileSep), ty * (Tile.TileSize.Y + Tile.TileSep), Tile.TileSize.X, Tile.TileSize.Y );
+		}
+
+		/// <summary>
+		/// The tileset part of tile id, counted row by row over the tileset's TileCount columns.
+		/// Without a loaded tileset (levels only parsed) the columns are unknown and the part is
+		/// empty.
+		/// </summary>
+		protected Rectangle SourceOf( int id )
+		{
+			if (Tile.TileCount.X == 0) return Rectangle.Empty;
+			return SourceOf( id % Tile.TileCount.X, id / Tile.TileCount.X );
+		}
+
 
 		public TileLayer( OgmoLevel level, XmlNode node, Types type )
 			: base( level, node, type )

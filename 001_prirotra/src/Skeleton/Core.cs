@@ -207,20 +207,6 @@ namespace prirotra
 			public Component(Game game) : base(game) { }
 		}
 	}
-	public class TileCSVLayer : TileLayer
-	{
-		public override void LoadContent() { }
-		public TileCSVLayer(OgmoLevel level, XmlNode node, OgmoLayer.Types type) : base(level, node, type) { }
-	}
-	public class TileXMLLayer : TileLayer
-	{
-		public override void LoadContent() { }
-		public TileXMLLayer(OgmoLevel level, XmlNode node, OgmoLayer.Types type) : base(level, node, type) { }
-	}
-	public class EntityLayer : OgmoLayer
-	{
-		public EntityLayer(OgmoLevel level, XmlNode node) : base(level, node, OgmoLayer.Types.Entity) { }
-	}
 	public class Highscore : GComponent
 	{
 		public Highscore(GameBase game, string gameName, int version, string serverUrl) : base(game) { }
