@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using prirotra;
+using prirotra.Game2D;
+using Xunit;
+
+namespace Shenzhen.Tests
+{
+	public class SpriteTests
+	{
+		[Fact]
+		public void SheetXmlLoadsAndConditionsPickTheAnimation()
+		{
+			bool walk = false, hit = false, done = false;
+			var sprite = new SpritesheetSelector { AnimationsPath = "testAnims.xml" };
+			sprite.Conditions.Add(new Condition("Hit", () => hit));
+			sprite.Conditions.Add(new Condition("Walk", () => walk));
+			sprite.Conditions.Add(new Condition("Idle", () => true));
+			sprite.MirrorHorizontal += () => walk;
+			sprite.LoadContent(new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Data")));
+			sprite.SetOnAnimationComplete("Hit", () => done = true);
+
+			Assert.Equal(new[] { new Rectangle(0, 32, 32, 32), new Rectangle(32, 32, 32, 32), new Rectangle(64, 32, 32, 32) }, sprite.Animations["Walk"].Frames);
+			var hitAnim = sprite.Animations["Hit"];
+			Assert.Equal(new[] { new Rectangle(96, 0, 16, 16), new Rectangle(112, 0, 16, 16) }, hitAnim.Frames);
+			Assert.Equal(20, hitAnim.FPS);
+			Assert.Equal(new Vector2(4, 0), hitAnim.OffsetOverride);
+
+			var gt = PhysicsTests.Frame();
+			sprite.Update(gt);
+			Assert.Equal("Idle", sprite.Active.Name);
+
+			walk = true;
+			for (int i = 0; i < 13; i++) sprite.Update(gt);
+			Assert.Equal("Walk", sprite.Active.Name);
+			Assert.Equal(2, sprite.Active.ActiveIndex);
+			Assert.Equal(SpriteEffects.FlipHorizontally, sprite.Effects);
+			for (int i = 0; i < 6; i++) sprite.Update(gt);
+			Assert.Equal(0, sprite.Active.ActiveIndex);
+
+			hit = true;
+			for (int i = 0; i < 10; i++) sprite.Update(gt);
+			Assert.True(done && sprite.Active.StoppedOrEndedLastFrame);
+			Assert.Equal(new Rectangle(112, 0, 16, 16), sprite.Active.Active);
+		}
+	}
+}
