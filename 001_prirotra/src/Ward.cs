@@ -2016,8 +2016,8 @@ namespace prirotra
         {
             public string Name { get; private set; }
             public bool Addative { get; private set; }
-            public Vector2 Position{get{return graph.Position;}set{graph.Position = value;}}
-            private Graph graph;
+            public Vector2 Position { get; set; }
+            private GraphTex2D graph;
             private List<Timer> Timers = new List<Timer>();
             private float DrawMultiplier = 1f;
             private float FullHeight;
@@ -2039,7 +2039,7 @@ namespace prirotra
             public TimerGraph(string Name, float fullHeightMs, int GraphHistoryCount, int graphHeight, Color bgColor, bool addative, GraphicsDevice gd)
             {
                 this.Name = Name;
-                graph = new Graph(GraphHistoryCount, graphHeight, bgColor, gd);
+                graph = new GraphTex2D(GraphHistoryCount, graphHeight, gd, bgColor);
                 FullHeight = fullHeightMs;
                 // Additive graphs halve every written height. The full height then stands for
                 // twice fullHeightMs, leaving headroom for stacked bars. Update also writes a
@@ -2213,100 +2213,10 @@ namespace prirotra
                 }
 
                 if (ItemVisible[(int)Items.Threads])
-                    graph.Draw(sb);
+                    graph.Draw(sb, Position);
                 // The returned size is the graph texture in pixels, independent of how many text
                 // lines were built.
                 return new Point2(graph.Width, graph.Height);
-            }
-        }
-        /// <summary>
-        /// Scrolling history texture. Markers are written into the current column, then Update
-        /// fills that column, uploads it and moves on.
-        /// </summary>
-        private class Graph
-        {
-            public int Width { get; private set; }
-            public int Height { get; private set; }
-            public Vector2 Position;
-            public Texture2D Texture { get; private set; }
-            protected Color[] texData;
-            private int index;
-            private Color BgColor;
-            private GraphicsDevice gd;
-            public Graph(int width, int height, Color bgColor, GraphicsDevice graphics)
-            {
-                gd = graphics;
-                Texture = new Texture2D(gd, width, height);
-                Width = width;
-                Height = height;
-                BgColor = bgColor;
-                // Colour data is row-major, with Width cells per row. The cell at (row, column) is
-                // row * Width + column, and index selects the column.
-                texData = new Color[Width * Height];
-                for (int i = 0; i < texData.Length; ++i)
-                {
-                    texData[i] = bgColor;
-                }
-            }
-            /// <summary>
-            /// The fraction of the graph height is truncated to whole pixels: 0.25 of 80 gives 20.
-            /// </summary>
-            public void Write(float heightPercentige, Color color)
-            {
-                Write((int)(heightPercentige * Height), color);
-            }
-            /// <summary>
-            /// Row 0 is the top of the texture, so the height is flipped to count from the bottom.
-            /// With Height 80, a height of 20 pixels lands on row 60. Heights outside the graph are
-            /// clamped into the first or last row instead of indexing outside the column.
-            /// </summary>
-            public void Write(int heightPixels, Color color)
-            {
-                heightPixels = Height - heightPixels;
-                heightPixels = (int)MathHelper.Clamp(heightPixels, 0, Height - 1);
-                texData[(heightPixels * Width) + index] = color;
-            }
-            /// <summary>
-            /// Walks the current column from top to bottom, carrying a colour. Background cells,
-            /// and cells already equal to that colour, take the carried colour. A marker of another
-            /// colour is averaged with it and becomes the new carried colour. Each written marker
-            /// therefore becomes a bar reaching down to the next marker or the bottom.
-            /// </summary>
-            public void Update()
-            {
-                Color c = texData[index];
-                for (int y = 0; y < Height; y++)
-                {
-                    var mem = y * Width + index;
-                    var Copy = (texData[mem]);
-                    if(Copy == Color.White)
-                        texData[mem] = Copy;
-                    else if(Copy != c && Copy != BgColor){
-                        var Copy2 =(texData[mem]);
-                        texData[mem] = new Color((c.R + Copy2.R) / 2, (c.G + Copy2.G) / 2, (c.B + Copy2.B) / 2);
-                        c = Copy2;
-                    }
-                    else
-                        texData[mem] = c;
-                }
-                // A texture still bound to a device sampler cannot take SetData, so slot 0 is
-                // unbound first.
-                gd.Textures[0] = null;
-                Texture.SetData(texData);
-                // index is the ring-buffer write column. It wraps to 0 after Width columns, so the
-                // oldest column is overwritten next.
-                index++;
-                if (index >= Width)
-                    index = 0;
-                //temp remove bug by making next bar transparent
-                for (int i = 0; i < Height; i++)
-                {
-                    texData[i * Width + index] = BgColor;
-                }
-            }
-            public void Draw(SpriteBatch sb)
-            {
-                sb.Draw(Texture, Position, Color.White);
             }
         }
         /// <summary>

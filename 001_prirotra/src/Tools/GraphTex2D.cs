@@ -16,6 +16,9 @@ namespace prirotra.Tools
 
         protected override void SetData(int collumn)
         {
+            // A texture still bound to a device sampler cannot take SetData, so slot 0 is
+            // unbound first.
+            Texture.GraphicsDevice.Textures[0] = null;
             // Uploads the whole texData buffer on every call, whichever column changed.
             Texture.SetData(texData);
         }
