@@ -21,7 +21,7 @@ namespace prirotra
 
         public override Point2 Next()
         {
-            // Any type other than Uniform goes to Owner.Flux with Args. X is drawn before Y from
+            // Any type other than Random goes to Owner.Flux with Args. X is drawn before Y from
             // the same generator, so swapping them changes which value each axis gets.
             if (Type == RndType.Random)
                 return new Point2(Owner.Random.Next(Min.X, Max.X), Owner.Random.Next(Min.Y, Max.Y));

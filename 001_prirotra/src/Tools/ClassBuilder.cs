@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 
@@ -33,7 +34,7 @@ namespace prirotra.Tools {
 
             // Every Build defines a new run-only dynamic assembly named after the class. The
             // emitted type cannot be saved to disk.
-            ModuleBuilder modBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(aname, AssemblyBuilderAccess.Run).DefineDynamicModule("MainModule");
+            ModuleBuilder modBuilder = AssemblyBuilder.DefineDynamicAssembly(aname, AssemblyBuilderAccess.Run).DefineDynamicModule("MainModule");
 
             TypeAttributes tAttr = TypeAttributes.Public | TypeAttributes.AutoClass | TypeAttributes.BeforeFieldInit;
 
@@ -129,7 +130,101 @@ namespace prirotra.Tools {
 
             MethodBuilder custNameSetPropMthdBldr = tb.DefineMethod(methodName, getset_method_attribs, returnType, parameterTypes);
 
-            custNameSetPropMthdBldr.CreateMethodBody(MSILcode, MSILcode.Length);
+            emitIL(custNameSetPropMthdBldr.GetILGenerator(), MSILcode, tb.Module);
+        }
+
+        private static Dictionary<short, OpCode> opCodes;
+
+        /// <summary>
+        /// Emits the raw IL instruction by instruction, so the body gets the same bytes: branch
+        /// offsets are turned into labels at the instructions they reach, and tokens and other
+        /// operands are written as they are. A method token the module resolves is emitted as its
+        /// method, so the generator counts the call's stack use in the body's max stack size.
+        /// </summary>
+        private static void emitIL(ILGenerator il, byte[] code, Module module) {
+            if(opCodes == null) {
+                opCodes = new Dictionary<short, OpCode>();
+                foreach(FieldInfo f in typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)) {
+                    OpCode op = (OpCode)f.GetValue(null);
+                    opCodes[op.Value] = op;
+                }
+            }
+
+            // First pass: each instruction's offset, opcode and operand offset, and the branch
+            // targets.
+            var instructions = new List<(int pos, OpCode op, int operand)>();
+            var labels = new Dictionary<int, Label>();
+            int p = 0;
+            while(p < code.Length) {
+                int start = p;
+                short value = code[p] == 0xFE ? (short)(0xFE00 | code[p + 1]) : code[p];
+                p += code[p] == 0xFE ? 2 : 1;
+                OpCode op = opCodes[value];
+                instructions.Add((start, op, p));
+                switch(op.OperandType) {
+                    case OperandType.InlineNone: break;
+                    case OperandType.ShortInlineBrTarget:
+                        p += 1;
+                        labels[p + (sbyte)code[p - 1]] = default(Label);
+                        break;
+                    case OperandType.InlineBrTarget:
+                        p += 4;
+                        labels[p + BitConverter.ToInt32(code, p - 4)] = default(Label);
+                        break;
+                    case OperandType.InlineSwitch:
+                        int n = BitConverter.ToInt32(code, p);
+                        int next = p + 4 + 4 * n;
+                        for(int i = 0; i < n; i++)
+                            labels[next + BitConverter.ToInt32(code, p + 4 + 4 * i)] = default(Label);
+                        p = next;
+                        break;
+                    case OperandType.ShortInlineI:
+                    case OperandType.ShortInlineVar: p += 1; break;
+                    case OperandType.InlineVar: p += 2; break;
+                    case OperandType.InlineI8:
+                    case OperandType.InlineR: p += 8; break;
+                    default: p += 4; break;
+                }
+            }
+            foreach(int target in new List<int>(labels.Keys))
+                labels[target] = il.DefineLabel();
+
+            foreach(var (pos, op, o) in instructions) {
+                if(labels.TryGetValue(pos, out Label here))
+                    il.MarkLabel(here);
+                switch(op.OperandType) {
+                    case OperandType.InlineNone: il.Emit(op); break;
+                    case OperandType.ShortInlineBrTarget: il.Emit(op, labels[o + 1 + (sbyte)code[o]]); break;
+                    case OperandType.InlineBrTarget: il.Emit(op, labels[o + 4 + BitConverter.ToInt32(code, o)]); break;
+                    case OperandType.InlineSwitch:
+                        int n = BitConverter.ToInt32(code, o);
+                        int next = o + 4 + 4 * n;
+                        Label[] targets = new Label[n];
+                        for(int i = 0; i < n; i++)
+                            targets[i] = labels[next + BitConverter.ToInt32(code, o + 4 + 4 * i)];
+                        il.Emit(op, targets);
+                        break;
+                    case OperandType.ShortInlineI: il.Emit(op, (sbyte)code[o]); break;
+                    case OperandType.ShortInlineVar: il.Emit(op, code[o]); break;
+                    case OperandType.InlineVar: il.Emit(op, BitConverter.ToInt16(code, o)); break;
+                    case OperandType.InlineI8: il.Emit(op, BitConverter.ToInt64(code, o)); break;
+                    case OperandType.InlineR: il.Emit(op, BitConverter.ToDouble(code, o)); break;
+                    case OperandType.ShortInlineR: il.Emit(op, BitConverter.ToSingle(code, o)); break;
+                    case OperandType.InlineMethod:
+                        MethodBase method = null;
+                        try {
+                            method = module.ResolveMethod(BitConverter.ToInt32(code, o));
+                        } catch(ArgumentException) {
+                        } catch(TypeLoadException) {
+                            // A method of a type still being built cannot be resolved yet.
+                        }
+                        if(method is ConstructorInfo ctor) il.Emit(op, ctor);
+                        else if(method is MethodInfo mi) il.Emit(op, mi);
+                        else il.Emit(op, BitConverter.ToInt32(code, o));
+                        break;
+                    default: il.Emit(op, BitConverter.ToInt32(code, o)); break;
+                }
+            }
         }
     }
     public class PropertyDefinition {

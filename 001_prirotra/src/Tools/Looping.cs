@@ -79,12 +79,13 @@ namespace prirotra.Tools
         /// </summary>
         public static void forMid(int x, int X, forX code)
         {
-            int mid = (X - x) / 2;
+            int mid = x + (X - x) / 2;
             int neg = mid - 1;
             for (int i = mid; i < X; i++)
             {
                 code(i);
-                code(neg);
+                if (neg >= x)
+                    code(neg);
                 neg--;
             }
         }

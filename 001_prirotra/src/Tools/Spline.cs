@@ -41,6 +41,30 @@ namespace prirotra.Tools
             FromPoints(points);
         }
 
+        /// <summary>
+        /// Source lines for RecalculateLines, in the older line type; null unless a subclass fills
+        /// it (SplineSmoothed).
+        /// </summary>
+        protected List<SimpleLine> lines;
+
+        /// <summary>
+        /// Replaces this spline's lines with copies of the lines list. Does nothing while that
+        /// list is null.
+        /// </summary>
+        public virtual void RecalculateLines()
+        {
+            if (lines == null)
+                return;
+            this.Clear();
+            foreach (var s in lines)
+            {
+                var l = LineCached.Pool.Fetch();
+                l.Start = s.StartPoint;
+                l.End = s.EndPoint;
+                this.Add(l);
+            }
+        }
+
         public virtual void Draw(SpriteBatch sb, Color color, float thickness = 1)
         {
             foreach (var l in this)
