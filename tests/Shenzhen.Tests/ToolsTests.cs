@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Text;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using prirotra;
 using prirotra.Tools;
 using Xunit;
@@ -182,6 +184,47 @@ namespace Shenzhen.Tests
 			new BinaryWriter(ms).Write(new Point2(-3, 70000));
 			ms.Position = 0;
 			Assert.Equal(new Point2(-3, 70000), new BinaryReader(ms).ReadPoint2());
+		}
+	}
+
+	[Collection("Device")]
+	public class ToolsDeviceTests
+	{
+		readonly DeviceFixture f;
+
+		public ToolsDeviceTests(DeviceFixture fixture)
+		{
+			f = fixture;
+		}
+
+		[Fact]
+		public void VertexPosition2FeedsThePositionOnly()
+		{
+			var effect = new BasicEffect(f.Device) { DiffuseColor = Vector3.One };
+			var quad = new[] { new VertexPosition2(new Vector2(-1, -1)), new VertexPosition2(new Vector2(0, -1)), new VertexPosition2(new Vector2(-1, 1)), new VertexPosition2(new Vector2(0, 1)) };
+			var px = f.Draw(8, 8, () =>
+			{
+				f.Device.RasterizerState = RasterizerState.CullNone;
+				effect.CurrentTechnique.Passes[0].Apply();
+				f.Device.DrawUserPrimitives(PrimitiveType.TriangleStrip, quad, 0, 2);
+			});
+			Assert.Equal(Color.White, px[4 * 8 + 1]);
+			Assert.Equal(Color.Black, px[4 * 8 + 6]);
+		}
+
+		[Fact]
+		public void TextIsWrappedAndHitByTheFontsMeasures()
+		{
+			var font = f.Game.Content.Load<SpriteFont>("Fonts/default");
+			var sb = new StringBuilder();
+			Strings.WrapWord("one two three four\nfive", sb, font, new Rectangle(0, 0, (int)font.MeasureString("one two three").X - 1, 100), 1f);
+			Assert.Equal("one two\nthree four\nfive", sb.ToString());
+
+			float c = font.MeasureString("c").X, h = font.LineSpacing;
+			Assert.Equal(4, Strings.CursorIndex("ab\ncd", font, new Vector2(c * 0.9f, h * 1.5f), h, c, true, out int row, out int col, out string line));
+			Assert.Equal((1, 1, "cd"), (row, col, line));
+			Assert.Equal(3, Strings.CursorIndex("ab\ncd", font, new Vector2(c * 0.9f, h * 1.5f), h, c, false, out row, out col, out line));
+			Assert.Equal(2, Strings.CursorIndex("ab\ncd", font, new Vector2(500, -5), h, c, true, out row, out col, out line));
 		}
 	}
 }

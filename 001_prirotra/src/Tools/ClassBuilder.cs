@@ -136,10 +136,11 @@ namespace prirotra.Tools {
         private static Dictionary<short, OpCode> opCodes;
 
         /// <summary>
-        /// Emits the raw IL instruction by instruction, so the body gets the same bytes: branch
-        /// offsets are turned into labels at the instructions they reach, and tokens and other
-        /// operands are written as they are. A method token the module resolves is emitted as its
-        /// method, so the generator counts the call's stack use in the body's max stack size.
+        /// Emits the raw IL instruction by instruction: branch offsets become labels at the
+        /// instructions they reach, other operands are written as they are. A method token the
+        /// module resolves is emitted as its method, so the generator counts the call's stack use
+        /// in the body's max stack size; a method of the type still being built does not resolve,
+        /// and its call's own push is not counted.
         /// </summary>
         private static void emitIL(ILGenerator il, byte[] code, Module module) {
             if(opCodes == null) {
