@@ -50,7 +50,7 @@ namespace Shenzhen.Tests
 			grid.Set(1, 3, true);
 			var onBox = new physBox(10, 10, 1);
 			var onGrid = new physBox(10, 10, 1) { Position = new Vector2(206, 0) };
-			var s = World(Wall(-50, 50, 100, 10), grid, onBox, onGrid);
+			var s = World(Wall(-50, 50, 100, 10), Wall(5, 50.2f, 20, 10), grid, onBox, onGrid);
 			Run(s, 5);
 			Assert.True(onBox.Position.Y > 0);
 			Run(s, 115);

@@ -138,7 +138,7 @@ namespace prirotra.Game2D
             if (keep && CollisionResponseEnabled && target.CollisionResponseEnabled)
             {
                 float move = Math.Max(0f, ahead) * sign;
-                if (Math.Abs(move) < Math.Abs(passMove) || Math.Sign(passMove) != sign) passMove = move;
+                if (sign > 0 ? move < passMove : move > passMove) passMove = move;
                 passStopped = true;
                 passVelocity = -vel * bounce;
                 IsCollidingFrom |= Directions.Invert(solve);
