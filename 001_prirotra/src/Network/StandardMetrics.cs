@@ -51,6 +51,14 @@ namespace prirotra.Network
         Kill,
         FriendlyKill,
         Humiliation,
-        PointScored
+        PointScored,
+        /// <summary>
+        /// Fires once when the game starts, with the player's address and system as data.
+        /// </summary>
+        PlayerStart,
+        /// <summary>
+        /// Fires when a game ends with the players locked in.
+        /// </summary>
+        locked_in_room
     }
 }

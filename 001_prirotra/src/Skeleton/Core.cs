@@ -221,24 +221,4 @@ namespace prirotra
 	{
 		public EntityLayer(OgmoLevel level, XmlNode node) : base(level, node, OgmoLayer.Types.Entity) { }
 	}
-	public class Highscore : GComponent
-	{
-		public Highscore(GameBase game, string gameName, int version, string serverUrl) : base(game) { }
-		public int FetchCount { get; set; }
-		public bool DrawDefaultHighscoreList { get; set; }
-		public bool DrawDefaultStatistics { get; set; }
-		public bool DrawDefaultMessageOverlay { get; set; }
-		public List<HighscoreEntry> StatHighscoreList { get; }
-		public HighscoreEntry StatPersonalBest { get; }
-		public void Refresh() { }
-		public void SubmitScore(int score, TimeSpan duration, int mode) { }
-		public void DrawStatisticsOverlay(Vector2 position, Color foreColor, Color borderColor, float scale = 1f, object unknown = null) { }
-	}
-	public class HighscoreEntry
-	{
-		public string Name { get; }
-		public int Score { get; }
-		public int Mode { get; }
-		public DateTime Date { get; }
-	}
 }
