@@ -22,6 +22,8 @@ namespace prirotra
 
         readonly ConcurrentQueue<Action> done = new ConcurrentQueue<Action>();
         int sending;
+        // numbers of the last refresh asked for and applied: an older answer arriving late is dropped
+        int refreshes, applied;
 
         public string GameName { get; private set; }
         public int Version { get; private set; }
@@ -71,6 +73,7 @@ namespace prirotra
         public void Refresh()
         {
             Status = HighscoreStatus.Downloading;
+            int number = ++refreshes;
             var board = boardQuery();
             var listUrl = $"{ServerURL}list.php?{board}&count={FetchCount}";
             var statsUrl = $"{ServerURL}stats.php?{board}&name={Uri.EscapeDataString(Profile.GetName(0))}";
@@ -92,6 +95,8 @@ namespace prirotra
                         int entries = stats.GetProperty("Entries").GetInt32();
                         done.Enqueue(() =>
                         {
+                            if (!newest(number))
+                                return;
                             StatHighscoreList = list;
                             if (bestEntry != null)
                                 StatPersonalBest = bestEntry;
@@ -105,7 +110,11 @@ namespace prirotra
                 }
                 catch (Exception e)
                 {
-                    done.Enqueue(() => fail(e));
+                    done.Enqueue(() =>
+                    {
+                        if (newest(number))
+                            fail(e);
+                    });
                 }
             });
         }
@@ -214,6 +223,14 @@ namespace prirotra
                         return "";
                 }
             }
+        }
+
+        bool newest(int number)
+        {
+            if (number < applied)
+                return false;
+            applied = number;
+            return true;
         }
 
         void fail(Exception e)
