@@ -4,7 +4,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Lidgren.Network;
+using prirotra.Interface;
 using prirotra.Network;
+using prirotra.Tools;
 using Xunit;
 
 namespace Shenzhen.Tests
@@ -242,6 +244,56 @@ namespace Shenzhen.Tests
 			{
 				n[0].Shutdown();
 				n[1].Shutdown();
+			}
+		}
+
+		static T field<T>(object o, string name, Type type = null)
+		{
+			return (T)(type ?? o.GetType()).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+		}
+
+		static void use(Control menu, string caption)
+		{
+			var button = field<System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Control>>>(menu, "submenus", typeof(Control))
+				.Values.SelectMany(c => c).OfType<TextControl>().Single(c => c.Text == caption);
+			button.OnUse(new Point2(), button);
+		}
+
+		[Fact(Skip = "TextBox.update needs prirotra.Input (KeyDown, KeyPressed, LastTextInput), still skeleton")]
+		public void NetworkControlHostsSearchesJoinsAndLeaves()
+		{
+			int port = Services.FreePort();
+			var host = new NetworkInstanceControl(App, (ushort)port);
+			var guest = new NetworkInstanceControl(new NetPeerConfiguration(App) { Port = port });
+			Action pump = () => { host.Update(); guest.Update(); };
+			using (var services = new Services())
+			{
+				use(host, "Start Server");
+				Services.WaitFor(() => host.Instance.Server.Info.ServerID != 0 && host.Instance.Server.ConnectionCount == 1, pump);
+				Assert.Equal("Network: ListenServerConnected", field<TextControl>(host, "txtStatus").Text);
+				Assert.Equal(field<TextBox>(host, "txtServerPlayerName").Text, host.Instance.Server.Info.Name);
+
+				var games = field<Control>(guest, "gameList");
+				Func<string[]> rows = () => field<System.Collections.Generic.List<Control>>(games, "children", typeof(Control)).Cast<TextControl>().Select(r => r.Text).ToArray();
+				use(guest, "Search LAN");
+				Services.WaitFor(() => rows().Length == 1, pump);
+				Assert.Matches($@"^{host.Instance.Server.Info.Name}: {App} \(.*:{port}\)$", rows()[0]);
+
+				use(guest, "Search Online");
+				Services.WaitFor(() => rows()[0].EndsWith($"(127.0.0.1:{port})"), pump);
+
+				field<TextBox>(guest, "txtJoinIP").SetText("127.0.0.1");
+				use(guest, "Join IP");
+				Services.WaitFor(() => host.Instance.Server.ConnectionCount == 2 && guest.Instance.Client.ConnectionCount == 2, pump);
+				Assert.Equal("Network: ClientConnected", field<TextControl>(guest, "txtStatus").Text);
+				Assert.Matches(@"user .*: \d+ms\n.*user .*: \d+ms", field<TextBox>(guest, "txtPlayerList").Text);
+				Assert.Contains("Network.Client.Status changed: Connected", field<TextBox>(guest, "txtNetLog").Text);
+
+				use(guest, "X");
+				Assert.Equal(NetworkInstanceStatus.NotStarted, guest.Instance.Status);
+				Services.WaitFor(() => host.Instance.Server.ConnectionCount == 1, pump);
+				use(host, "X");
+				Assert.Equal(NetworkInstanceStatus.NotStarted, host.Instance.Status);
 			}
 		}
 
