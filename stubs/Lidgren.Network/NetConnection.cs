@@ -7,7 +7,7 @@ namespace Lidgren.Network
 {
     public class NetConnection
     {
-        public IPEndPoint RemoteEndPoint { get; private set; }
+        internal IPEndPoint RemoteEndPoint { get; private set; }
         public long RemoteUniqueIdentifier { get; internal set; }
         /// <summary>
         /// The hail the remote side sent with its connect; empty when it sent none.
@@ -17,7 +17,7 @@ namespace Lidgren.Network
         /// Smoothed round trip in seconds; -1 until measured.
         /// </summary>
         public float AverageRoundtripTime { get; internal set; } = -1;
-        public NetConnectionStatus Status { get; internal set; }
+        internal NetConnectionStatus Status { get; set; }
 
         // Handshake
         internal byte[] HailBytes;

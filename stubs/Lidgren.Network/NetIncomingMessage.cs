@@ -64,7 +64,7 @@ namespace Lidgren.Network
             return BinaryPrimitives.ReadInt32LittleEndian(take(4));
         }
 
-        public uint ReadUInt32()
+        internal uint ReadUInt32()
         {
             return BinaryPrimitives.ReadUInt32LittleEndian(take(4));
         }
@@ -74,12 +74,12 @@ namespace Lidgren.Network
             return BinaryPrimitives.ReadInt64LittleEndian(take(8));
         }
 
-        public double ReadDouble()
+        internal double ReadDouble()
         {
             return BinaryPrimitives.ReadDoubleLittleEndian(take(8));
         }
 
-        public byte[] ReadBytes(int numberOfBytes)
+        internal byte[] ReadBytes(int numberOfBytes)
         {
             return take(numberOfBytes).ToArray();
         }

@@ -10,7 +10,7 @@ namespace Lidgren.Network
     {
         byte[] data;
 
-        public int LengthBytes { get; private set; }
+        internal int LengthBytes { get; private set; }
 
         internal NetOutgoingMessage(int initialCapacity)
         {
@@ -58,7 +58,7 @@ namespace Lidgren.Network
             BinaryPrimitives.WriteInt32LittleEndian(reserve(4), source);
         }
 
-        public void Write(uint source)
+        internal void Write(uint source)
         {
             BinaryPrimitives.WriteUInt32LittleEndian(reserve(4), source);
         }
@@ -68,7 +68,7 @@ namespace Lidgren.Network
             BinaryPrimitives.WriteInt64LittleEndian(reserve(8), source);
         }
 
-        public void Write(double source)
+        internal void Write(double source)
         {
             BinaryPrimitives.WriteDoubleLittleEndian(reserve(8), source);
         }

@@ -42,17 +42,12 @@ namespace Lidgren.Network
 
         internal bool AcceptIncomingConnections;
 
-        public NetPeerConfiguration Configuration { get; private set; }
+        internal NetPeerConfiguration Configuration { get; private set; }
         public NetPeerStatus Status { get; private set; }
         /// <summary>
         /// Random per peer, assigned by Start and exchanged in the handshake.
         /// </summary>
         public long UniqueIdentifier { get; private set; }
-        /// <summary>
-        /// The bound UDP port, valid after Start.
-        /// </summary>
-        public int Port { get; private set; }
-
         /// <summary>
         /// A snapshot of the connections that are up.
         /// </summary>
@@ -93,7 +88,6 @@ namespace Lidgren.Network
             socket.ExclusiveAddressUse = true;
             socket.EnableBroadcast = true;
             socket.Bind(new IPEndPoint(IPAddress.Any, Configuration.Port));
-            Port = ((IPEndPoint)socket.LocalEndPoint).Port;
             UniqueIdentifier = BitConverter.ToInt64(RandomNumberGenerator.GetBytes(8), 0);
 
             running = true;

@@ -38,7 +38,7 @@ namespace Lidgren.Network
             enabled |= type;
         }
 
-        public bool IsMessageTypeEnabled(NetIncomingMessageType type)
+        internal bool IsMessageTypeEnabled(NetIncomingMessageType type)
         {
             return type == NetIncomingMessageType.Error || (enabled & type) == type;
         }

@@ -92,10 +92,5 @@ namespace prirotra.Network
         {
             Peer.RemoveClientInfo(this);
         }
-
-        public override string ToString()
-        {
-            return $"{PlayerName} ({UserName}, {UniqueIdentifier})";
-        }
     }
 }

@@ -45,15 +45,5 @@ namespace prirotra.Network
             Write(msg);
             Peer.SendMessage(msg);
         }
-
-        /// <summary>
-        /// A value update for this object: write the value ReadValue reads, then send it with Peer.SendMessage.
-        /// </summary>
-        public NetOutgoingMessage CreateValueUpdate()
-        {
-            var msg = Peer.CreateDataMessage(DataMessageType.NetObjValueUpdate);
-            msg.Write(UID);
-            return msg;
-        }
     }
 }
