@@ -1,8 +1,7 @@
 // Stand-in for the game's web services: starts the StandIn on 127.0.0.1 at the port given
-// (0 or none picks a free one) and runs until stopped. The game reaches it through
+// (0 or none picks a free one) and runs until Ctrl+C or SIGTERM. The game reaches it through
 // http_proxy=http://127.0.0.1:PORT.
 using System;
-using System.Threading;
 
 namespace GameServer
 {
@@ -21,11 +20,7 @@ namespace GameServer
             standIn.Start(port);
             Console.WriteLine($"Game services stand-in listening on http://127.0.0.1:{standIn.Port}/");
 
-            var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-            stop.Wait();
-            standIn.Stop();
+            standIn.WaitForShutdown();
             return 0;
         }
     }

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace GameServer
@@ -44,6 +45,14 @@ namespace GameServer
             app.Run(handle);
             app.StartAsync().GetAwaiter().GetResult();
             Port = new Uri(app.Urls.First()).Port;
+        }
+
+        /// <summary>
+        /// Blocks until the process is asked to stop (Ctrl+C, SIGTERM), then stops.
+        /// </summary>
+        public void WaitForShutdown()
+        {
+            app.WaitForShutdownAsync().GetAwaiter().GetResult();
         }
 
         public void Stop()
