@@ -268,26 +268,29 @@ namespace Shenzhen.Tests
 			Action pump = () => { host.Update(); guest.Update(); };
 			using (var services = new Services())
 			{
+				field<TextBox>(host, "txtServerName").SetText("Hosted");
 				use(host, "Start Server");
 				Services.WaitFor(() => host.Instance.Server.Info.ServerID != 0 && host.Instance.Server.ConnectionCount == 1, pump);
 				Assert.Equal("Network: ListenServerConnected", field<TextControl>(host, "txtStatus").Text);
-				Assert.Equal(field<TextBox>(host, "txtServerPlayerName").Text, host.Instance.Server.Info.Name);
+				Assert.Equal("Hosted", host.Instance.Server.Info.Name);
+				string hostPlayer = field<TextBox>(host, "txtServerPlayerName").Text;
+
+				field<TextBox>(guest, "txtPlayerName").SetText("Guest");
+				field<TextBox>(guest, "txtJoinIP").SetText("127.0.0.1");
+				use(guest, "Join IP");
+				Services.WaitFor(() => host.Instance.Server.ConnectionCount == 2 && guest.Instance.Client.ConnectionCount == 2, pump);
+				Assert.Equal("Network: ClientConnected", field<TextControl>(guest, "txtStatus").Text);
+				Assert.Matches($@"{hostPlayer} .*: \d+ms", field<TextBox>(guest, "txtPlayerList").Text);
+				Assert.Matches(@"Guest .*: \d+ms", field<TextBox>(host, "txtPlayerList").Text);
+				Assert.Contains("Network.Client.Status changed: Connected", field<TextBox>(guest, "txtNetLog").Text);
 
 				var games = field<Control>(guest, "gameList");
 				Func<string[]> rows = () => field<System.Collections.Generic.List<Control>>(games, "children", typeof(Control)).Cast<TextControl>().Select(r => r.Text).ToArray();
 				use(guest, "Search LAN");
 				Services.WaitFor(() => rows().Length == 1, pump);
-				Assert.Matches($@"^{host.Instance.Server.Info.Name}: {App} \(.*:{port}\)$", rows()[0]);
-
+				Assert.Matches($@"^Hosted: {App} \(.*:{port}\)$", rows()[0]);
 				use(guest, "Search Online");
 				Services.WaitFor(() => rows()[0].EndsWith($"(127.0.0.1:{port})"), pump);
-
-				field<TextBox>(guest, "txtJoinIP").SetText("127.0.0.1");
-				use(guest, "Join IP");
-				Services.WaitFor(() => host.Instance.Server.ConnectionCount == 2 && guest.Instance.Client.ConnectionCount == 2, pump);
-				Assert.Equal("Network: ClientConnected", field<TextControl>(guest, "txtStatus").Text);
-				Assert.Matches(@"user .*: \d+ms\n.*user .*: \d+ms", field<TextBox>(guest, "txtPlayerList").Text);
-				Assert.Contains("Network.Client.Status changed: Connected", field<TextBox>(guest, "txtNetLog").Text);
 
 				use(guest, "X");
 				Assert.Equal(NetworkInstanceStatus.NotStarted, guest.Instance.Status);

@@ -78,10 +78,9 @@ namespace prirotra.Interface
 
             this.Add("host", this.cmdCreateServer = Control.CreateButton("Start Server", delegate(Point2 p, object s)
             {
-                // The server name and user name are handed over before the listen server starts.
-                this.Instance.SetPlayer(this.txtServerName.Text, this.txtServerUserName.Text);
-                // The player name box is the argument here, so the host plays with that name.
-                this.Instance.StartListenServer(this.txtServerPlayerName.Text);
+                // The user and player names are handed over before the listen server starts.
+                this.Instance.SetPlayer(this.txtServerUserName.Text, this.txtServerPlayerName.Text);
+                this.Instance.StartListenServer(this.txtServerName.Text);
                 this.MoveToMenu("status");
             }, widthL, height), LayoutPositioning.NewRowBelowLastLeft);
             #endregion
@@ -94,12 +93,12 @@ namespace prirotra.Interface
 
             this.Add("join", this.cmdSearchLAN = Control.CreateButton("Search LAN", delegate(Point2 p, object s)
             {
-                this.Instance.SetPlayer(txtServerName.Text, txtServerUserName.Text);
+                this.Instance.SetPlayer(txtUserName.Text, txtPlayerName.Text);
                 this.Instance.DiscoverLocalGames();
             }, widthL, height), LayoutPositioning.NewRowBelowLastLeft);
             this.Add("join", this.cmdSearchLAN = Control.CreateButton("Search Online", delegate(Point2 p, object s)
             {
-                this.Instance.SetPlayer(txtServerName.Text, txtServerUserName.Text);
+                this.Instance.SetPlayer(txtUserName.Text, txtPlayerName.Text);
                 this.Instance.DiscoverOnlineGames();
             }, widthL, height), LayoutPositioning.NewRowBelowLastLeft);
 
@@ -109,6 +108,7 @@ namespace prirotra.Interface
             this.Add("join", this.txtJoinIP = Control.CreateTextBox("192.168.", widthM, height, VAlign.Center, HAlign.Left), LayoutPositioning.NewRowBelowLastLeft);
             this.Add("join", Control.CreateButton("Join IP", delegate(Point2 p, object s)
             {
+                this.Instance.SetPlayer(txtUserName.Text, txtPlayerName.Text);
                 // JoinGame returns false for an address it rejects; only then does the menu stay
                 // put and show a message.
                 if (!this.Instance.JoinGame(this.txtJoinIP.Text))
