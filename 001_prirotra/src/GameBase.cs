@@ -110,6 +110,7 @@ namespace prirotra {
 			GComponents.Add(new Screen.Component(this, gdm, StartupArguments, startupResolution.X, startupResolution.Y, true, false, sb)); //must happen before render components like Shaders.Component.
 			GComponents.Add(new Shaders.Component(this));
 			Components.Add(new Input(this));
+			Components.Add(new KeyCom.KeycheckComponent());
 			GComponents.Add(new Audio.Component(this));
 			GComponents.Add(new Metrics.Component(this, Name, "http://master.metrics.example/metrics.php"));
 			// Frames must exist before the Globals component below, which takes the default

@@ -203,8 +203,7 @@ namespace prirotra.Game3D
 
         public bool RayIntersection(Ray ray)
         {
-            return false;
-            
+            return ray.IntersectsHeightMap(vertices, Segments.X + 1, Segments.Y + 1, Position);
         }
     }
 }

@@ -111,6 +111,8 @@ namespace prirotra.Game3D
             // and normal lines.
             if (wireframeRaster == null)
                 wireframeRaster = new RasterizerState() { CullMode = CullMode.None };
+            if (wireframeFill == null)
+                wireframeFill = new RasterizerState() { CullMode = CullMode.None, FillMode = Microsoft.Xna.Framework.Graphics.FillMode.WireFrame };
 
             // LoadContent keeps this effect unless EffectPath is set.
             Effect = DefaultEffect;
@@ -311,6 +313,9 @@ namespace prirotra.Game3D
             // replacing it.
             if (FillMode == PrimitiveFillMode.SemiTransparent)
                 device.BlendState = BlendState.Additive;
+            // Wireframe draws the fill pass as triangle edges only.
+            if (FillMode == PrimitiveFillMode.Wireframe)
+                device.RasterizerState = wireframeFill;
 
             // Invisible skips only the fill; wireframe and normal lines drawn above still show.
             if (FillMode != PrimitiveFillMode.Invisible)
@@ -321,6 +326,7 @@ namespace prirotra.Game3D
                     Game.GraphicsDevice.DrawUserIndexedPrimitives<VertexPNTC>(PrimitiveType.TriangleList, vertices, 0, vertices.Length, indices, 0, indices.Length / 3);
                 }
             device.BlendState = blend; // restore state
+            device.RasterizerState = was;
         }
 
         public struct InstanceData
@@ -357,9 +363,10 @@ namespace prirotra.Game3D
         /// <param name="data"> Array where the location in the array is the instance passed to shader </param>
         public void SetInstances(InstanceData[] data)
         {
-            // The buffer is created once, on the first call, and reused afterwards.
-            if (buffer == null)
-                buffer = new VertexBuffer(Game.GraphicsDevice, VertexPNTC.VertexDeclaration, 100, BufferUsage.WriteOnly);
+            // The buffer is reused until the instance count changes, since the draw takes its count
+            // from buffer.VertexCount.
+            if (buffer == null || buffer.VertexCount != data.Length)
+                buffer = new VertexBuffer(Game.GraphicsDevice, InstanceData.DefaultVertexDecleration, data.Length, BufferUsage.WriteOnly);
             buffer.SetData(data);
         }
 
@@ -375,10 +382,18 @@ namespace prirotra.Game3D
             }
             // Needs SetInstances to have been called first; the instance count comes from
             // buffer.VertexCount.
+            // Instanced drawing reads the shape from GPU buffers, bound beside the instance buffer.
+            if (meshBuffer == null || meshBuffer.VertexCount != vertices.Length)
+                meshBuffer = new VertexBuffer(Game.GraphicsDevice, VertexPNTC.VertexDeclaration, vertices.Length, BufferUsage.WriteOnly);
+            if (indexBuffer == null || indexBuffer.IndexCount != indices.Length)
+                indexBuffer = new IndexBuffer(Game.GraphicsDevice, IndexElementSize.ThirtyTwoBits, indices.Length, BufferUsage.WriteOnly);
+            meshBuffer.SetData(vertices);
+            indexBuffer.SetData(indices);
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
                 pass.Apply();
-                Game.GraphicsDevice.SetVertexBuffer(buffer);
+                Game.GraphicsDevice.SetVertexBuffers(new VertexBufferBinding(meshBuffer), new VertexBufferBinding(buffer, 0, 1));
+                Game.GraphicsDevice.Indices = indexBuffer;
                 Game.GraphicsDevice.DrawInstancedPrimitives(PrimitiveType.TriangleList,
                     0, 0, vertices.Length, 0, indices.Length / 3, buffer.VertexCount);
             }
@@ -532,9 +547,12 @@ namespace prirotra.Game3D
         protected Effect effect;
 
         VertexBuffer buffer;
+        VertexBuffer meshBuffer;
+        IndexBuffer indexBuffer;
 
         public bool VertexUpdatingPaused { get; set; }
 
         static RasterizerState wireframeRaster;
+        static RasterizerState wireframeFill;
     }
 }

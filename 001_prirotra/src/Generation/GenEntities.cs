@@ -141,6 +141,12 @@ namespace prirotra.Generation
                 child.DrawDebug3D(view, proj);
         }
 
+        /// <summary>
+        /// Adds this entity's outline points on the room's wall to vs, for the room's wall mesh;
+        /// reverse is set for the walls the room walks backwards.
+        /// </summary>
+        internal virtual void AddVs(Room room, bool reverse) { }
+
         protected static List<object> vs = new List<object>();
         protected struct vWall { public V3 P0; public V3 P1; public vWall(V3 p0, V3 p1) { P0 = p0; P1 = p1; } }
         protected struct vDoor { 

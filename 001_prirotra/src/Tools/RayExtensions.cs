@@ -8,7 +8,9 @@ namespace prirotra.Tools
     {
         /// <summary>
         /// Uses the first and last vertices as the grid corners, with Z left unbounded, so the
-        /// vertices must be ordered in a grid of at least width*height entries.
+        /// vertices must be ordered in a grid of at least width*height entries. Each grid cell is
+        /// tested as the two triangles a grid plane draws; backsides (seen from below) count only
+        /// with includeBacksides.
         /// </summary>
         public static bool IntersectsHeightMap(this Ray ray, VertexPNTC[] vertices, int width, int height, Vector3 heightmapPos, bool includeBacksides = false)
         {
@@ -21,9 +23,28 @@ namespace prirotra.Tools
             Vector3 max = new Vector3(p.X, p.Y, float.MaxValue);
             BoundingBox boundingBox = new BoundingBox(min, max);
 
-            // The result of this box test is thrown away, and the method always returns false.
-            localRay.Intersects(boundingBox);
+            if (localRay.Intersects(boundingBox) == null)
+                return false;
 
+            float? result;
+            for (int y = 0; y < height - 1; y++)
+            {
+                for (int x = 0; x < width - 1; x++)
+                {
+                    int a = y * width + x;
+                    Vector3 A = vertices[a].Position, B = vertices[a + 1].Position, C = vertices[a + width].Position, D = vertices[a + width + 1].Position;
+                    if (includeBacksides || Vector3.Dot(Vector3.Cross(B - A, C - A), localRay.Direction) < 0)
+                    {
+                        localRay.Intersects(ref A, ref C, ref B, out result);
+                        if (result != null) return true;
+                    }
+                    if (includeBacksides || Vector3.Dot(Vector3.Cross(B - C, D - C), localRay.Direction) < 0)
+                    {
+                        localRay.Intersects(ref C, ref D, ref B, out result);
+                        if (result != null) return true;
+                    }
+                }
+            }
             return false;
         }
 
