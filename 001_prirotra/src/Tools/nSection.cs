@@ -217,7 +217,8 @@ namespace prirotra.Tools
             return null;
         }
 
-        private int lastLoop;
+        // Starts below every query id, so the first query (LoopID 0) does not read as already visited.
+        private int lastLoop = -1;
         public override string ToString()
         {
             if (Tag != null) return Tag.ToString();
