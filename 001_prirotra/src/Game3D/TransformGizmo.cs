@@ -425,6 +425,9 @@ namespace prirotra.Game3D
                 var opMode = Mode;
                 Mode = TransformMode.None;
                 graphics.SetRenderTarget(render);
+                // Cleared to the background colour the pick loop skips: MonoGame's release build
+                // clears discarded targets to black, not XNA's purple.
+                graphics.Clear(cBg);
                 Draw(ref view, ref proj, cam);
                 graphics.SetRenderTarget(null);
                 Mode = opMode;
