@@ -72,7 +72,10 @@ namespace prirotra.Game3D
             // Renormalised so the many small turns do not skew the axes.
             Camera.Rotation = rot = Matrix.CreateFromQuaternion(Quaternion.Normalize(Quaternion.CreateFromRotationMatrix(rot)));
 
+            // WASD counts y down the screen, a pad's stick up: both end with forward as -y.
             Vector2 move = input[CameraActions.Move].KeyValue();
+            if (PlayerIndexExtended.IsGamepad(index))
+                move = move.InvertY();
             float rise = (input[CameraActions.MoveUp].KeyDown() ? 1 : 0) - (input[CameraActions.MoveDown].KeyDown() ? 1 : 0);
             Vector3 dir = rot.Right * move.X - rot.Forward * move.Y + rot.Up * rise;
             if (dir != Vector3.Zero)
