@@ -15,7 +15,8 @@ namespace prirotra
 	{
 		private Camera3D cam3D;
 		private Camera2D cam2D;
-		private Viewport vp;
+		// Depth range 0 to 1 (a default Viewport has 0 to 0, which Unproject divides by).
+		private Viewport vp = new Viewport(0, 0, 0, 0);
 		private Vector2 relPos;
 		private Vector2 relSize = Vector2.One;
 		private PlayerIndexExt playerIndex = PlayerIndexExt.All;
