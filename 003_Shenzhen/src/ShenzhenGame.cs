@@ -3,6 +3,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using prirotra;
+using prirotra.Tools;
+using UI = prirotra.Interface;
+using Network = prirotra.Network;
 
 namespace Shenzhen
 {
@@ -19,7 +22,7 @@ namespace Shenzhen
 		protected override void initialize()
 		{
 			Screen.Resizable = true;
-			Screen.ScalingMode = ScalingMode.None;
+			Screen.ScalingMode = ScalingMode.Scale;
 			Sampler = SamplerState.PointClamp;
 			GComponents.Add(new Master(this, "Data/Levels/shenzhen.oep"));
 			GComponents.Add(World = new World(this, "Data/Levels/factory2.oel"));
@@ -82,25 +85,25 @@ namespace Shenzhen
 				Exit();
 			}), 150, 30));
 			DefaultMenu.Add(UI.Control.CreateLabel("Created in 48h by studio.example for Ludum Dare 37", UI.HAlign.Center, UI.VAlign.Top, 400, 30),
-				UI.LayoutPositioning.AlignMiddle | UI.LayoutPositioning.AlignBottom);
+				UI.LayoutPositioning.BottomCenter);
 			DefaultMenu.Add("highscores", UI.Control.CreateImage("Textures/logo", logoW, logoH),
 				new Point2(Screen.GameWidth / 2 - logoW / 2, 10));
 			DefaultMenu.Add("highscores", UI.Control.CreateButton("Back", new UI.UseEvent((p, s) => {
 				DefaultMenu.MenuMoveBack();
-			}), 150, 30), UI.LayoutPositioning.AlignTop | UI.LayoutPositioning.AlignMiddle, 0, -80);
+			}), 150, 30), UI.LayoutPositioning.BottomCenter, 0, -80);
 			DefaultMenu.Add("tutorial", UI.Control.CreateImage("Textures/tutorial", 1280, 720),
-				UI.LayoutPositioning.AlignCenter);
+				UI.LayoutPositioning.Center);
 			DefaultMenu.Add("tutorial", UI.Control.CreateButton("Back", new UI.UseEvent((p, s) => {
 				DefaultMenu.MenuMoveBack();
-			}), 150, 30), UI.LayoutPositioning.AlignLeft | UI.LayoutPositioning.AlignBottom);
+			}), 150, 30), UI.LayoutPositioning.BottomLeft);
 			// The lobby takes up to five local players and needs at least one to start.
 			var LobbyCtrl = new UI.LocalLobbyControl<PlayerCmd>(5, 1, Master.InputMaps, PlayerCmd.Use, PlayerCmd.Help);
 			LobbyCtrl.OnStart += (a) => {
 				Master.Start(a);
 			};
-			DefaultMenu.Add("lobby", LobbyCtrl, UI.LayoutPositioning.AlignCenter);
+			DefaultMenu.Add("lobby", LobbyCtrl, UI.LayoutPositioning.Center);
 
-			Frames.Default.Interface.Add("pause", UI.Control.CreateLabel("Paused"), UI.LayoutPositioning.AlignCenter);
+			Frames.Default.Interface.Add("pause", UI.Control.CreateLabel("Paused"), UI.LayoutPositioning.Center);
 			Frames.Default.Interface.Add("pause", UI.Control.CreateButton("Resume", new UI.UseEvent((p, s) => {
 				Master.Unpause();
 			}), 150, 30));
@@ -117,21 +120,21 @@ namespace Shenzhen
 				World.End();
 				Master.Start(Master.LastPlayers);
 			}), 150, 30);
-			Frames.Default.Interface.Add("gameover", Master.GameOverControl, UI.LayoutPositioning.AlignCenter, 300, 200);
+			Frames.Default.Interface.Add("gameover", Master.GameOverControl, UI.LayoutPositioning.Center, 300, 200);
 			Frames.Default.Interface.Add("gameover", UI.Control.CreateButton("Exit", new UI.UseEvent((p, s) => {
 				// Same one-second guard as Retry, so a held button can't drop the players back to
 				// the menu by accident.
 				if (DateTime.Now - TimeSpan.FromSeconds(1.0) < Master.LastGameOver)
 					return;
 				Master.ExitToMenu();
-			}), 150, 30), UI.LayoutPositioning.AlignCenter, -300, 200);
+			}), 150, 30), UI.LayoutPositioning.Center, -300, 200);
 			base.initialize();
 		}
 
 		protected override void LoadContent()
 		{
 			base.LoadContent();
-			PostProcessing += (t) => { Shaders.ApplyBloom(t, Shaders.BloomPreset.Large); };
+			PostProcessing += (t) => { Shaders.ApplyBloom(t, Shaders.BloomPreset.StrongSat); };
 			Audio.MasterEnabled = false;
 		}
 

@@ -305,9 +305,9 @@ namespace Shenzhen
                         }
                         else if (st == StationType.Finished)
                         {
-                            // Only types ordered at or after Sandwich in IType count as finished
-                            // dishes; anything lower is rejected with the error sound.
-                            if (entity.Type >= IType.Sandwich)
+                            // Only types ordered at or after PackedCap in IType count as finished
+                            // goods; anything lower is rejected with the error sound.
+                            if (entity.Type >= IType.PackedCap)
                             {
                                 Order targOrder = null;
                                 for (int j = 0; j < Master.Orders.Count; j++)
