@@ -226,7 +226,7 @@ namespace Shenzhen
 
             InputMaps = new InputScheme<PlayerCmd>.InputMap[]
             {
-                GameScheme.CreateInput(PlayerIndexExt.All), 
+                GameScheme.CreateInput(PlayerIndexExt.Keyboard),
                 GameScheme.CreateInput(PlayerIndexExt.One),
                 GameScheme.CreateInput(PlayerIndexExt.Two),
                 GameScheme.CreateInput(PlayerIndexExt.Three),

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using prirotra;
@@ -20,43 +21,30 @@ namespace Shenzhen
         }
 
         /// <summary>
-        /// This only checks that each stacked type appears somewhere in the recipe. It does not
-        /// count duplicates, so two of the same piece still fit a recipe that lists it once.
+        /// Each stacked type must appear in the recipe at least as often as it is stacked, so two
+        /// of the same piece do not fit a recipe that lists it once.
         /// </summary>
         public bool CanFit(List<Ingredient> list)
         {
             foreach (var e in list)
             {
-                for (int i = 0; i < Ingredients.Length; i++)
-                {
-                    if (Ingredients[i] == e.Type)
-                        break;
-                    // Reaching the last slot without a match means this entry is not in the
-                    // recipe.
-                    if (i + 1 == Ingredients.Length)
-                        return false;
-                }
+                if (list.Count(o => o.Type == e.Type) > Ingredients.Count(t => t == e.Type))
+                    return false;
             }
 
             return true;
         }
 
         /// <summary>
-        /// The recipe must already fit the list, and the new type must appear in it. For Cap,
-        /// Fabric_ followed by CapBrand passes.
+        /// The recipe must already fit the list, and the new type must have a slot in it the list
+        /// has not filled. For Cap, Fabric_ followed by CapBrand passes.
         /// </summary>
         public bool CanAdd(List<Ingredient> list, IType type)
         {
             if (!CanFit(list))
                 return false;
 
-            for (int i = 0; i < Ingredients.Length; i++)
-            {
-                if (Ingredients[i] == type)
-                    return true;
-            }
-
-            return false;
+            return list.Count(e => e.Type == type) < Ingredients.Count(t => t == type);
         }
     }
 }

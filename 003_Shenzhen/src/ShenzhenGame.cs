@@ -65,25 +65,25 @@ namespace Shenzhen
 			};
 			DefaultMenu.Add(UI.Control.CreateImage("Textures/logo", logoW, logoH),
 				new Point2(Screen.GameWidth / 2 - logoW / 2, 10));
-			DefaultMenu.Add(tb);
+			DefaultMenu.Add(tb, UI.LayoutPositioning.NewRowBelowLastCenter);
 			
 			DefaultMenu.Add(UI.Control.CreateButton("Tutorial", new UI.UseEvent((p, s) => {
 				DefaultMenu.MoveToMenu("tutorial");
 				Highscore.DrawDefaultMessageOverlay = false;
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			DefaultMenu.Add(UI.Control.CreateButton("Play", new UI.UseEvent((p, s) => {
 				DefaultMenu.MoveToMenu("lobby");
 				Highscore.DrawDefaultMessageOverlay = false;
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			DefaultMenu.Add(UI.Control.CreateButton("Global Highscores", new UI.UseEvent((p, s) => {
 				// Refreshes before switching so the highscore submenu shows current online lists.
 				Highscore.Refresh();
 				DefaultMenu.MoveToMenu("highscores");
 				Highscore.DrawDefaultMessageOverlay = false;
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			DefaultMenu.Add(UI.Control.CreateButton("Exit", new UI.UseEvent((p, s) => {
 				Exit();
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			DefaultMenu.Add(UI.Control.CreateLabel("Created in 48h by studio.example for Ludum Dare 37", UI.HAlign.Center, UI.VAlign.Top, 400, 30),
 				UI.LayoutPositioning.BottomCenter);
 			DefaultMenu.Add("highscores", UI.Control.CreateImage("Textures/logo", logoW, logoH),
@@ -106,10 +106,10 @@ namespace Shenzhen
 			Frames.Default.Interface.Add("pause", UI.Control.CreateLabel("Paused"), UI.LayoutPositioning.Center);
 			Frames.Default.Interface.Add("pause", UI.Control.CreateButton("Resume", new UI.UseEvent((p, s) => {
 				Master.Unpause();
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			Frames.Default.Interface.Add("pause", UI.Control.CreateButton("Quit", new UI.UseEvent((p, s) => {
 				Master.EndGame();
-			}), 150, 30));
+			}), 150, 30), UI.LayoutPositioning.NewRowBelowLastCenter);
 			Master.GameOverControl = UI.Control.CreateButton("Retry", new UI.UseEvent((p, s) => {
 				// Ignores clicks within one second of the last game over, so input still held from
 				// play can't trigger a retry the moment the screen appears.

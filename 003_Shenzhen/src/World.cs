@@ -20,7 +20,7 @@ namespace Shenzhen
         public List<Player> Players { get; private set; } = new List<Player>();
         public Dictionary<int, PlayerStart> PlayerStarts { get; private set; } = new Dictionary<int, PlayerStart>();
 
-        List<Entity> entities;
+        List<Entity> entities = new List<Entity>();
         Texture2D tutorial;
 
         public World(GameBase game, string levelPath) : base(game)
@@ -119,7 +119,7 @@ namespace Shenzhen
                 // Score is stored in cents and shown as dollars, e.g. 1999 becomes "Score $19.99".
                 prirotra.Draw2D.DrawStringWithBorder(Game.sb, Game.DefaultFont, "Score $" + (Master.Score / 100f).ToString("0.00"), new Vector2(Screen.GameWidth / 2, 450), Color.Yellow, Color.Black, true, 4);
                 // Personal Best
-                string personalBestString = $"Personal record {highscore.StatPersonalBest.Score} ({highscore.StatPersonalBest.Date.ToString("dd/MM/yy H:mm:ss")})";
+                string personalBestString = $"Personal record ${(highscore.StatPersonalBest.Score / 100d).ToString("0.00")} ({highscore.StatPersonalBest.Date.ToString("dd/MM/yy H:mm:ss")})";
                 prirotra.Draw2D.DrawStringWithBorder(Game.sb, Game.DefaultFont, personalBestString, new Vector2(Screen.GameWidth / 2, 500), Color.Orange, Color.Black, true, 2);
 
                 prirotra.Draw2D.DrawStringWithBorder(Game.sb, Game.DefaultFont, "Stats:", new Vector2(870, 180), Color.White, Color.Black, false, 2);
@@ -160,9 +160,8 @@ namespace Shenzhen
                     // Scores are stored in cents; 1234 shows as "$12.34".
                     hsList += $"{i++}: ${(entry.Score / 100d).ToString("0.00")}: {entry.Name}\n";
                 }
-                // The break tests the raw list index j rather than the number of matching entries,
-                // so it stops after about maxCount + 2 scanned entries, whatever the mode.
-                if (j > maxCount) break;
+                // Stops once maxCount entries of this mode are listed.
+                if (i > maxCount) break;
             }
             prirotra.Draw2D.DrawStringWithBorder(Master.Game.sb, Master.Game.DefaultFont, hsList, pos, Color.White, Color.Black, Vector2.Zero, scale);
         }
@@ -221,14 +220,17 @@ namespace Shenzhen
             foreach (Player player in Players) phys.Remove(player);
             Players.Clear();
             // Iterating backwards lets RemoveAt run without skipping entries; only the ingredients
-            // and stacks made during play are cleared, and the level entities stay for the next
-            // round.
+            // and stacks made during play are cleared (marked off their belts, taken off their
+            // stations), and the level entities stay for the next round.
             for (int i = entities.Count - 1; i >= 0; i--)
             {
                 if (entities[i] is Ingredient || entities[i] is Stack)
                 {
+                    (entities[i] as Ingredient).BeltIndex = -1;
                     entities.RemoveAt(i);
                 }
+                else if (entities[i] is Station)
+                    (entities[i] as Station).RemoveItem();
             }
             
         }
