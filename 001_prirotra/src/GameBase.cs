@@ -69,12 +69,12 @@ namespace prirotra {
 				Assembly Ass = Assembly.GetEntryAssembly();
 				FileVersionInfo Inf = FileVersionInfo.GetVersionInfo(Ass.Location);
 				Name = Ass.GetName().Name;
-				if (Inf.CompanyName.Length == 0) {
+				if (String.IsNullOrEmpty(Inf.CompanyName)) {
 					Logger.Warning("No company name given in assembly, default 'prirotra' is used.", this);
 				} else {
 					Company = Inf.CompanyName;
 				}
-				if (Inf.Comments.Length == 0) {
+				if (String.IsNullOrEmpty(Inf.Comments)) {
 					Logger.Warning("No developer contact information set. Set developer contact in assembly.description attribute for a contact method on crash reports. Default: Developer @ dev@contact.example", this);
 				} else {
 					DeveloperContactInfo = Inf.Comments;
@@ -90,7 +90,10 @@ namespace prirotra {
 				StartupArguments = startupArgs;
 				this.initialFrames = initialFrames;
 				startupResolution = new Point2(resolutionX, resolutionY);
-				gdm.PreferMultiSampling = true;
+				// No multisampled window: MonoGame asks the window's GL visual for it (FNA sampled
+				// its own back-buffer target), and without such a visual the device is not made.
+				// The frames' render targets are multisampled (Initialize).
+				gdm.PreferMultiSampling = false;
 				Sampler = SamplerState.AnisotropicWrap.Copy(16);
 				IsMouseVisible = mouseVisible;
 				Components.Add(new RegVarMaster.Component(this));
