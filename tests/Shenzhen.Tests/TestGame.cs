@@ -33,6 +33,8 @@ namespace Shenzhen.Tests
 						Screen.DefaultWindowMode = WindowMode.Window;
 						var game = new TestGame();
 						game.run(game.RunOneFrame);
+						// As Game.Run's loop does before its first frame.
+						SDL.SDL_ShowWindow(game.Window.Handle);
 						instance = game;
 					}
 					return instance;
