@@ -79,7 +79,8 @@ namespace prirotra
 			Pixel = new Texture2D(instance.Game.GraphicsDevice, 1, 1);
 			Pixel.SetData(new Color[1] { Color.White });
 
-			var files = Directory.GetFiles(content.RootDirectory, "*.*", SearchOption.AllDirectories);
+			// Only compiled assets: the content folder also holds data files read straight from disk.
+			var files = Directory.GetFiles(content.RootDirectory, "*.xnb", SearchOption.AllDirectories);
 
 			LoadFilesFromArray(files, content);
 
@@ -88,14 +89,16 @@ namespace prirotra
 
 		public static void LoadFilesFromArray(string[] files, ContentManager content)
 		{
-			var rootLength = content.RootDirectory + '\\';
+			var rootLength = content.RootDirectory + Path.DirectorySeparatorChar;
 
 			foreach (var file in files)
 			{
 				var key = file.Substring(file.IndexOf(rootLength) + rootLength.Length);
 				key = key.Remove(key.LastIndexOf('.'), 4);
-				key = key.ToLower();
+				// Loaded by the file's own name (file names are case-sensitive here), kept under the
+				// lowercase backslash key that Get looks up.
 				var value = content.Load<object>(key);
+				key = key.ToLower().Replace(Path.DirectorySeparatorChar, '\\');
 
 				// Assigning through the indexer lets a later file with the same key replace the
 				// earlier one instead of throwing.

@@ -1,18 +1,329 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using prirotra;
+using prirotra.Interface;
+using prirotra.Tools;
+using SDL2;
 using Xunit;
 
 namespace Shenzhen.Tests
 {
 	public class HostTests
 	{
+		class Probe : GComponent
+		{
+			public readonly List<string> Calls = new List<string>();
+			public Probe(GameBase game) : base(game) { }
+			public override void Initialize() { Calls.Add("Initialize"); }
+			public override void LoadContent() { Calls.Add("LoadContent"); }
+			public override void Update(GTime gt) { Calls.Add("Update"); }
+			public override void PreDraw() { Calls.Add("PreDraw"); }
+			public override void PreDrawView(Frame frame) { Calls.Add("PreDrawView"); }
+			public override void Draw3D(Frame frame) { Calls.Add("Draw3D"); }
+			public override void Draw2D(Frame frame, SpriteBatch sb) { Calls.Add("Draw2D"); }
+			public override void DrawInterface(Frame frame) { Calls.Add("DrawInterface"); }
+			public override void DrawMenu() { Calls.Add("DrawMenu"); }
+			public override void DrawFinal() { Calls.Add("DrawFinal"); }
+		}
+
+		/// <summary>
+		/// A white square of the given size around the world origin (the frame's centre).
+		/// </summary>
+		class Square : GComponent
+		{
+			readonly int size;
+			public Square(GameBase game, int size) : base(game) { this.size = size; }
+			public override void Draw2D(Frame frame, SpriteBatch sb)
+			{
+				sb.Draw(Globals.Pixel, new Rectangle(-size / 2, -size / 2, size, size), Color.White);
+			}
+		}
+
+		static Color[] pixels(RenderTarget2D target)
+		{
+			var data = new Color[target.Width * target.Height];
+			target.GetData(data);
+			return data;
+		}
+
 		[Fact]
 		public void GameInitialisesLoadsContentAndRunsFrames()
 		{
 			var game = TestGame.Instance;
 			Assert.NotNull(game.DefaultFont);
-			game.Step(3);
+			Assert.Equal(1, game.Frames.Count);
+			Assert.Same(game.Frames[0], game.Frames.Default);
+			Assert.Same(game.Frames.Main.Interface, game.DefaultMenu);
+			Assert.Equal(new Point2(1280, 720), game.Frames.Size);
+			game.ClearRTColor = Color.DarkGreen;
+			try
+			{
+				game.Step(2);
+				Assert.True(game.GTime.ElapsedSec > 0);
+				// The frame, composed onto the main frame, reaches the window.
+				var back = new Color[1280 * 720];
+				game.GraphicsDevice.GetBackBufferData(back);
+				Assert.Equal(Color.DarkGreen, back[360 * 1280 + 640]);
+			}
+			finally
+			{
+				game.ClearRTColor = default(Color);
+			}
+		}
+
+		[Fact]
+		public void ComponentsGetTheirCallsInOrder()
+		{
+			var game = TestGame.Instance;
+			var probe = new Probe(game);
+			// Added to a running game, it catches up in the game's order.
+			game.GComponents.Add(probe);
+			Assert.Equal(new[] { "LoadContent", "Initialize" }, probe.Calls);
+			probe.Calls.Clear();
+			game.Step(1);
+			Assert.Equal(new[] { "Update", "PreDraw", "PreDrawView", "Draw3D", "Draw2D", "DrawInterface", "DrawMenu", "DrawFinal" }, probe.Calls);
+			probe.Calls.Clear();
+			probe.Enabled = false;
+			game.Step(1);
+			Assert.DoesNotContain("Update", probe.Calls);
+			Assert.Contains("Draw2D", probe.Calls);
+			probe.Calls.Clear();
+			probe.Visible = false;
+			game.Step(1);
+			Assert.Empty(probe.Calls);
+		}
+
+		[Fact]
+		public void RegistrySettingSurvivesRestart()
+		{
+			var game = TestGame.Instance;
+			bool debug1 = Globals.Ds1;
+			// Ctrl+1 flips the first debug flag.
+			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, true);
+			game.Key(SDL.SDL_Keycode.SDLK_1, true);
+			game.Step(1);
+			game.Key(SDL.SDL_Keycode.SDLK_1, false);
+			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, false);
+			var volume = new RegFloat("HostTestVolume", 1f);
+			volume.Value = 0.3f;
+			// Changes are written on the next update.
+			game.Step(1);
+			Assert.Equal(!debug1, (bool)Globals.Ds1);
+			Assert.Equal((!debug1).ToString(), game.RegKey.GetValue("Debug1"));
+			// A new start makes its settings afresh; they read the stored values.
+			Assert.Equal(!debug1, (bool)new RegBool("Debug1", false));
+			Assert.Equal(0.3f, (float)new RegFloat("HostTestVolume", 1f));
+		}
+
+		[Fact]
+		public void PlayerNamesSetAndReadBack()
+		{
+			var game = TestGame.Instance;
+			Profile.MaxPlayerCount = 2;
+			try
+			{
+				Assert.True(Profile.SetName("Bob!!", 1));
+				Assert.Equal("Bob", Profile.GetName(1));
+				Assert.Equal("Bob", game.RegKey.GetValue("PlayerName2"));
+				// The F2 editor: with two players it first asks for the player number.
+				game.Key(SDL.SDL_Keycode.SDLK_F2, true);
+				game.Step(1);
+				game.Key(SDL.SDL_Keycode.SDLK_F2, false);
+				Assert.True(Profile.EditingName);
+				foreach (var text in new[] { "1", "Ann #1" })
+				{
+					game.Type(text);
+					game.Step(1);
+					game.Key(SDL.SDL_Keycode.SDLK_RETURN, true);
+					game.Step(1);
+					game.Key(SDL.SDL_Keycode.SDLK_RETURN, false);
+					game.Step(1);
+				}
+				Assert.False(Profile.EditingName);
+				Assert.Equal("Ann 1", Profile.GetName(0));
+				// Names come back from the registry when the slots are made again.
+				Profile.MaxPlayerCount = 1;
+				Profile.MaxPlayerCount = 2;
+				Assert.Equal("Ann 1", Profile.GetName(0));
+				Assert.Equal("Bob", Profile.GetName(1));
+			}
+			finally
+			{
+				Profile.MaxPlayerCount = 1;
+			}
+		}
+
+		[Fact]
+		public void SoundPlaysByName()
+		{
+			var game = TestGame.Instance;
+			Assert.False(Audio.MissingHardwareDisabled);
+			var sound = Audio.Play("PickUp");
+			Assert.NotNull(sound);
+			Assert.Equal(SoundState.Playing, sound.State);
+			Assert.Null(Audio.Play("nosuchsound"));
+			Assert.NotNull(Audio.Play("drop", 60000));
+			Assert.Null(Audio.Play("drop"));
+			// Ctrl+M mutes the music and says so.
+			bool music = Audio.MusicEnabled;
+			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, true);
+			game.Key(SDL.SDL_Keycode.SDLK_m, true);
+			game.Step(1);
+			game.Key(SDL.SDL_Keycode.SDLK_m, false);
+			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, false);
+			game.Step(1);
+			Assert.Equal(!music, Audio.MusicEnabled);
+			Audio.MusicEnabled = music;
+		}
+
+		[Fact]
+		public void ScreenModeChangeTakesEffect()
+		{
+			var game = TestGame.Instance;
+			var sizes = new List<Point2>();
+			Point2Event changed = size => sizes.Add(size);
+			Screen.OnResolutionChanged += changed;
+			try
+			{
+				Screen.SetResolution(800, 600);
+				game.Step(1);
+				Assert.Equal(new Point2(800, 600), Screen.Size);
+				Assert.Equal(new Point2(800, 600), Screen.WindowSize);
+				Assert.Equal(new[] { new Point2(800, 600) }, sizes);
+				// Scale mode fits the 1280x720 game frame into the window, centred.
+				Assert.Equal(new Point2(1280, 720), game.Frames.Size);
+				Assert.Equal(0.625f, game.Frames.Scale);
+				Assert.Equal(new Vector2(0, 75), game.Frames.Location);
+
+				// Resized from outside (a resizable window), the game follows.
+				Screen.Resizable = true;
+				Screen.WindowSize = new Point2(1024, 576);
+				game.Step(2);
+				Assert.Equal(new Point2(1024, 576), Screen.Size);
+				Assert.Equal(new Point2(1024, 576), sizes.Last());
+
+				Screen.ScalingMode = ScalingMode.Resize;
+				Assert.Equal(new Point2(1024, 576), game.Frames.Size);
+				Assert.Equal(1024, game.Frames.Default.Viewport.Width);
+
+				Screen.WindowMode = WindowMode.BorderlessWindow;
+				Assert.True(game.Window.IsBorderless);
+				Screen.WindowMode = WindowMode.Window;
+				Assert.False(game.Window.IsBorderless);
+
+				// F8 shows the frame counter.
+				bool fps = Screen.FPS.Show;
+				game.Key(SDL.SDL_Keycode.SDLK_F8, true);
+				game.Step(1);
+				game.Key(SDL.SDL_Keycode.SDLK_F8, false);
+				Assert.Equal(!fps, (bool)Screen.FPS.Show);
+				Screen.FPS.Show.Value = fps;
+			}
+			finally
+			{
+				Screen.OnResolutionChanged -= changed;
+				Screen.ScalingMode = ScalingMode.Scale;
+				Screen.SetResolution(1280, 720);
+				game.Frames.Size = new Point2(1280, 720);
+				game.Step(1);
+			}
+		}
+
+		[Fact]
+		public void PostProcessingRunsOnAFrame()
+		{
+			var game = TestGame.Instance;
+			var square = new Square(game, 80);
+			game.GComponents.Add(square);
+			var target = game.Frames.Default.RenderTarget;
+			Func<GameBase.PostProcessFrame, Color[]> run = effect =>
+			{
+				game.PostProcessing = effect;
+				game.Step(2);
+				game.PostProcessing = null;
+				return pixels(game.Frames.Default.RenderTarget);
+			};
+			Func<Color[], int, int, Color> at = (data, x, y) => data[y * 1280 + x];
+			try
+			{
+				var plain = run(null);
+				Assert.Equal(Color.White, at(plain, 640, 360));
+				Assert.Equal(0, at(plain, 690, 360).R);
+
+				// Bloom spreads light past the square's edge.
+				var bloom = run(f => Shaders.ApplyBloom(f, Shaders.BloomPreset.Default));
+				Assert.True(at(bloom, 684, 360).R > 20, at(bloom, 684, 360).ToString());
+
+				var inverted = run(f => Shaders.ApplyColorCorrection(f, Shaders.ColorCorrectionPresets[Shaders.ColorCorrectionPreset.InvertedBW]));
+				Assert.True(at(inverted, 640, 360).R < 10 && at(inverted, 690, 360).R > 245);
+
+				// Two of every three rows are darker.
+				var lines = run(f => Shaders.ApplyScanlines(f));
+				var rows = Enumerable.Range(358, 3).Select(y => (int)at(lines, 640, y).G).ToArray();
+				Assert.True(rows.Max() - rows.Min() > 40, string.Join(",", rows));
+
+				// A displacement of (0.5, 0) shifts the picture left by 5% of its width (64 pixels).
+				var shift = new Texture2D(game.GraphicsDevice, 1, 1);
+				shift.SetData(new[] { new Color(255, 128, 0) });
+				var refracted = run(f => Shaders.ApplyRefraction(f, shift));
+				Assert.True(at(refracted, 600, 360).R > 245 && at(refracted, 660, 360).R < 10);
+
+				// A ring around the square pushes its edge outwards.
+				var projection = Matrix.CreateOrthographicOffCenter(0, 1280, 720, 0, 0, 1);
+				var ripples = new List<Shaders.Ripple> { new Shaders.Ripple { Position = new Vector2(640, 360), Phase = 45, Width = 40, Strength = 4 } };
+				var rippled = run(f => Shaders.ApplyRipple(f, ripples, Matrix.Identity, Matrix.Identity, projection, projection));
+				Assert.True(at(rippled, 690, 360).R > 200 && at(rippled, 730, 360).R < 10 && at(rippled, 640, 360).R > 245);
+			}
+			finally
+			{
+				square.Visible = false;
+				game.PostProcessing = null;
+			}
+		}
+
+		[Fact]
+		public void ToastShowsAndExpires()
+		{
+			var game = TestGame.Instance;
+			var notifier = game.GComponents.OfType<Notifier>().Single();
+			var time = notifier.MessageTime;
+			notifier.MessageTime = TimeSpan.FromMilliseconds(800);
+			try
+			{
+				var clock = Stopwatch.StartNew();
+				game.Notify("First");
+				game.Notify("Second");
+				game.Step(3);
+				Assert.True(notifier.DisplayingMessage);
+				// The toast sits in the bottom-right corner of the main frame.
+				var main = pixels(game.Frames.Main.RenderTarget);
+				Assert.Contains(Enumerable.Range(1180, 90), x => Enumerable.Range(680, 30).Any(y => main[y * 1280 + x].R > 200));
+				while (notifier.DisplayingMessage && clock.ElapsedMilliseconds < 10000)
+					game.Step(1);
+				Assert.False(notifier.DisplayingMessage);
+				// Both messages were shown, one after the other.
+				Assert.True(clock.ElapsedMilliseconds >= 1600, clock.ElapsedMilliseconds.ToString());
+			}
+			finally
+			{
+				notifier.MessageTime = time;
+			}
+		}
+
+		[Fact]
+		public void PreloaderKeepsEveryAsset()
+		{
+			var game = TestGame.Instance;
+			game.Components.Add(new Data.XnaInstance(game));
+			Assert.IsType<Texture2D>(Data.Get<Texture2D>("Textures/Logo"));
+			Assert.Same(Data.Get<SpriteFont>("fonts/default"), Data.Get<SpriteFont>("FONTS/DEFAULT"));
+			Assert.Throws<Exception>(() => Data.Get<SpriteFont>("Textures/logo"));
+			Assert.Equal(1, Data.Pixel.Width);
 		}
 	}
 }
