@@ -273,11 +273,11 @@ namespace Shenzhen.Tests
 				var refracted = run(f => Shaders.ApplyRefraction(f, shift));
 				Assert.True(at(refracted, 600, 360).R > 245 && at(refracted, 660, 360).R < 10);
 
-				// A ring around the square pushes its edge outwards.
-				var projection = Matrix.CreateOrthographicOffCenter(0, 1280, 720, 0, 0, 1);
+				// A ring around the square pushes its edge outwards (world in frame pixels, y up).
+				var projection = Matrix.CreateOrthographicOffCenter(0, 1280, 0, 720, -1, 1);
 				var ripples = new List<Shaders.Ripple> { new Shaders.Ripple { Position = new Vector2(640, 360), Phase = 45, Width = 40, Strength = 4 } };
 				var rippled = run(f => Shaders.ApplyRipple(f, ripples, Matrix.Identity, Matrix.Identity, projection, projection));
-				Assert.True(at(rippled, 690, 360).R > 200 && at(rippled, 730, 360).R < 10 && at(rippled, 640, 360).R > 245);
+				Assert.True(at(rippled, 690, 360).R > 200 && at(rippled, 730, 360).R < 10 && at(rippled, 640, 360).R > 245, string.Join(" ", new[] { 600, 640, 670, 680, 685, 690, 700, 730 }.Select(x => x + ":" + at(rippled, x, 360))));
 			}
 			finally
 			{
@@ -295,14 +295,20 @@ namespace Shenzhen.Tests
 			notifier.MessageTime = TimeSpan.FromMilliseconds(800);
 			try
 			{
+				// Messages of earlier tests run out first.
+				while (notifier.DisplayingMessage)
+					game.Step(1);
 				var clock = Stopwatch.StartNew();
 				game.Notify("First");
 				game.Notify("Second");
-				game.Step(3);
+				// Past the fade-in (280 ms), the toast is drawn bottom-right on the main frame.
+				while (clock.ElapsedMilliseconds < 400)
+					game.Step(1);
 				Assert.True(notifier.DisplayingMessage);
-				// The toast sits in the bottom-right corner of the main frame.
 				var main = pixels(game.Frames.Main.RenderTarget);
-				Assert.Contains(Enumerable.Range(1180, 90), x => Enumerable.Range(680, 30).Any(y => main[y * 1280 + x].R > 200));
+				var bright = Enumerable.Range(0, 1280 * 720).Where(i => main[i].R > 200).ToList();
+				Assert.NotEmpty(bright);
+				Assert.True(bright.Min() % 1280 > 1180 && bright.Min() / 1280 > 680, (bright.Min() % 1280) + "," + (bright.Min() / 1280));
 				while (notifier.DisplayingMessage && clock.ElapsedMilliseconds < 10000)
 					game.Step(1);
 				Assert.False(notifier.DisplayingMessage);
