@@ -6,19 +6,17 @@ using Xunit;
 namespace Shenzhen.Tests
 {
 	/// <summary>
-	/// One small game window (under Xvfb) shared by the tests that need a GraphicsDevice; content is
+	/// The shared test game's GraphicsDevice (under Xvfb) for the tests that need one; content is
 	/// read from the output's Data folder, as the game reads it.
 	/// </summary>
 	public sealed class DeviceFixture : IDisposable
 	{
-		public readonly Game Game = new Game();
+		// MonoGame allows one Game per process: the shared test game.
+		public readonly Game Game = TestGame.Instance;
 		public SpriteBatch Batch;
 
 		public DeviceFixture()
 		{
-			new GraphicsDeviceManager(Game) { PreferredBackBufferWidth = 64, PreferredBackBufferHeight = 64 };
-			Game.Content.RootDirectory = "Data";
-			Game.RunOneFrame();
 			Batch = new SpriteBatch(Device);
 		}
 
@@ -62,7 +60,6 @@ namespace Shenzhen.Tests
 
 		public void Dispose()
 		{
-			Game.Dispose();
 		}
 	}
 

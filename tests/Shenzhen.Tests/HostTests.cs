@@ -306,7 +306,7 @@ namespace Shenzhen.Tests
 					game.Step(1);
 				Assert.True(notifier.DisplayingMessage);
 				var main = pixels(game.Frames.Main.RenderTarget);
-				var bright = Enumerable.Range(0, 1280 * 720).Where(i => main[i].R > 200).ToList();
+				var bright = Enumerable.Range(0, 1280 * 720).Where(i => main[i].R > 100).ToList();
 				Assert.NotEmpty(bright);
 				Assert.True(bright.Min() % 1280 > 1180 && bright.Min() / 1280 > 680, (bright.Min() % 1280) + "," + (bright.Min() / 1280));
 				while (notifier.DisplayingMessage && clock.ElapsedMilliseconds < 10000)

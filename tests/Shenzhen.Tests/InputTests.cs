@@ -67,6 +67,7 @@ namespace Shenzhen.Tests
 			game.Step(1);
 			Assert.False(chord.Pressed());
 			// Completed by its last key, the chord is pressed for that frame only.
+			var clock = Stopwatch.StartNew();
 			game.Key(SDLK_LCTRL, true);
 			game.Step(1);
 			Assert.True(chord.Pressed());
@@ -75,7 +76,6 @@ namespace Shenzhen.Tests
 			Assert.False(chord.Pressed());
 			Assert.False(Input.KeyPressedRepeated(Keys.LeftControl));
 			// Held past the repeat delay (500 ms), a key repeats.
-			var clock = Stopwatch.StartNew();
 			bool repeated = false;
 			while (!repeated && clock.ElapsedMilliseconds < 2000)
 			{
@@ -83,7 +83,7 @@ namespace Shenzhen.Tests
 				repeated = Input.KeyPressedRepeated(Keys.LeftControl);
 			}
 			Assert.True(repeated);
-			Assert.True(clock.ElapsedMilliseconds >= 400, clock.ElapsedMilliseconds.ToString());
+			Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
 			game.Key(SDLK_k, false);
 			game.Key(SDLK_LCTRL, false);
 			game.Step(1);

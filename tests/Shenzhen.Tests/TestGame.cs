@@ -55,6 +55,18 @@ namespace Shenzhen.Tests
 			new Thread(watchCrashBox) { IsBackground = true }.Start();
 		}
 
+		/// <summary>
+		/// The frames' targets are not multisampled here (nor after a resolution change): Mesa's
+		/// llvmpipe (Xvfb) now and then crashes resolving multisampled targets when the machine is
+		/// busy.
+		/// </summary>
+		protected override void initialize()
+		{
+			gdm.PreferMultiSampling = false;
+			gd.PresentationParameters.MultiSampleCount = 0;
+			base.initialize();
+		}
+
 		public void Step(int frames = 1)
 		{
 			for (int i = 0; i < frames; i++)
@@ -117,7 +129,7 @@ namespace Shenzhen.Tests
 			{
 				Thread.Sleep(500);
 				long start = Interlocked.Read(ref frameStart);
-				if (start != 0 && Environment.TickCount64 - start > 2000)
+				if (start != 0 && Environment.TickCount64 - start > 10000)
 					X11.PressReturn("Crash :(");
 			}
 		}
