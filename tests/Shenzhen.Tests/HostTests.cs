@@ -77,6 +77,30 @@ namespace Shenzhen.Tests
 		}
 
 		[Fact]
+		public void SplitScreenFramesShareTheGameFrame()
+		{
+			var game = TestGame.Instance;
+			var frames = new FrameCollection(game, new Point2(1280, 720), 3);
+			Assert.Equal(3, frames.Count);
+			Assert.Equal(new[] { new Rectangle(0, 0, 640, 360), new Rectangle(640, 0, 640, 360), new Rectangle(0, 360, 640, 360) },
+				frames.Select(f => f.Viewport.Bounds));
+			Assert.Equal(new Rectangle(0, 0, 1280, 720), frames.Main.Viewport.Bounds);
+			Assert.DoesNotContain(frames.Main, frames);
+			Point2? changed = null;
+			frames.OnSizeChanged += size => changed = size;
+			frames.Size = new Point2(640, 360);
+			Assert.Equal(new Point2(640, 360), changed);
+			Assert.Equal(new[] { new Rectangle(0, 0, 320, 180), new Rectangle(320, 0, 320, 180), new Rectangle(0, 180, 320, 180) },
+				frames.Select(f => f.Viewport.Bounds));
+			// A point counts as seen while a frame's 2D view holds it.
+			frames[0].Camera2D.Position = new Vector2(5000, 0);
+			Assert.True(frames.CullCheck(new Vector2(5000, 0), 0));
+			Assert.False(frames.CullCheck(new Vector2(-5000, 0), 10));
+			frames[0].Enabled = false;
+			Assert.False(frames.CullCheck(new Vector2(5000, 0), 0));
+		}
+
+		[Fact]
 		public void ComponentsGetTheirCallsInOrder()
 		{
 			var game = TestGame.Instance;
