@@ -29,7 +29,13 @@ namespace Shenzhen.Tests
 				{
 					if (instance == null)
 					{
-						Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "shenzhen-tests-" + Environment.ProcessId));
+						var config = Path.Combine(Path.GetTempPath(), "shenzhen-tests-" + Environment.ProcessId);
+						Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+						AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+						{
+							if (Directory.Exists(config))
+								Directory.Delete(config, true);
+						};
 						Screen.DefaultWindowMode = WindowMode.Window;
 						var game = new TestGame();
 						game.run(game.RunOneFrame);
