@@ -19,6 +19,7 @@ namespace Shenzhen.Tests
 	public class TestGame : GameBase
 	{
 		static TestGame instance;
+		static Exception startFailure;
 		static readonly object gate = new object();
 
 		public static TestGame Instance
@@ -27,6 +28,9 @@ namespace Shenzhen.Tests
 			{
 				lock (gate)
 				{
+					// A game that failed to start is not made again: one Game per process.
+					if (startFailure != null)
+						throw new InvalidOperationException("The test game failed to start", startFailure);
 					if (instance == null)
 					{
 						var config = Path.Combine(Path.GetTempPath(), "shenzhen-tests-" + Environment.ProcessId);
@@ -38,7 +42,15 @@ namespace Shenzhen.Tests
 						};
 						Screen.DefaultWindowMode = WindowMode.Window;
 						var game = new TestGame();
-						game.run(game.RunOneFrame);
+						try
+						{
+							game.run(game.RunOneFrame);
+						}
+						catch (Exception e)
+						{
+							startFailure = e;
+							throw;
+						}
 						// As Game.Run's loop does before its first frame.
 						SDL.SDL_ShowWindow(game.Window.Handle);
 						instance = game;
