@@ -185,7 +185,6 @@
                 StrongBW,
                 StrongSat,
                 Subtle2,
-                Large,
             };
 
             /// <summary>
@@ -203,7 +202,6 @@
             { BloomPreset.StrongBW,   new BloomSettings(0,0,0,.3f,0,0,5.5f) },
             { BloomPreset.StrongSat,  new BloomSettings(.95f, 10, .94f, 1f, 1f, .82f, 1.45f) },
             { BloomPreset.Subtle2,    new BloomSettings(.43f, 1.84f, .26f, .42f, -.16f, .92f, 1.99f) },
-            { BloomPreset.Large,      new BloomSettings(0.25f, 8, 1.25f, 1, 1, 1, 1) },
             };
 
             public enum ColorCorrectionPreset

@@ -32,7 +32,7 @@ namespace Shenzhen.Tests
 		}
 
 		/// <summary>
-		/// A white square of the given size around the world origin (the frame's centre).
+		/// A white square of the given size in pixels in the middle of the frame's 2D view.
 		/// </summary>
 		class Square : GComponent
 		{
@@ -40,8 +40,23 @@ namespace Shenzhen.Tests
 			public Square(GameBase game, int size) : base(game) { this.size = size; }
 			public override void Draw2D(Frame frame, SpriteBatch sb)
 			{
-				sb.Draw(Globals.Pixel, new Rectangle(-size / 2, -size / 2, size, size), Color.White);
+				float world = size / frame.Camera2D.Zoom;
+				sb.Draw(Globals.Pixel, frame.Camera2D.Position - new Vector2(world / 2), null, Color.White, 0, Vector2.Zero, world, SpriteEffects.None, 0);
 			}
+		}
+
+		/// <summary>
+		/// Hides the game's menu while keys go in, so that they do not also work its buttons.
+		/// </summary>
+		internal sealed class MenuHidden : IDisposable
+		{
+			readonly bool visible;
+			public MenuHidden()
+			{
+				visible = TestGame.Instance.DefaultMenu.Visible;
+				TestGame.Instance.DefaultMenu.Visible = false;
+			}
+			public void Dispose() { TestGame.Instance.DefaultMenu.Visible = visible; }
 		}
 
 		static Color[] pixels(RenderTarget2D target)
@@ -60,20 +75,18 @@ namespace Shenzhen.Tests
 			Assert.Same(game.Frames[0], game.Frames.Default);
 			Assert.Same(game.Frames.Main.Interface, game.DefaultMenu);
 			Assert.Equal(new Point2(1280, 720), game.Frames.Size);
-			game.ClearRTColor = Color.DarkGreen;
-			try
-			{
-				game.Step(2);
-				Assert.True(game.GTime.ElapsedSec > 0);
-				// The frame, composed onto the main frame, reaches the window.
-				var back = new Color[1280 * 720];
-				game.GraphicsDevice.GetBackBufferData(back);
-				Assert.Equal(Color.DarkGreen, back[360 * 1280 + 640]);
-			}
-			finally
-			{
-				game.ClearRTColor = default(Color);
-			}
+			game.Step(2);
+			Assert.True(game.GTime.ElapsedSec > 0);
+			// The main frame (the frames composed, the menu over them) reaches the window, over
+			// the background colour where it is clear.
+			var back = new Color[1280 * 720];
+			game.GraphicsDevice.GetBackBufferData(back);
+			var main = pixels(game.Frames.Main.RenderTarget);
+			int opaque = Array.FindIndex(main, c => c.A == 255 && c != Color.Black);
+			int clear = Array.FindIndex(main, c => c.A == 0);
+			Assert.True(opaque >= 0 && clear >= 0);
+			Assert.Equal(main[opaque], back[opaque]);
+			Assert.Equal(game.ClearBGColor, back[clear]);
 		}
 
 		[Fact]
@@ -126,6 +139,7 @@ namespace Shenzhen.Tests
 		public void RegistrySettingSurvivesRestart()
 		{
 			var game = TestGame.Instance;
+			using var menu = new MenuHidden();
 			bool debug1 = Globals.Ds1;
 			// Ctrl+1 flips the first debug flag.
 			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, true);
@@ -148,6 +162,7 @@ namespace Shenzhen.Tests
 		public void PlayerNamesSetAndReadBack()
 		{
 			var game = TestGame.Instance;
+			using var menu = new MenuHidden();
 			Profile.MaxPlayerCount = 2;
 			try
 			{
@@ -186,6 +201,7 @@ namespace Shenzhen.Tests
 		public void SoundPlaysByName()
 		{
 			var game = TestGame.Instance;
+			using var menu = new MenuHidden();
 			Assert.False(Audio.MissingHardwareDisabled);
 			var sound = Audio.Play("PickUp");
 			Assert.NotNull(sound);
@@ -209,6 +225,7 @@ namespace Shenzhen.Tests
 		public void ScreenModeChangeTakesEffect()
 		{
 			var game = TestGame.Instance;
+			using var menu = new MenuHidden();
 			var sizes = new List<Point2>();
 			Point2Event changed = size => sizes.Add(size);
 			Screen.OnResolutionChanged += changed;
@@ -264,12 +281,11 @@ namespace Shenzhen.Tests
 			var game = TestGame.Instance;
 			var square = new Square(game, 80);
 			game.GComponents.Add(square);
-			var target = game.Frames.Default.RenderTarget;
+			var gamePostProcessing = game.PostProcessing;
 			Func<GameBase.PostProcessFrame, Color[]> run = effect =>
 			{
 				game.PostProcessing = effect;
 				game.Step(2);
-				game.PostProcessing = null;
 				return pixels(game.Frames.Default.RenderTarget);
 			};
 			Func<Color[], int, int, Color> at = (data, x, y) => data[y * 1280 + x];
@@ -306,7 +322,7 @@ namespace Shenzhen.Tests
 			finally
 			{
 				square.Visible = false;
-				game.PostProcessing = null;
+				game.PostProcessing = gamePostProcessing;
 			}
 		}
 
@@ -322,6 +338,7 @@ namespace Shenzhen.Tests
 				// Messages of earlier tests run out first.
 				while (notifier.DisplayingMessage)
 					game.Step(1);
+				var before = pixels(game.Frames.Main.RenderTarget);
 				var clock = Stopwatch.StartNew();
 				game.Notify("First");
 				game.Notify("Second");
@@ -330,9 +347,9 @@ namespace Shenzhen.Tests
 					game.Step(1);
 				Assert.True(notifier.DisplayingMessage);
 				var main = pixels(game.Frames.Main.RenderTarget);
-				var bright = Enumerable.Range(0, 1280 * 720).Where(i => main[i].R > 100).ToList();
-				Assert.NotEmpty(bright);
-				Assert.True(bright.Min() % 1280 > 1180 && bright.Min() / 1280 > 680, (bright.Min() % 1280) + "," + (bright.Min() / 1280));
+				var lit = Enumerable.Range(0, 1280 * 720).Where(i => main[i].R > before[i].R + 100).ToList();
+				Assert.NotEmpty(lit);
+				Assert.True(lit.Min() % 1280 > 1180 && lit.Min() / 1280 > 680, (lit.Min() % 1280) + "," + (lit.Min() / 1280));
 				while (notifier.DisplayingMessage && clock.ElapsedMilliseconds < 10000)
 					game.Step(1);
 				Assert.False(notifier.DisplayingMessage);

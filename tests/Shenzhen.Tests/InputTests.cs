@@ -14,6 +14,7 @@ namespace Shenzhen.Tests
 		public void SchemeMapsAKeyToACommand()
 		{
 			var game = TestGame.Instance;
+			using var menu = new HostTests.MenuHidden();
 			var scheme = new InputScheme<Cmd>();
 			scheme.AddMapping(Cmd.Use, Keys.X);
 			scheme.AddMapping(Cmd.Use, PadKeys.X);
@@ -61,6 +62,7 @@ namespace Shenzhen.Tests
 		public void ChordsFireOnceAndHeldKeysRepeat()
 		{
 			var game = TestGame.Instance;
+			using var menu = new HostTests.MenuHidden();
 			var chord = new HotKey(Keys.LeftControl, Keys.K);
 			Assert.Equal("LeftControl+K", chord.ToString());
 			game.Key(SDLK_k, true);

@@ -9,14 +9,15 @@ using SDL2;
 namespace Shenzhen.Tests
 {
 	/// <summary>
-	/// The one GameBase of the test run (MonoGame allows one Game per process): created,
-	/// initialised and content-loaded on first use, in a 1280x720 window (under Xvfb). Step runs
+	/// The one game of the test run (MonoGame allows one Game per process), the program's own
+	/// ShenzhenGame on GameBase: created, initialised and content-loaded on first use, in a
+	/// 1280x720 window (under Xvfb), showing its menu. Step runs
 	/// whole frames: the window's pending events, then one Update and one Draw. The registry lives
 	/// in a folder of this run (XDG_CONFIG_HOME), not the user's. If a frame throws, GameBase shows
 	/// its crash box; a watchdog answers it with Abort, so the exception reaches the test instead
 	/// of the run hanging.
 	/// </summary>
-	public class TestGame : GameBase
+	class TestGame : ShenzhenGame
 	{
 		static TestGame instance;
 		static Exception startFailure;
@@ -64,7 +65,7 @@ namespace Shenzhen.Tests
 		readonly MethodInfo pumpEvents;
 		long frameStart;
 
-		TestGame() : base(null, 1280, 720)
+		TestGame()
 		{
 			// One Update per Step; the game's fixed 60 Hz step would add catch-up updates.
 			IsFixedTimeStep = false;
