@@ -302,9 +302,9 @@ namespace prirotra
 
 
             // Borderless fullscreen has no stored flag of its own. It is inferred from the live
-            // window: borderless, placed at (0,0), and sized to the back buffer. The branch below
-            // runs only when that inferred state disagrees with WindowMode.
-            var isBorderlessFullscreen = (Game.Window.IsBorderlessEXT && Position == Point2.Zero && WindowSize == Size && WindowMode != WindowMode.Fullscreen);
+            // window: borderless, placed at (0,0), and sized to the back buffer and the desktop.
+            // The branch below runs only when that inferred state disagrees with WindowMode.
+            var isBorderlessFullscreen = (Game.Window.IsBorderlessEXT && Position == Point2.Zero && WindowSize == Size && WindowSize == DesktopRes && WindowMode != WindowMode.Fullscreen);
             if (isBorderlessFullscreen != (WindowMode == WindowMode.BorderlessFullscreen))
             {
                 if (isBorderlessFullscreen)

@@ -256,6 +256,15 @@ namespace Shenzhen.Tests
 				Assert.True(game.Window.IsBorderless);
 				Screen.WindowMode = WindowMode.Window;
 				Assert.False(game.Window.IsBorderless);
+				// Borderless fullscreen covers the desktop, also from a window in its corner (as at
+				// the start), and leaving it gives back the default size.
+				Screen.Position = Point2.Zero;
+				Screen.WindowMode = WindowMode.BorderlessFullscreen;
+				Assert.Equal(Screen.DesktopRes, Screen.Size);
+				Assert.True(game.Window.IsBorderless);
+				Screen.WindowMode = WindowMode.Window;
+				Assert.Equal(Screen.DefaultRes, Screen.Size);
+				Assert.False(game.Window.IsBorderless);
 
 				// F8 shows the frame counter.
 				bool fps = Screen.FPS.Show;
