@@ -259,7 +259,7 @@ namespace Shenzhen.Tests
 			button.OnUse(new Point2(), button);
 		}
 
-		[Fact(Skip = "TextBox.update needs prirotra.Input (KeyDown, KeyPressed, LastTextInput), still skeleton")]
+		[Fact]
 		public void NetworkControlHostsSearchesJoinsAndLeaves()
 		{
 			int port = Services.FreePort();
