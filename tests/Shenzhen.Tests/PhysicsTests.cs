@@ -193,6 +193,21 @@ namespace Shenzhen.Tests
 		}
 
 		[Fact]
+		public void BodiesPressedFromBothSidesGetSquashed()
+		{
+			Assert.NotNull(TestGame.Instance);
+			var body = new physBox(10, 10, 1) { Position = new Vector2(0, 40) };
+			bool? squashedSideways = null;
+			body.AddComponent(new SquashComponent(body, h => squashedSideways = h));
+			var s = World(Wall(-50, 50, 100, 10), body);
+			Run(s, 30);
+			Assert.Null(squashedSideways);
+			s.Add(new physBox(10, 10, 1) { Position = new Vector2(0, 20) });
+			Run(s, 30);
+			Assert.False(squashedSideways);
+		}
+
+		[Fact]
 		public void SwimmersFloatAndMoveInWater()
 		{
 			var ps = new Particle2DSystem("none");
