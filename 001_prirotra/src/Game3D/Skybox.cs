@@ -268,6 +268,7 @@ namespace prirotra.Game3D
             SunIntensity = SunIntensity;
             SunColor = SunColor;
             BGColor = BGColor;
+            BGFade = BGFade;
             SkyFade = SkyFade;
             Texture0 = Texture0;
             Texture1 = Texture1;
