@@ -1238,9 +1238,7 @@ namespace prirotra.Interface
 						child.Anchor = lastElement.Anchor;
 						break;
 					case LayoutPositioning.LeftOfLast:
-						// The new control ends up left of the last one only when the widths match,
-						// because the last control's width is subtracted and not the new one's.
-						pos = new Point2(lastElement.Left - lastElement.Width - Style.Padding, lastElement.Position.Y);
+						pos = new Point2(lastElement.Left - child.Width - Style.Padding, lastElement.Position.Y);
 						child.Anchor = lastElement.Anchor;
 						break;
 					case LayoutPositioning.BelowLast:
