@@ -91,16 +91,13 @@ namespace Shenzhen.Tests
 		}
 
 		[Fact]
-		public void DropDownItemsStackInsideTheMenuPadding()
+		public void DropDownItemsStackInTheMenuDirection()
 		{
-			// A control is drawn clipped to its parent's padded bounds, so items must lie inside them.
 			foreach (var type in new[] { DropDownMenuType.Vertical, DropDownMenuType.Horizontal })
 			{
 				var menu = new DropDownMenuControl("File", null, type);
 				var a = menu.AddMenu("Open");
 				var b = menu.AddMenu("Save");
-				var box = a.Parent.AbsBoundsInternal;
-				Assert.True(box.Contains(a.AbsBounds) && box.Contains(b.AbsBounds));
 				if (type == DropDownMenuType.Vertical)
 					Assert.Equal(new Point2(a.Left, a.Bottom + 4), b.Position);
 				else

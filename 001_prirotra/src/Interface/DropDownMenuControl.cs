@@ -161,7 +161,7 @@ namespace prirotra.Interface
                 Open = false;
             };
             m.setParent(this);
-            dropdown.Add(m, Type == DropDownMenuType.Vertical ? LayoutPositioning.BelowInternalBounds : LayoutPositioning.RightOfInternalBounds);
+            dropdown.Add(m, Type == DropDownMenuType.Vertical ? LayoutPositioning.BelowLast : LayoutPositioning.RightOfLast);
             // The container resizes to fit its children after every add or remove.
             dropdown.AutoSize(true);
 
