@@ -69,12 +69,12 @@ namespace prirotra {
 				Assembly Ass = Assembly.GetEntryAssembly();
 				FileVersionInfo Inf = FileVersionInfo.GetVersionInfo(Ass.Location);
 				Name = Ass.GetName().Name;
-				if (Inf.CompanyName.Length == 0) {
+				if (String.IsNullOrEmpty(Inf.CompanyName)) {
 					Logger.Warning("No company name given in assembly, default 'prirotra' is used.", this);
 				} else {
 					Company = Inf.CompanyName;
 				}
-				if (Inf.Comments.Length == 0) {
+				if (String.IsNullOrEmpty(Inf.Comments)) {
 					Logger.Warning("No developer contact information set. Set developer contact in assembly.description attribute for a contact method on crash reports. Default: Developer @ dev@contact.example", this);
 				} else {
 					DeveloperContactInfo = Inf.Comments;
@@ -90,7 +90,10 @@ namespace prirotra {
 				StartupArguments = startupArgs;
 				this.initialFrames = initialFrames;
 				startupResolution = new Point2(resolutionX, resolutionY);
-				gdm.PreferMultiSampling = true;
+				// No multisampled window: MonoGame asks the window's GL visual for it (FNA sampled
+				// its own back-buffer target), and without such a visual the device is not made.
+				// The frames' render targets are multisampled (Initialize).
+				gdm.PreferMultiSampling = false;
 				Sampler = SamplerState.AnisotropicWrap.Copy(16);
 				IsMouseVisible = mouseVisible;
 				Components.Add(new RegVarMaster.Component(this));
@@ -110,6 +113,7 @@ namespace prirotra {
 			GComponents.Add(new Screen.Component(this, gdm, StartupArguments, startupResolution.X, startupResolution.Y, true, false, sb)); //must happen before render components like Shaders.Component.
 			GComponents.Add(new Shaders.Component(this));
 			Components.Add(new Input(this));
+			Components.Add(new KeyCom.KeycheckComponent());
 			GComponents.Add(new Audio.Component(this));
 			GComponents.Add(new Metrics.Component(this, Name, "http://master.metrics.example/metrics.php"));
 			// Frames must exist before the Globals component below, which takes the default
