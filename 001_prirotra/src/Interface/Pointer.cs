@@ -60,7 +60,7 @@ namespace prirotra.Interface
             mouselast = mouse;
             mouse = Mouse.GetState();
             // SETS OnInterface
-            if (OnInterface = (Screen.Game.IsActive && Root.CheckCollision(Position)))
+            if (OnInterface = (Screen.Game.IsActive && (UsedBy != null || Root.CheckCollision(Position))))
             {
                 vec = Vector2.Zero;
                 for (int i = 0; i < 4; i++)

@@ -125,7 +125,7 @@ namespace prirotra.Interface
                 this.sub.Add("graphics", Control.CreateLabel("Game Resolution", HAlign.Left, VAlign.Top, 150, 30, true, Direction.NW), LayoutPositioning.NewRowBelowLastLeft);
                 // The greslist field is kept so LoadContent can hook the frame size event to it;
                 // that event handler fails if graphics were excluded and the field stays null.
-                this.sub.Add("graphics", this.greslist = new DropDownMenuControl(Strings.ScreenResolution(Screen.GameWidth, Screen.GameWidth), null) { Width = 200 }, LayoutPositioning.RightOfLast);
+                this.sub.Add("graphics", this.greslist = new DropDownMenuControl(Strings.ScreenResolution(Screen.GameWidth, Screen.GameHeight), null) { Width = 200 }, LayoutPositioning.RightOfLast);
 
                 #region Use standard resolution
                 foreach (var m in Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter.SupportedDisplayModes)

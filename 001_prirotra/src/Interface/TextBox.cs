@@ -256,7 +256,7 @@ namespace prirotra.Interface
         {
             // Before content loads there is no font to measure with, so only alignment is
             // recomputed and Measures keeps its previous value.
-            if (Style.Loaded && Loaded)
+            if (font != null)
             {
                 if (wrap)
                 {
