@@ -66,6 +66,8 @@ namespace Shenzhen.Tests
 			var chord = new HotKey(Keys.LeftControl, Keys.K);
 			Assert.Equal("LeftControl+K", chord.ToString());
 			game.Key(SDLK_k, true);
+			try
+			{
 			game.Step(1);
 			Assert.False(chord.Pressed());
 			// Completed by its last key, the chord is pressed for that frame only.
@@ -86,9 +88,14 @@ namespace Shenzhen.Tests
 			}
 			Assert.True(repeated);
 			Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
-			game.Key(SDLK_k, false);
-			game.Key(SDLK_LCTRL, false);
-			game.Step(1);
+			}
+			finally
+			{
+				// Released even when an assert fails, so later tests don't start with the keys held.
+				game.Key(SDLK_k, false);
+				game.Key(SDLK_LCTRL, false);
+				game.Step(1);
+			}
 
 			// Typed text: backspace removes, enter breaks a line only when multiline.
 			game.Type("ab");
