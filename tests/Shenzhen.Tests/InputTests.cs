@@ -68,26 +68,26 @@ namespace Shenzhen.Tests
 			game.Key(SDLK_k, true);
 			try
 			{
-			game.Step(1);
-			Assert.False(chord.Pressed());
-			// Completed by its last key, the chord is pressed for that frame only.
-			var clock = Stopwatch.StartNew();
-			game.Key(SDLK_LCTRL, true);
-			game.Step(1);
-			Assert.True(chord.Pressed());
-			Assert.True(Input.KeyPressedRepeated(Keys.LeftControl));
-			game.Step(1);
-			Assert.False(chord.Pressed());
-			Assert.False(Input.KeyPressedRepeated(Keys.LeftControl));
-			// Held past the repeat delay (500 ms), a key repeats.
-			bool repeated = false;
-			while (!repeated && clock.ElapsedMilliseconds < 2000)
-			{
 				game.Step(1);
-				repeated = Input.KeyPressedRepeated(Keys.LeftControl);
-			}
-			Assert.True(repeated);
-			Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
+				Assert.False(chord.Pressed());
+				// Completed by its last key, the chord is pressed for that frame only.
+				var clock = Stopwatch.StartNew();
+				game.Key(SDLK_LCTRL, true);
+				game.Step(1);
+				Assert.True(chord.Pressed());
+				Assert.True(Input.KeyPressedRepeated(Keys.LeftControl));
+				game.Step(1);
+				Assert.False(chord.Pressed());
+				Assert.False(Input.KeyPressedRepeated(Keys.LeftControl));
+				// Held past the repeat delay (500 ms), a key repeats.
+				bool repeated = false;
+				while (!repeated && clock.ElapsedMilliseconds < 2000)
+				{
+					game.Step(1);
+					repeated = Input.KeyPressedRepeated(Keys.LeftControl);
+				}
+				Assert.True(repeated);
+				Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
 			}
 			finally
 			{
