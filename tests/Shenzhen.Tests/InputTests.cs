@@ -66,29 +66,36 @@ namespace Shenzhen.Tests
 			var chord = new HotKey(Keys.LeftControl, Keys.K);
 			Assert.Equal("LeftControl+K", chord.ToString());
 			game.Key(SDLK_k, true);
-			game.Step(1);
-			Assert.False(chord.Pressed());
-			// Completed by its last key, the chord is pressed for that frame only.
-			var clock = Stopwatch.StartNew();
-			game.Key(SDLK_LCTRL, true);
-			game.Step(1);
-			Assert.True(chord.Pressed());
-			Assert.True(Input.KeyPressedRepeated(Keys.LeftControl));
-			game.Step(1);
-			Assert.False(chord.Pressed());
-			Assert.False(Input.KeyPressedRepeated(Keys.LeftControl));
-			// Held past the repeat delay (500 ms), a key repeats.
-			bool repeated = false;
-			while (!repeated && clock.ElapsedMilliseconds < 2000)
+			try
 			{
 				game.Step(1);
-				repeated = Input.KeyPressedRepeated(Keys.LeftControl);
+				Assert.False(chord.Pressed());
+				// Completed by its last key, the chord is pressed for that frame only.
+				var clock = Stopwatch.StartNew();
+				game.Key(SDLK_LCTRL, true);
+				game.Step(1);
+				Assert.True(chord.Pressed());
+				Assert.True(Input.KeyPressedRepeated(Keys.LeftControl));
+				game.Step(1);
+				Assert.False(chord.Pressed());
+				Assert.False(Input.KeyPressedRepeated(Keys.LeftControl));
+				// Held past the repeat delay (500 ms), a key repeats.
+				bool repeated = false;
+				while (!repeated && clock.ElapsedMilliseconds < 2000)
+				{
+					game.Step(1);
+					repeated = Input.KeyPressedRepeated(Keys.LeftControl);
+				}
+				Assert.True(repeated);
+				Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
 			}
-			Assert.True(repeated);
-			Assert.True(clock.ElapsedMilliseconds >= 500, clock.ElapsedMilliseconds.ToString());
-			game.Key(SDLK_k, false);
-			game.Key(SDLK_LCTRL, false);
-			game.Step(1);
+			finally
+			{
+				// Released even when an assert fails, so later tests don't start with the keys held.
+				game.Key(SDLK_k, false);
+				game.Key(SDLK_LCTRL, false);
+				game.Step(1);
+			}
 
 			// Typed text: backspace removes, enter breaks a line only when multiline.
 			game.Type("ab");
