@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using prirotra;
 using prirotra.Game3D;
+using prirotra.Tools;
 using SDL2;
 using Xunit;
 
@@ -59,8 +60,7 @@ namespace Shenzhen.Tests
 			// Depth 0 is the near plane, .01 in front of the camera.
 			Near(new Vector3(-9.99f, 0, 0), c.UnProject(centre));
 			Near(Vector3.UnitX, c.GetCenterRay().Direction);
-			XTest.Move(new Point((int)centre.X + 100, (int)centre.Y));
-			game.Step();
+			Ui.Point(new Point2((int)centre.X + 100, (int)centre.Y));
 			var ray = c.GetMouseRay();
 			Assert.True(ray.Direction.X > .9f && ray.Direction.Y < -.05f, ray.ToString());
 		}
@@ -73,7 +73,6 @@ namespace Shenzhen.Tests
 			c.LookAt(Vector3.UnitX);
 			var fly = new CamPlanefly(PlayerIndexExt.Keyboard) { LookMode = CameraLookMode.AlwaysOn };
 			c.Controller = fly;
-			Assert.True(fly.CheckCenterMouse());
 			game.Key(SDL.SDL_Keycode.SDLK_w, true);
 			game.Step();
 			c.Update(GTime.StaticFrame);
@@ -81,11 +80,15 @@ namespace Shenzhen.Tests
 			game.Step();
 			// W moves along the view at Speed units per second.
 			Near(new Vector3(fly.Speed / 60, 0, 0), c.Position);
-			XTest.Move(new Point(500, 300));
-			game.Step();
-			XTest.Move(new Point(600, 300));
-			game.Step();
-			c.Update(GTime.StaticFrame);
+			// Looking turns the view by the mouse's movement, frame by frame.
+			Assert.True(fly.CheckCenterMouse());
+			Ui.Point(new Point2(500, 300));
+			Microsoft.Xna.Framework.Input.Mouse.SetPosition(600, 300);
+			for (int i = 0; i < 3; i++)
+			{
+				game.Step();
+				c.Update(GTime.StaticFrame);
+			}
 			// 100 pixels to the right turn the view .4 radians to the right (toward -Y).
 			Near(new Vector3((float)Math.Cos(.4), -(float)Math.Sin(.4), 0), c.Rotation.Forward);
 		}

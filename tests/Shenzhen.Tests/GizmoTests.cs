@@ -1,38 +1,13 @@
 using System;
-using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using prirotra.Game3D;
+using prirotra.Tools;
 using SDL2;
 using Xunit;
 
 namespace Shenzhen.Tests
 {
-	/// <summary>
-	/// Real pointer events for the test window, through the X server's XTest extension: the game
-	/// reads the mouse from the server, so events pushed into SDL's queue would not reach it.
-	/// </summary>
-	internal static class XTest
-	{
-		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
-		[DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool discard);
-		[DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
-		[DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
-		static IntPtr display;
-		static IntPtr D { get { if (display == IntPtr.Zero) display = XOpenDisplay(IntPtr.Zero); return display; } }
-		// Waits until the server has the event and the game's connection has had time to read it.
-		static void sync() { XSync(D, false); System.Threading.Thread.Sleep(30); }
-
-		/// <summary> Moves the pointer to a point of the game window's client area. </summary>
-		public static void Move(Point p)
-		{
-			var b = TestGame.Instance.Window.ClientBounds;
-			XTestFakeMotionEvent(D, -1, b.X + p.X, b.Y + p.Y, 0);
-			sync();
-		}
-		public static void Button(bool down) { XTestFakeButtonEvent(D, 1, down, 0); sync(); }
-	}
-
 	public class GizmoTests
 	{
 		[Fact]
@@ -61,25 +36,25 @@ namespace Shenzhen.Tests
 			Action frame = () => { game.Step(); gizmo.UpdateAndDraw(ref view, ref proj, cam); };
 
 			// A click away from the handles selects the object.
-			XTest.Move(new Point(100, 100));
+			Ui.Point(new Point2(100, 100));
 			frame();
-			XTest.Button(true);
+			Ui.Button(1, true);
 			frame();
-			XTest.Button(false);
+			Ui.Button(1, false);
 			frame();
 			Assert.Equal("box", gizmo.SelectedObject);
 
 			// The gizmo is drawn .6 in front of the camera toward the object: the X arrow runs right.
 			var onX = gd.Viewport.Project(eye * .88f + new Vector3(.1f, 0, 0), proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
-			var start = new Point((int)onX.X, (int)onX.Y);
-			XTest.Move(start);
+			var start = new Point2((int)onX.X, (int)onX.Y);
+			Ui.Point(start);
 			frame();
 			Assert.Equal(TransformMode.MoveX, gizmo.Mode);
-			XTest.Button(true);
+			Ui.Button(1, true);
 			frame();
-			XTest.Move(start + new Point(50, 0));
+			Ui.Point(start + new Point2(50, 0));
 			frame();
-			XTest.Button(false);
+			Ui.Button(1, false);
 			frame();
 			// 100 pixels of drag are one unit.
 			Assert.Equal(new Vector3(.5f, 0, 0), objPos);
