@@ -76,14 +76,21 @@ namespace prirotra.Interface
 		}
 
 		/// <summary>
-		/// A box bound to a member (field or property) of the object getTarget returns: reading Value
-		/// gets the member, setting it sets the member.
+		/// A row bound to a member of the object getTarget returns. A field or property is read by
+		/// Value and written by setting it; a method gets one input port per parameter and is
+		/// called with their inputs on each read.
 		/// </summary>
-		public MemberFlowBox(string name, string description, Type type, Func<object> getTarget, MemberInfo member) : this(FlowBoxTypes.CustomType, description, type, null)
+		public MemberFlowBox(string name, string description, Type type, Func<object> getTarget, MemberInfo member)
+			: base(name, description, o => (o as MemberFlowBox)?.Value, memberPorts(member, type))
 		{
 			MemberInfo = member;
-			CustomName = name;
+			OutputType = type;
 			getObj = () => getTarget();
+			if (member is MethodInfo)
+			{
+				get = () => (member as MethodInfo).Invoke(getObj(), GetInputs());
+				return;
+			}
 			get = () => member is PropertyInfo ? (member as PropertyInfo).GetValue(getObj()) : (member as FieldInfo).GetValue(getObj());
 			set = v =>
 			{
@@ -92,6 +99,18 @@ namespace prirotra.Interface
 				else
 					(member as FieldInfo).SetValue(getObj(), v);
 			};
+		}
+
+		private static FlowPort[] memberPorts(MemberInfo member, Type type)
+		{
+			var method = member as MethodInfo;
+			if (method == null)
+				return new FlowPort[] { new InputFlowPort("Set", "", type) };
+			var parameters = method.GetParameters();
+			var ports = new FlowPort[parameters.Length];
+			for (int i = 0; i < parameters.Length; i++)
+				ports[i] = new InputFlowPort(parameters[i].Name, parameters[i].ParameterType.Name, parameters[i].ParameterType);
+			return ports;
 		}
 
 		/// <summary>
