@@ -190,6 +190,25 @@ namespace prirotra
             }
             public override void Update(GTime gt)
             {
+                wtUpd.Start();
+                fpsCounter++;
+                if ((DateTime.Now - fpsLastUpdate).TotalSeconds >= 1)
+                {
+                    FPSUpdate = fpsCounter;
+                    FPSDraw = fpsCounterD;
+                    fpsCounter = fpsCounterD = 0;
+                    fpsLastUpdate = DateTime.Now;
+                }
+                foreach (var t in Timers.Values)
+                    t.Update();
+                foreach (var w in Watches.Values)
+                    w.UpdateValue();
+                sortWatches();
+                sortCounters();
+                if (Visible && Input.LastTextInput.Length > 0)
+                    InputText = Input.TextInputEdit(InputText, false, Font, null);
+                handleInput();
+                wtUpd.Stop();
                 base.Update(gt);
             }
             void handleInput()
@@ -286,6 +305,37 @@ namespace prirotra
             {
                 fpsCounterD++;
                 wtDraw.Start();
+                if (Visible)
+                {
+                    sb.Begin();
+                    drawHeight = 0;
+                    drawStr("Ward (" + ItemKeys[0] + ") FPS " + FPSUpdate + "/" + FPSDraw + " " + InputText);
+                    if (drawObj(Items.Watches, "Watches (" + funcKey(Items.Watches) + ")"))
+                    {
+                        watchDrawStart = interfacePos.Y + drawHeight;
+                        foreach (var w in WatchesSorted)
+                        {
+                            if (w.DrawsSlider)
+                                sb.Draw(Globals.Pixel, new Rectangle((int)interfacePos.X, (int)(interfacePos.Y + drawHeight), (int)(sliderWidth * MathHelper.Clamp(w.SliderValue, 0, 1)), (int)fontHeight), new Color(40, 80, 160, 160));
+                            drawStr(Indent + w);
+                        }
+                    }
+                    if (drawObj(Items.Counters, "Counters (" + funcKey(Items.Counters) + ")"))
+                        foreach (var name in CountersSorted)
+                            drawStr(Indent + name + " : " + Counters[name].Frame + " (" + Counters[name].Total + ")");
+                    drawObj(Items.Memory, "Memory (" + funcKey(Items.Memory) + ") " + (GC.GetTotalMemory(false) / 1048576f).ToString("0.0") + " MB");
+                    if (drawObj(Items.Timers, "Timers (" + funcKey(Items.Timers) + ", graphs " + funcKey(Items.Threads) + ")"))
+                        foreach (var t in Timers.Values)
+                        {
+                            t.Position = new Vector2(interfacePos.X, interfacePos.Y + drawHeight);
+                            drawHeight += Math.Max(t.Draw(sb, Font).Y, 7 * fontHeight) + LineSpacing;
+                        }
+                    drawObj(Items.Obj2D, "Objects 2D (" + funcKey(Items.Obj2D) + ") " + obj2D.Count);
+                    drawObj(Items.Obj3D, "Objects 3D (" + funcKey(Items.Obj3D) + ") " + obj3D.Count);
+                    sb.End();
+                }
+                foreach (var c in Counters.Values)
+                    c.Frame = 0;
                 wtDraw.Stop();
                 base.DrawFinal();
             }
@@ -408,6 +458,10 @@ namespace prirotra
         }
         public static void Log(string Msg, bool ignoreDuplicates = false)
         {
+            if (ignoreDuplicates && logDupes.ContainsKey(Msg))
+                return;
+            logDupes[Msg] = true;
+            Logger.Event(Msg, typeof(Ward));
         }
         /// <summary>
         /// Show patterns win over hide patterns: a name that matches any show pattern stays visible
@@ -516,7 +570,9 @@ namespace prirotra
 
         #region Watches
         /// <summary>
-        /// try to find <see cref="xWatch.xWatchT"/> by name, returns result if found
+        /// Finds the watch of this name when it has the same type T; it takes the new events, and
+        /// the new value unless a getter supplies it. Returns null when there is none, or when the
+        /// name holds a watch of another type (the caller then replaces it).
         /// </summary>
         /// <typeparam name="T">Type of watch, for example <see cref="xWatchFloat"/></typeparam>
         /// <param name="name">Name of watch to find</param>
@@ -529,7 +585,7 @@ namespace prirotra
             if (String.IsNullOrEmpty(name))
                 throw new ArgumentNullException("name");
             xWatch watch;
-            if (Watches.TryGetValue(name, out watch) && (typeof(T) == watch.Type))
+            if (Watches.TryGetValue(name, out watch) && (typeof(T) != watch.Type))
                 watch = null;
             if (watch != null)
             {
@@ -723,7 +779,7 @@ namespace prirotra
                 watch = Watches[name] = new xWatchVector2(name, Get, valueFormat, Set, saveLoadToRegistry);
             else
             {
-                (watch as xWatchFloat).valueFormat = valueFormat;
+                (watch as xWatchVector2).valueFormat = valueFormat;
             }
             return watch as xWatchVector2;
         }
@@ -761,7 +817,7 @@ namespace prirotra
                 watch = Watches[name] = new xWatchVector3(name, Get, valueFormat, Set, saveLoadToRegistry);
             else
             {
-                (watch as xWatchFloat).valueFormat = valueFormat;
+                (watch as xWatchVector3).valueFormat = valueFormat;
             }
             return watch as xWatchVector3;
         }
@@ -1065,11 +1121,26 @@ namespace prirotra
             Watches.Remove(name);
         }
         #endregion
+        /// <summary>
+        /// Counts one occurrence this frame. The overlay shows the frame's count and the total.
+        /// </summary>
         public static void Count(string name)
         {
+            Count(name, 1);
         }
         public static void Count(string name, int value)
         {
+            Counter c;
+            if (Counters.TryGetValue(name, out c))
+            {
+                c.Total += value;
+                c.Frame += value;
+            }
+            else
+            {
+                Counters.Add(name, new Counter(value, value));
+                CountersSorted.Add(name);
+            }
         }
         /// <summary>
         /// A negative CoolColorID is replaced by a random id from Rnd.Int(21).
@@ -1145,6 +1216,7 @@ namespace prirotra
         /// <param name="color">the color of the debug object</param>
         public static void Object(string name, Vector2 lineStart, Vector2 lineEnd, Color color)
         {
+            obj2D[name] = new Line2D(lineStart, lineEnd, color, name);
         }
         /// <summary>
         /// Draw a rectangle (or rotated light) to test it is in the correct place
@@ -1156,6 +1228,7 @@ namespace prirotra
         /// <param name="color">the color of the debug object</param>
         public static void Object(string name, Vector2 boxPos, float width, float height, Color color, float rotation)
         {
+            obj2D[name] = new Box2D(boxPos, new Vector2(width, height), color, rotation, name);
         }
         /// <summary>
         /// Draw a point to test it is in the correct place
@@ -1165,6 +1238,7 @@ namespace prirotra
         /// <param name="color">the color of the debug object</param>
         public static void Object(string name, Vector2 pointPos, Color color)
         {
+            obj2D[name] = new Point2D(pointPos, color, name);
         }
         /// <summary>
         /// Draw a point in 3D to test it is in the correct place
@@ -1174,6 +1248,7 @@ namespace prirotra
         /// <param name="color">the color of the debug object</param>
         public static void Object(string name, Vector3 pointPos, Color color)
         {
+            obj3D[name] = new Point3D(pointPos, color, name);
         }
         /// <summary>
         /// Draw a line in 3D to test it is in the correct place
@@ -1184,6 +1259,7 @@ namespace prirotra
         /// <param name="color">the color of the debug object</param>
         public static void Object(string name, Vector3 lineStart, Vector3 lineEnd, Color color)
         {
+            obj3D[name] = new Line3D(lineStart, lineEnd, color, name);
         }
         /// <summary>
         /// Remove an (existing) bounding shape
@@ -1191,6 +1267,8 @@ namespace prirotra
         /// <param name="name">Lines and points have different names (for lets me know which has more spaces).</param>
         public static void RemoveObject(string name)
         {
+            obj2D.Remove(name);
+            obj3D.Remove(name);
         }
         /// <summary>
         /// Needs basicEffect from Initialize and Instance from the component constructor.
@@ -2196,6 +2274,9 @@ namespace prirotra
                 string ms_value = Math.Round(TotalInnertia,1).ToString("0.0");
                 Sb.Clear();
                 Sb.Append(String.Format("Name {0} ({1}ms)", percent, ms_value));
+                // Text lines go right of the graph, one per font line.
+                var textPos = Position + new Vector2(graph.Width + 5, 0);
+                sb.DrawString(font, Sb, textPos, Color.White);
                 int slowed = 0;
                 foreach (var slow in SlowList)
                 {
@@ -2209,6 +2290,7 @@ namespace prirotra
                         Sb.Clear();
                         Sb.Append(String.Format("{0} {1}% ({2}ms)", slow.Text, per.ToString("00.0%"), slow.Value.ToString("0.0")));
                         yamt++;
+                        sb.DrawString(font, Sb, textPos + new Vector2(0, yamt * font.LineSpacing), slow.Color);
                     }
                 }
 
@@ -2301,7 +2383,7 @@ namespace prirotra
                 Label = label;
                 Color = color;
             }
-            public void Draw3D(Frame frame)
+            public override void Draw3D(Frame frame)
             {
                 var mat = frame.Camera3D.GetView();
                 var proj = frame.Camera3D.GetProjection();
