@@ -1,0 +1,15 @@
+namespace Microsoft.Xna.Framework.Input
+{
+    /// <summary>
+    /// The button a MouseEventArgs reports.
+    /// </summary>
+    public enum MouseButton
+    {
+        None,
+        Left,
+        Right,
+        Middle,
+        XButton1,
+        XButton2
+    }
+}
