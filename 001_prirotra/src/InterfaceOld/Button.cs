@@ -130,7 +130,7 @@ namespace prirotra.InterfaceOld
                         //And its sounds
                         if (!string.IsNullOrEmpty(shortcut.Value.OnLeftClickSound))
                         {
-                            Audio.Play(shortcut.Value.OnLeftClickSound, Globals.SoundTypes.Interface);
+                            Audio.Play(shortcut.Value.OnLeftClickSound, 5, false);
                         }
                     }
                 }

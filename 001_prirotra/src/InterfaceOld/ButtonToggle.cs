@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using prirotra.Tools;
-using Ward;
+using static prirotra.Ward;
 
 namespace prirotra.InterfaceOld
 {

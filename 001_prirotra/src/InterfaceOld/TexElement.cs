@@ -54,6 +54,8 @@ namespace prirotra.InterfaceOld
             set { source = value;  }
         }
 
+        public AlphaBlendMode AlphaMode { get; set; }
+
 
         protected override void draw(SpriteBatch sb)
         {

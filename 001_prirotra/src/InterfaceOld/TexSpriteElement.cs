@@ -1,4 +1,3 @@
-using prirotra.Common.Draw2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -2,14 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using prirotra.Tools;
 
-namespace prirotra.Interface
+namespace prirotra.InterfaceOld
 {
 	/// <summary>
 	/// JElement is the base structure for all interface components.
 	/// A hierarchy of JElements is used to create interfaces, with children
-	/// effectively inheriting their parent's position.
+	/// effectively inheriting their parent's position. Each frame the root gets Update(pointer)
+	/// and Draw(sb); both pass down to the children.
 	/// </summary>
 	public class JElement : System.Collections.IEnumerable
 	{
@@ -18,6 +21,11 @@ namespace prirotra.Interface
 		/// and the cursor is near it's edge
 		/// </summary>
 		public const int ResizeBorder = 9;
+
+		/// <summary>
+		/// Font the text-showing elements load in LoadContent.
+		/// </summary>
+		public static string DefaultFontPath = "Fonts/default";
 
 
 		#region Fields
@@ -71,6 +79,11 @@ namespace prirotra.Interface
 		/// object to store extra data in
 		/// </summary>
 		public object Tag;
+
+		/// <summary>
+		/// Tint the element draws with; white by default.
+		/// </summary>
+		public virtual Color Color { get; set; } = Color.White;
 
 		/// <summary>
 		/// Should this component check for mouse events even if its parent is not hovered over?
@@ -140,23 +153,23 @@ namespace prirotra.Interface
 		/// <summary>
 		/// Fires when the component is left-clicked
 		/// </summary>
-		public ElementEvent OnLeftClickHandler;
+		public ElementPointerEvent OnLeftClickHandler;
 		/// <summary>
 		/// Fires when the component is right-clicked
 		/// </summary>
-		public ElementEvent OnRightClickHandler;
+		public ElementPointerEvent OnRightClickHandler;
 		/// <summary>
 		/// Fires as long as the component is held down
 		/// </summary>
-		public ElementEvent OnLeftClickDownHandler;
+		public ElementPointerEvent OnLeftClickDownHandler;
 		/// <summary>
 		/// Fires as long as the component is held down with right click.
 		/// </summary>
-		public ElementEvent OnRightClickDownHandler;
+		public ElementPointerEvent OnRightClickDownHandler;
 		/// <summary>
 		/// Fires every frame.
 		/// </summary>
-		public ElementEvent OnUpdate;
+		public ElementPointerEvent OnUpdate;
 
 		/// <summary>
 		/// If true, mouse presses are not available to components that are earlier in the update order.
@@ -166,7 +179,7 @@ namespace prirotra.Interface
 
 
 
-		public SimpleEventHandler OnCustomInitialize;
+		public EventVoid OnCustomInitialize;
 
 
 		/// <summary>
@@ -306,7 +319,6 @@ namespace prirotra.Interface
 		public virtual void Focus()
 		{
 			focused = true;
-			Mouse.overInterface = true;
 		}
 		/// <summary>
 		/// Unfocuses the element and all of its children. Subclasses may specialize the handling but should always unfocus.
@@ -316,8 +328,6 @@ namespace prirotra.Interface
 			focused = false;
 			foreach (JElement item in children)
 				item.Unfocus();
-			// Cleared after the children are unfocused.
-			Mouse.overInterface = false;
 		}
 		/// <summary>
 		///	Width of this element
@@ -675,7 +685,7 @@ namespace prirotra.Interface
 		#endregion
 
 		#region Resize Logic
-		private void resizeActivate(Direction dir)
+		private void resizeActivate(Direction dir, JPointer pointer)
 		{
 			// Set on hover even without a press; setResizingOver clears it again.
 			ResizingElement = this;
@@ -686,19 +696,19 @@ namespace prirotra.Interface
 			if (CursorIndexResizeX > 0 && CursorIndexResizeY > 0)
 			{
 				if (dir == Direction.North || dir == Direction.South)
-					Cursor.Set(CursorIndexResizeY);
+					JCursor.Cursor = CursorIndexResizeY;
 				else
-					Cursor.Set(CursorIndexResizeX);
+					JCursor.Cursor = CursorIndexResizeX;
 			}
 
 			// Hovering an edge only claims the resize cursor. A drag begins on the frame the left
 			// button is pressed.
-			if (!Input.KeyPressed(MouseKeys.Left))
+			if (!pointer.LeftPressed)
 				return;
 			
 			isDraggingEdge = true;
 			resizeDirection = dir;
-			Mouse.overInterface = true;
+			pointer.Eaten = true;
 
 			// Start size, position and mouse coordinate are kept so every frame resizes from the
 			// drag origin, not from the previous frame.
@@ -707,7 +717,7 @@ namespace prirotra.Interface
 			if (resizeDirection == Direction.North || resizeDirection == Direction.South)
 			{
 				dragSizeStart = Height;
-				dragPosStart = Input.MousePos.Y;
+				dragPosStart = pointer.Y;
 				if(resizeDirection == Direction.North)
 				  dragIsResizeTopLeft = true;
 				else
@@ -716,7 +726,7 @@ namespace prirotra.Interface
 			else
 			{
 				dragSizeStart = Width;
-				dragPosStart = Input.MousePos.X;
+				dragPosStart = pointer.X;
 				if(resizeDirection == Direction.West)
 				  dragIsResizeTopLeft = true;
 				else
@@ -725,20 +735,20 @@ namespace prirotra.Interface
 			
 		}
 
-		private void resizeUpdate()
+		private void resizeUpdate(JPointer pointer)
 		{
-			Mouse.overInterface = true;
-			if (Input.KeyDown(MouseKeys.Left))
+			pointer.Eaten = true;
+			if (pointer.LeftDown)
 			{
 				int mousePos, elementSize;
 				if (resizeDirection == Direction.North || resizeDirection == Direction.South)
 				{
-					mousePos = Input.MousePos.Y;
+					mousePos = pointer.Y;
 					elementSize = Height;
 				}
 				else
 				{
-					mousePos = Input.MousePos.X;
+					mousePos = pointer.X;
 					elementSize = Width;
 				}
 				int newSize = dragSizeStart;
@@ -788,17 +798,17 @@ namespace prirotra.Interface
 				}
 			}
 			else
-				setResizingOver();
+				setResizingOver(pointer);
 		}
-		internal void setResizingOver()
+		internal void setResizingOver(JPointer pointer)
 		{
 			// Does nothing while the left button is held, so releasing the button is what ends the
 			// drag.
-			if (Input.KeyDown(MouseKeys.Left))
+			if (pointer.LeftDown)
 				return;
 			isDraggingEdge = false;
 			if (CursorIndexPointer > 0)
-				Cursor.Set(CursorIndexPointer);
+				JCursor.Cursor = CursorIndexPointer;
 			ResizingElement = null;
 		}
 
@@ -808,10 +818,10 @@ namespace prirotra.Interface
 
 		#region Public Methods
 
-		public virtual void LoadContent()
+		public virtual void LoadContent(ContentManager content)
 		{
 		    for (int i = 0; i < children.Count; i++) {
-			children[i].LoadContent();
+			children[i].LoadContent(content);
 		    }
 		}
 		
@@ -821,8 +831,14 @@ namespace prirotra.Interface
 		  updSize();
 		}
 
-		public void Update()
+		public void Update(JPointer pointer)
 		{
+			// Children first, the last (front-most) first, so elements in front can eat the
+			// pointer before the ones behind them see it.
+			for (int i = children.Count - 1; i >= 0; i--)
+				if (i < children.Count && children[i].Visible)
+					children[i].Update(pointer);
+
 			// While the game is inactive, the mouse is being centred, or CheckMouse is off, hover
 			// and focus state keep their previous values.
 			if (Input.GameIsActive && !Input.MouseCentering && CheckMouse)
@@ -838,86 +854,80 @@ namespace prirotra.Interface
 				// with AlwaysCheckMouse set. Top-level elements always test.
 				if (Parent == null || Parent.MouseOver || (AlwaysCheckMouse && Visible))
 				{
-					if (Contains(Input.MousePos))
+					if (Contains(pointer.Position))
 					{
 
-						// The root neither marks the mouse as over the interface nor takes focus.
-						if (!IsRootObject)
-						{
-							if (!TranslucentForCursor)
-								Mouse.overInterface = true; // auto-set, so IsActive can see if the mouse is over any GUI element.
+						// The root does not take focus.
+						if (!IsRootObject && pointer.LeftPressed)
+							Focus();
 
-							if (Input.KeyPressed(MouseKeys.Left))
-								Focus();
-						}
-
-						if (Resizable && !Mouse.overInterface)
+						if (Resizable && !pointer.Eaten)
 						{                       // ^ don't try to resize several nested components at once.
 
-							Point2 pos = Input.MousePos - TopLeftAbs;
+							Point2 pos = pointer.Position - TopLeftAbs;
 						
 							// Edges are tested right, left, top, then bottom, so a corner picks
 							// the horizontal edge. With ResizeBorder 9 and width 100, a local X
 							// above 91 hits the right edge.
 							if (ResizeR && pos.X > RightSelf - ResizeBorder)
-								resizeActivate(Direction.East);
+								resizeActivate(Direction.East, pointer);
 							else if (ResizeL && pos.X < ResizeBorder)
-								resizeActivate(Direction.West);
+								resizeActivate(Direction.West, pointer);
 							else if (ResizeT && pos.Y < ResizeBorder)
-								resizeActivate(Direction.North);
+								resizeActivate(Direction.North, pointer);
 							else if (ResizeB && pos.Y > BottomSelf - ResizeBorder)
-								resizeActivate(Direction.South);
+								resizeActivate(Direction.South, pointer);
 							else if (ResizingElement == this)
-								setResizingOver();
+								setResizingOver(pointer);
 
 						}
 
                         // mouse clicks
-						if (Input.KeyPressed(MouseKeys.Left) && !Mouse.overInterface)
+						if (pointer.LeftPressed && !pointer.Eaten)
 						{
-							// Each mouse block runs only while Mouse.overInterface is still false.
+							// Each mouse block runs only while the pointer is not yet eaten.
 							// A clickstopper sets the flag, so later checks see the press as
 							// taken.
 							if (OnLeftClickHandler != null)
 							{
-							    OnLeftClickHandler(this);
+							    OnLeftClickHandler(this, pointer);
 							    if (OnLeftClickSound != null && OnLeftClickSound.Length > 0)
 							      Audio.Play(OnLeftClickSound, 5, false);
 							}
 							if (IsClickstopper)
 							{
-                                Mouse.overInterface = true;
+                                pointer.Eaten = true;
 							}
 						}
-						if (Input.KeyDown(MouseKeys.Left) && !Mouse.overInterface)
+						if (pointer.LeftDown && !pointer.Eaten)
 						{
 							if (OnLeftClickDownHandler != null)
-							  OnLeftClickDownHandler(this);
+							  OnLeftClickDownHandler(this, pointer);
 							if (IsClickstopper)
 							{
-								Mouse.overInterface = true;
+								pointer.Eaten = true;
 							}
 						}
-						if (Input.KeyPressed(MouseKeys.Right) && !Mouse.overInterface)
+						if (pointer.RightPressed && !pointer.Eaten)
 						{
 						    if (OnRightClickHandler != null)
 						    {
-						    OnRightClickHandler(this);
+						    OnRightClickHandler(this, pointer);
 						    if (OnRightClickSound != null && OnRightClickSound.Length > 0)
 						      Audio.Play(OnRightClickSound, 5, false);
 						    }
 							if (IsClickstopper)
 							{
-								Mouse.overInterface = true;
+								pointer.Eaten = true;
 							}
 						}
-						if (Input.KeyDown(MouseKeys.Right) && !Mouse.overInterface)
+						if (pointer.RightDown && !pointer.Eaten)
 						{
 						    if (OnRightClickDownHandler != null)
-						      OnRightClickDownHandler(this);
+						      OnRightClickDownHandler(this, pointer);
 							if (IsClickstopper)
 							{
-								Mouse.overInterface = true;
+								pointer.Eaten = true;
 							}
 						}
 
@@ -957,28 +967,42 @@ namespace prirotra.Interface
 					MouseOver = false;
 				}
 				// A left press outside the element unfocuses it and all its children.
-				if (!MouseOver && Focused && Input.KeyPressed(MouseKeys.Left))
+				if (!MouseOver && Focused && pointer.LeftPressed)
 					Unfocus();
 			}
 			// Runs even when the cursor has left the element or CheckMouse is off, so an edge drag
 			// continues until release.
 			if (isDraggingEdge)
-				resizeUpdate();
+				resizeUpdate(pointer);
             // OnUpdate fires before the subclass update().
             if (OnUpdate != null)
-              OnUpdate(this);
+              OnUpdate(this, pointer);
 
-			update();
+			update(pointer);
 		}
 		
-		protected virtual void update()
+		protected virtual void update(JPointer pointer)
 		{
 		}
 
 
-		public virtual void Draw()
+		/// <summary>
+		/// Draws the element and its children, unless it is hidden.
+		/// </summary>
+		public void Draw(SpriteBatch sb)
 		{
-			//override to draw element itself
+			if (Visible)
+				draw(sb);
+		}
+
+		/// <summary>
+		/// Override to draw the element itself, then call the base, which draws the children in
+		/// order, so later children lie on top.
+		/// </summary>
+		protected virtual void draw(SpriteBatch sb)
+		{
+			for (int i = 0; i < children.Count; i++)
+				children[i].Draw(sb);
 		}
 
 		public virtual void Draw3D()
@@ -1393,7 +1417,7 @@ namespace prirotra.Interface
 		/// Procedurally loops all visible descendants and itself.
 		/// Work happens in an order that should be good for GUI input hit target detection.
 		/// </summary>
-		public void Foreach(ElementEventB run)
+		public void Foreach(ElementEventBool run)
 		{
 			// A hidden element skips its whole subtree.
 			if (!Visible)
@@ -1411,14 +1435,14 @@ namespace prirotra.Interface
 		/// and only on elements that intersect the given parameter element.
 		/// Work happens in an order that should be good for GUI input hit target detection.
 		/// </summary>
-		public void ForeachIntersecting(JElement intersects, ElementEventB run)
+		public void ForeachIntersecting(JElement intersects, ElementEventBool run)
 		{
 			// end is static and shared by all elements, so one such traversal runs at a time. It
 			// is reset here before starting.
 			end = false;
 			Foreach(intersects, run);
 		}
-		private void Foreach(JElement intersects, ElementEventB run)
+		private void Foreach(JElement intersects, ElementEventBool run)
 		{
 			if (!Visible || !Intersects(intersects) || end)
 				return;
@@ -1441,11 +1465,11 @@ namespace prirotra.Interface
 		/// <summary>
 		/// Shortcut method to Adopt()
 		/// </summary>
-		public void Add(JElement e)
+		public void Add(JElement e, int index = -1)
 		{
 			// Together with IEnumerable, Add allows collection initializer syntax such as new
 			// JElement { child1, child2 }.
-			Adopt(e, -1);
+			Adopt(e, index);
 		}
 
 		/// <summary>
