@@ -205,7 +205,7 @@ namespace prirotra
                     w.UpdateValue();
                 sortWatches();
                 sortCounters();
-                if (Visible && Input.LastTextInput.Length > 0)
+                if (Ward.Visible && Input.LastTextInput.Length > 0)
                     InputText = Input.TextInputEdit(InputText, false, Font, null);
                 handleInput();
                 wtUpd.Stop();
@@ -305,7 +305,7 @@ namespace prirotra
             {
                 fpsCounterD++;
                 wtDraw.Start();
-                if (Visible)
+                if (Ward.Visible)
                 {
                     sb.Begin();
                     drawHeight = 0;
