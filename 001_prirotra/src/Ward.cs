@@ -458,10 +458,6 @@ namespace prirotra
         }
         public static void Log(string Msg, bool ignoreDuplicates = false)
         {
-            if (ignoreDuplicates && logDupes.ContainsKey(Msg))
-                return;
-            logDupes[Msg] = true;
-            Logger.Event(Msg, typeof(Ward));
         }
         /// <summary>
         /// Show patterns win over hide patterns: a name that matches any show pattern stays visible
