@@ -134,5 +134,31 @@ namespace Shenzhen.Tests
 			(loaded[3] as MemberFlowBox).Value = new Microsoft.Xna.Framework.Vector2(4, 0);
 			Assert.Equal(9d, add2.Output.GetOutput());
 		}
+
+		static void drag(Point2 from, Point2 to)
+		{
+			Ui.Point(from);
+			Ui.Button(1, true);
+			for (int i = 1; i <= 4; i++)
+				Ui.Point(from + (to - from) * i / 4);
+			Ui.Button(1, false);
+		}
+
+		[Fact]
+		public void FlowViewOpensInAGameAndEditsWithTheMouse()
+		{
+			using var page = new Ui.Page();
+			var view = new FlowView { Size = new Point2(600, 400) };
+			page.Add(view, new Point2(100, 50));
+			var v = box(FlowBoxTypes.VarInt);
+			var add = box(FlowBoxTypes.MathAdd);
+			view.Add(v, new Point2(20, 20));
+			view.Add(add, new Point2(300, 100));
+			Ui.Step(2);
+			drag(v.AbsPosition + new Point2(30, 5), v.AbsPosition + new Point2(80, 45));
+			Assert.Equal(new Point2(70, 60), v.Position);
+			drag(v.Output.ConnectionBox.AbsBounds.Center, add.GetPort("A").ConnectionBox.AbsBounds.Center);
+			Assert.Same(v.Output, add.GetPort("A").GetConnectedPort(0));
+		}
 	}
 }

@@ -93,7 +93,7 @@ namespace prirotra.Interface
 				return Parent.VisibleByParent;
 			}
 		}
-		public bool Collides { get { return Usable || Moveable; } }
+		public bool Collides { get { return Usable || Moveable || OnDropped != null; } }
 		public bool Moveable { get; set; }
 		public bool Moving { get; private set; }
 		public Direction Resizeable { get; set; }
