@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using prirotra;
 using prirotra.InterfaceOld;
 using prirotra.Tools;
@@ -52,6 +53,193 @@ namespace Shenzhen.Tests
 			type.GetProperty("Value").SetValue(picker, new Color(255, 0, 0));
 			var values = picker.Children.OfType<Slider>().Select(s => Math.Round(s.Value, 3)).ToArray();
 			Assert.Equal(new[] { 1d, 0, 0, 0, 1, 0.5 }, values);
+		}
+
+		/// <summary>
+		/// Updates the widget tree under test in every game update, after the game's input, as a
+		/// game using the old family would.
+		/// </summary>
+		class Widgets : GComponent
+		{
+			public static JElement Root;
+			static readonly JPointer pointer = new JPointer();
+			static Widgets added;
+
+			Widgets(GameBase game) : base(game) { }
+
+			public override void Update(GTime gt)
+			{
+				pointer.UpdateState();
+				Root?.Update(pointer);
+			}
+
+			/// <summary>A screen-sized root for a test's widgets.</summary>
+			public static JElement Screen()
+			{
+				if (added == null)
+					TestGame.Instance.GComponents.Add(added = new Widgets(TestGame.Instance));
+				return Root = new JElement { Width = 1280, Height = 720, IsRootObject = true };
+			}
+		}
+
+		static void click(Point2 at)
+		{
+			Ui.Point(at);
+			Ui.Button(1, true);
+			Ui.Button(1, false);
+		}
+
+		[Fact]
+		public void ButtonsSlidersAndScrollbarsTakeTheMouse()
+		{
+			using var page = new Ui.Page();
+			var screen = Widgets.Screen();
+			// The old family's button art is not in the content.
+			Button.DefaultTexturePath = null;
+			int used = 0, changed = 0;
+			var button = new Button { TopLeftRel = new Point2(10, 10), OnUse = () => used++ };
+			var slider = new Slider { TopLeftRel = new Point2(10, 100), Width = 200, Height = 20, OnValueChanged = s => changed++ };
+			var bar = new Scrollbar { TopLeftRel = new Point2(400, 10) };
+			var number = new NumericUpDown { TopLeftRel = new Point2(10, 200) };
+			float scrolled = -1;
+			bar.OnValueChanged = e => scrolled = bar.Value;
+			screen.Add(button);
+			screen.Add(slider);
+			screen.Add(bar);
+			screen.Add(number);
+			number.LoadContent(TestGame.Instance.Content);
+			Ui.Step(2);
+
+			click(button.CenterRel);
+			Assert.Equal(1, used);
+
+			Ui.Point(new Point2(60, 110));
+			Ui.Button(1, true);
+			Ui.Point(new Point2(110, 110));
+			Ui.Button(1, false);
+			Assert.Equal(50f, slider.Value, 0);
+			Assert.True(changed > 0);
+
+			click(new Point2(415, 10 + 270));
+			Assert.Equal(0.9f, scrolled, 2);
+
+			click(new Point2(number.RightRel - 5, 202));
+			Assert.Equal(1f, number.Value);
+		}
+
+		public class Skill { public DayOfWeek Name; public Point2 Cell; }
+
+		[Fact]
+		public void PanelsDragTreeIconsClickAndTheCursorFollows()
+		{
+			using var page = new Ui.Page();
+			var screen = Widgets.Screen();
+			var panel = new Panel(true) { TopLeftRel = new Point2(100, 100), Width = 200, Height = 150 };
+			var cursor = new JCursor();
+			Skill clicked = null;
+			var tree = new ItemTree<DayOfWeek, Skill>(4, new Point2(32, 32), new Point2(8, 8), 1, Color.White, ItemTree<DayOfWeek, Skill>.Type.DownwardHierarchy, false,
+				d => d <= DayOfWeek.Monday ? new Skill { Name = d, Cell = new Point2((int)d, 0) } : null, s => true, s => s.Cell, s => "Textures/char1",
+				null, null, (s, r) => clicked = s, null, s => s.Name == DayOfWeek.Monday ? new System.Collections.Generic.List<DayOfWeek> { DayOfWeek.Sunday } : null) { TopLeftRel = new Point2(500, 100), Width = 200, Height = 240 };
+			screen.Add(panel);
+			screen.Add(tree);
+			screen.Add(cursor);
+			tree.LoadContent(TestGame.Instance.Content);
+			Ui.Step(2);
+
+			Ui.Point(new Point2(150, 120));
+			Assert.Equal(new Point2(150, 120), cursor.TopLeftRel);
+			Ui.Button(1, true);
+			Ui.Point(new Point2(180, 140));
+			Ui.Point(new Point2(190, 160));
+			Ui.Button(1, false);
+			Assert.Equal(new Point2(140, 140), panel.TopLeftRel);
+
+			click(new Point2(500 + 40 + 16, 100 + 16));
+			Assert.Equal(DayOfWeek.Monday, clicked.Name);
+		}
+
+		[Fact]
+		public void TextInputBoxTakesTypedText()
+		{
+			using var page = new Ui.Page();
+			var screen = Widgets.Screen();
+			var box = new TextInputBox { TopLeftRel = new Point2(10, 10), Width = 200 };
+			string entered = null;
+			box.OnEnter = b => entered = b.Text;
+			screen.Add(box);
+			box.LoadContent(TestGame.Instance.Content);
+			click(new Point2(20, 15));
+			Assert.True(box.Focused);
+			TestGame.Instance.Type("Hi there");
+			Ui.Step(2);
+			TestGame.Instance.Type("\r");
+			Ui.Step(2);
+			Assert.Equal("Hi there", entered);
+		}
+
+		[Fact]
+		public void ElementsDrawTheirTexturesSpritesAndText()
+		{
+			var g = TestGame.Instance;
+			Button.DefaultTexturePath = null;
+			var font = g.Content.Load<SpriteFont>(JElement.DefaultFontPath);
+			var label = new Label { TopLeftRel = new Point2(0, 30), Font = font, AlignH = HAlignment.Right };
+			label.TextSet("WWW");
+			var button = new ButtonLabeled { TopLeftRel = new Point2(0, 60), Width = 100, Height = 30, LabelText = "OK" };
+			button.LoadContent(g.Content);
+			var sprites = new TexSpriteElement { TopLeftRel = new Point2(120, 0) };
+			sprites.SetTextureAndClear(Globals.Pixel);
+			sprites.AddSprite(new Vector2(5, 5), new Vector2(10, 10), Color.Lime.ToVector4());
+			var tiles = new TexUVElement { TopLeftRel = new Point2(150, 0) };
+			tiles.SetTextureAndClear(Globals.Pixel);
+			tiles.BuildUVs(new[] { new UVTarget { PositionPixels = new Vector2(0, 30), Size = new Vector2(20, 20), UVSize = Vector2.One } });
+			var path = new Pathway { TopLeftRel = new Point2(200, 0), Color = Color.Yellow };
+			path.LoadContent(g.Content);
+			path.AddPoints(new[] { new Vector2(10, 10), new Vector2(50, 10) });
+			var all = new JElement { new ColoredElement { Width = 20, Height = 20, Color = Color.Blue },
+				new TexElement { TopLeftRel = new Point2(30, 0), Width = 20, Height = 20, Texture = Globals.Pixel, Color = Color.Red },
+				label, button, sprites, tiles, path };
+
+			var pixels = new Color[300 * 100];
+			using (var target = new RenderTarget2D(g.GraphicsDevice, 300, 100))
+			using (var sb = new SpriteBatch(g.GraphicsDevice))
+			{
+				g.GraphicsDevice.SetRenderTarget(target);
+				g.GraphicsDevice.Clear(Color.Black);
+				sb.Begin();
+				all.Draw(sb);
+				sb.End();
+				g.GraphicsDevice.SetRenderTarget(null);
+				target.GetData(pixels);
+			}
+			Func<Rectangle, Color, int> count = (r, c) => Enumerable.Range(0, pixels.Length).Count(i => r.Contains(i % 300, i / 300) && pixels[i] == c);
+			Assert.Equal(400, count(new Rectangle(0, 0, 20, 20), Color.Blue));
+			Assert.Equal(400, count(new Rectangle(30, 0, 20, 20), Color.Red));
+			Assert.Equal(0, count(new Rectangle(0, 30, 30, 18), Color.White));
+			Assert.True(count(new Rectangle(50, 30, 50, 18), Color.White) > 20);
+			Assert.True(count(new Rectangle(35, 60, 30, 30), Color.White) > 10);
+			Assert.Equal(100, count(new Rectangle(125, 5, 10, 10), Color.Lime));
+			Assert.Equal(400, count(new Rectangle(150, 10, 20, 20), Color.White));
+			Assert.True(count(new Rectangle(200, 0, 100, 100), Color.Yellow) >= 30);
+		}
+
+		[Fact]
+		public void BordersTextboxesAndScrollingTextLayOut()
+		{
+			var font = TestGame.Instance.Content.Load<SpriteFont>(JElement.DefaultFontPath);
+			var parent = new JElement { Width = 100, Height = 80 };
+			TexElement top = new TexElement { Width = 10, Height = 10 }, left = new TexElement { Width = 10, Height = 10 },
+				right = new TexElement { Width = 10, Height = 10 }, bottom = new TexElement { Width = 10, Height = 10 };
+			parent.Add(new BorderDecorations(top, left, right, bottom));
+			parent.Draw(null);
+			Assert.Equal(new[] { new Point2(45, 0), new Point2(0, 35), new Point2(90, 35), new Point2(45, 70) }, new[] { top.TopLeftRel, left.TopLeftRel, right.TopLeftRel, bottom.TopLeftRel });
+
+			var box = new Textbox { Width = 80, Font = font, Text = "one two three four five six" };
+			Assert.True(box.Height >= 24);
+			var scrolling = new ScrollingTextbox { Font = font };
+			scrolling.AppendLine("one");
+			scrolling.AppendLine("two");
+			Assert.Equal("one\ntwo\n", scrolling.Children.OfType<TextElement>().Single().Text);
 		}
 	}
 }
