@@ -67,14 +67,6 @@ namespace Shenzhen.Tests
 			return g;
 		}
 
-		internal static void Press(TestGame g, SDL2.SDL.SDL_Keycode key)
-		{
-			g.Key(key, true);
-			g.Step();
-			g.Key(key, false);
-			g.Step();
-		}
-
 		/// <summary>Pixels of the back buffer inside r that match the colour.</summary>
 		internal static int Count(TestGame g, Rectangle r, Func<Color, bool> match)
 		{
@@ -95,21 +87,21 @@ namespace Shenzhen.Tests
 			var speed = Ward.Watch("Keys.speed", 2f, 0, 10, null, true);
 			g.Step();
 			if (!Ward.Visible)
-				Press(g, SDLK_F1);
+				Ui.Key(SDLK_F1);
 			Assert.True(Ward.Visible);
 			TestGame.Instance.Type("fast");
 			g.Step();
 			Assert.Equal("fast", Ward.InputText);
-			Press(g, SDLK_DELETE);
+			Ui.Key(SDLK_DELETE);
 			Assert.Equal("", Ward.InputText);
 
 			g.Key(SDLK_F12, true);
 			for (int i = 0; i < 50 && Ward.xWatch.editIndex != speed.SortedIndex; i++)
-				Press(g, SDLK_DOWN);
+				Ui.Key(SDLK_DOWN);
 			g.Key(SDLK_RIGHT, true);
 			g.Step(3);
 			g.Key(SDLK_RIGHT, false);
-			Press(g, SDLK_F3);
+			Ui.Key(SDLK_F3);
 			g.Key(SDLK_F12, false);
 			g.Step();
 			Assert.Equal(2 * 1.01f * 1.01f * 1.01f, (float)speed, 4);
@@ -118,9 +110,7 @@ namespace Shenzhen.Tests
 			// the name loads the value.
 			dynamic user = g.RegKey.GetType().Assembly.GetType("Microsoft.Win32.Registry").GetField("CurrentUser").GetValue(null);
 			Assert.False(Convert.ToBoolean(user.CreateSubKey(Path.Combine(g.RegKey.Name, "Ward\\")).GetValue("Counters")));
-			g.Key(SDLK_F12, true);
-			Press(g, SDLK_F3);
-			g.Key(SDLK_F12, false);
+			Ui.Key(SDLK_F12, SDLK_F3);
 			Ward.RemoveWatch("Keys.speed");
 			Assert.Equal((float)speed, (float)Ward.Watch("Keys.speed", 2f, 0, 10, null, true), 4);
 			Ward.Visible = false;
@@ -131,11 +121,9 @@ namespace Shenzhen.Tests
 		{
 			var g = Game();
 			if (!Ward.Visible)
-				Press(g, SDLK_F1);
+				Ui.Key(SDLK_F1);
 			// Shift+F1 clears the watches, which would push the later sections off the screen.
-			g.Key(SDLK_LSHIFT, true);
-			Press(g, SDLK_F1);
-			g.Key(SDLK_LSHIFT, false);
+			Ui.Key(SDLK_LSHIFT, SDLK_F1);
 			Ward.SetGraph("Test graph", 10, 40, 30, false, Color.Black);
 			Ward.CreateTimer("Test graph", "red", Color.Red).LatestTime = 5;
 			// A box 20 pixels wide round a point of the screen away from the game's menu.
