@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -36,7 +37,8 @@ namespace Shenzhen.Tests
 		[Fact]
 		public void ButtonToggleFlipsItsWatch()
 		{
-			Button.Initialize("Software/prirotra-tests/Buttons");
+			// The game's registry folder is the test run's, not the user's.
+			Button.Initialize(Path.Combine(TestGame.Instance.RegKey.Name, "Buttons"));
 			var watch = Ward.Watch("Options.Sound", true);
 			var toggle = new ButtonToggle(watch);
 			Assert.Equal("Sound: true", toggle.Children.OfType<Label>().Last().Text);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using prirotra;
 using prirotra.Tools;
@@ -52,14 +51,14 @@ namespace Shenzhen.Tests
 			var pos = (Ward.xWatchVector2)Ward.WatchVariable("O", o, "Pos");
 			pos.EditAdd();
 			Assert.Equal(new Vector2(1.003f, 2.003f), o.Pos);
-			// Types without their own watch show as text.
 			o.Cell = new Point(3, 4);
 			Assert.Equal(o.Cell, ((Ward.xWatchPoint)Ward.WatchVariable("O", o, "Cell")).Value);
 		}
+
 		static Ward.Component ward;
 
 		/// <summary>The shared game with the Ward overlay added once.</summary>
-		internal static TestGame Game()
+		static TestGame Game()
 		{
 			var g = TestGame.Instance;
 			if (ward == null)
@@ -68,7 +67,7 @@ namespace Shenzhen.Tests
 		}
 
 		/// <summary>Pixels of the back buffer inside r that match the colour.</summary>
-		internal static int Count(TestGame g, Rectangle r, Func<Color, bool> match)
+		static int Count(TestGame g, Rectangle r, Func<Color, bool> match)
 		{
 			var data = new Color[g.GraphicsDevice.PresentationParameters.BackBufferWidth * g.GraphicsDevice.PresentationParameters.BackBufferHeight];
 			g.GraphicsDevice.GetBackBufferData(data);
