@@ -51,12 +51,13 @@ namespace prirotra.Tools
 
         public Vector3 Size { get { return Max - Min; } }
         /// <summary>
-        /// Middle of the bottom face (lowest Y); setting it moves the box and keeps its size.
+        /// Middle of the bottom face (lowest Z: the engine's 3D up is Z, as Camera3D's view says);
+        /// setting it moves the box and keeps its size.
         /// </summary>
         public Vector3 CenterBottom
         {
-            get { return new Vector3((Min.X + Max.X) / 2f, Min.Y, (Min.Z + Max.Z) / 2f); }
-            set { Vector3 size = Size; Min = value - new Vector3(size.X / 2f, 0, size.Z / 2f); Max = Min + size; }
+            get { return new Vector3((Min.X + Max.X) / 2f, (Min.Y + Max.Y) / 2f, Min.Z); }
+            set { Vector3 size = Size; Min = value - new Vector3(size.X / 2f, size.Y / 2f, 0); Max = Min + size; }
         }
 
         public bool Contains(Vector3 point)
