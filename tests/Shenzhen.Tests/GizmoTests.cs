@@ -1,0 +1,76 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using prirotra.Game3D;
+using prirotra.Tools;
+using SDL2;
+using Xunit;
+
+namespace Shenzhen.Tests
+{
+	public class GizmoTests
+	{
+		[Fact]
+		public void DraggingAHandleMovesTheObjectAndCtrlZUndoesIt()
+		{
+			var game = TestGame.Instance;
+			var gd = game.GraphicsDevice;
+			var cam = new Camera3D { Aspect = gd.Viewport.AspectRatio };
+			var eye = new Vector3(0, -4, 3);
+			cam.LookAt(Vector3.Zero, eye);
+			Matrix view = cam.GetView(), proj = cam.GetProjection();
+			Vector3 objPos = Vector3.Zero;
+			Matrix objRot = Matrix.Identity;
+			int reported = 0;
+			var gizmo = new TransformGizmo(gd)
+			{
+				Enabled = true,
+				CheckSelection = () => "box",
+				ObjGetPos = o => objPos,
+				ObjSetPos = (o, p) => objPos = p,
+				ObjGetRot = o => objRot,
+				ObjSetRot = (o, r) => objRot = r,
+			};
+			gizmo.OnTransformation += (o, from, to, start, end) => reported++;
+			gizmo.LoadContent(game.Content);
+			Action frame = () => { game.Step(); gizmo.UpdateAndDraw(ref view, ref proj, cam); };
+
+			// A click away from the handles selects the object.
+			Ui.Point(new Point2(100, 100));
+			frame();
+			Ui.Button(1, true);
+			frame();
+			Ui.Button(1, false);
+			frame();
+			Assert.Equal("box", gizmo.SelectedObject);
+
+			// The gizmo is drawn .6 in front of the camera toward the object: the X arrow runs right.
+			var onX = gd.Viewport.Project(eye * .88f + new Vector3(.1f, 0, 0), proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
+			var start = new Point2((int)onX.X, (int)onX.Y);
+			Ui.Point(start);
+			frame();
+			Assert.Equal(TransformMode.MoveX, gizmo.Mode);
+			Ui.Button(1, true);
+			frame();
+			Ui.Point(start + new Point2(50, 0));
+			frame();
+			Ui.Button(1, false);
+			frame();
+			// 100 pixels of drag are one unit.
+			Assert.Equal(new Vector3(.5f, 0, 0), objPos);
+			Assert.Equal(1, reported);
+
+			// Ctrl+Z and Ctrl+X go through the game's undo hotkeys.
+			foreach (var (key, expected) in new[] { (SDL.SDL_Keycode.SDLK_z, Vector3.Zero), (SDL.SDL_Keycode.SDLK_x, new Vector3(.5f, 0, 0)) })
+			{
+				game.Key(SDL.SDL_Keycode.SDLK_LCTRL, true);
+				game.Key(key, true);
+				game.Step();
+				game.Key(key, false);
+				game.Key(SDL.SDL_Keycode.SDLK_LCTRL, false);
+				game.Step();
+				Assert.Equal(expected, objPos);
+			}
+		}
+	}
+}
