@@ -16,10 +16,30 @@ namespace Shenzhen.Tests
 	/// <summary>
 	/// The game's jobs, played on the shared test host (which is the game) with keyboard events.
 	/// </summary>
-	public class GameFlowTests
+	public class GameFlowTests : IDisposable
 	{
 		static TestGame G => TestGame.Instance;
 		static World W => G.World;
+
+		readonly bool hud = G.Frames.Default.Interface.Visible;
+		readonly string name = Profile.GetName(0);
+		readonly Control focus = Control.FocusedControl;
+		readonly Vector2 camera = G.Frames.Default.Camera2D.Position;
+		readonly float zoom = G.Frames.Default.Camera2D.Zoom;
+
+		/// <summary>Leaves the shared game as the test found it: menu at its root, no round, not paused.</summary>
+		public void Dispose()
+		{
+			ToMenu();
+			Master.Unpause();
+			Profile.SetName(name, 0);
+			G.DefaultMenu.OfType<TextBox>().Single().SetText(name);
+			focus?.Focus();
+			G.Frames.Default.Interface.Visible = hud;
+			G.Frames.Default.Camera2D.Position = camera;
+			G.Frames.Default.Camera2D.Zoom = zoom;
+			Run();
+		}
 
 		/// <summary>Runs frames without drawing them (the jobs only need the updates).</summary>
 		static void Run(int frames = 1)

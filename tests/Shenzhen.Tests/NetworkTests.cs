@@ -27,7 +27,7 @@ namespace Shenzhen.Tests
 			if (up)
 			{
 				StandIn = new GameServer.StandIn();
-				StandIn.Start(0);
+				WithoutSyncContext(() => StandIn.Start(0));
 				port = StandIn.Port;
 			}
 			WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{port}");
@@ -35,8 +35,26 @@ namespace Shenzhen.Tests
 
 		public void Dispose()
 		{
-			StandIn?.Stop();
+			WithoutSyncContext(() => StandIn?.Stop());
 			WebRequest.DefaultWebProxy = previous;
+		}
+
+		/// <summary>
+		/// The server's own awaits would post to xunit's context of the test; one still running when
+		/// the test returns makes xunit go on with the next tests on another thread, away from the game's GL thread.
+		/// </summary>
+		static void WithoutSyncContext(Action action)
+		{
+			var context = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(null);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(context);
+			}
 		}
 #pragma warning restore SYSLIB0014
 
