@@ -32,11 +32,15 @@ namespace Shenzhen.Tests
 
 		/// <summary>
 		/// A page of the game's menu (its submenu "ui", shown) for a test's controls; disposing it
-		/// removes it and goes back to the menu's first page.
+		/// removes it and goes back to the menu's first page, with the game's 2D camera (which the
+		/// mouse wheel zooms) where it was.
 		/// </summary>
 		public sealed class Page : Control, IDisposable
 		{
 			readonly bool visible;
+			static prirotra.Game2D.Camera2D Camera => TestGame.Instance.Frames.Default.Camera2D;
+			readonly Vector2 position = Camera.Position;
+			readonly float zoom = Camera.Zoom;
 
 			public Page()
 			{
@@ -55,6 +59,8 @@ namespace Shenzhen.Tests
 				menu.Remove(this);
 				menu.MoveToMenu();
 				menu.Visible = visible;
+				Camera.Position = position;
+				Camera.Zoom = zoom;
 			}
 		}
 
@@ -64,8 +70,7 @@ namespace Shenzhen.Tests
 		{
 			var p = TestGame.Instance.Frames.Main.TransformViewportToScreen(at);
 			Mouse.SetPosition((int)p.X, (int)p.Y);
-			// The pointer takes the position a frame after it reads it.
-			Step(2);
+			Step();
 		}
 
 		/// <summary>
@@ -117,6 +122,12 @@ namespace Shenzhen.Tests
 			Ui.Key(SDLK_RIGHT);
 			Ui.Key(SDLK_RETURN);
 			Assert.Equal("ab", used);
+			// A press in the same frame as the move lands where the mouse now is.
+			var at = TestGame.Instance.Frames.Main.TransformViewportToScreen((Point2)b.AbsBounds.Center);
+			Mouse.SetPosition((int)at.X, (int)at.Y);
+			Ui.Button(1, true);
+			Ui.Button(1, false);
+			Assert.Equal("abb", used);
 		}
 
 		[Fact]

@@ -51,14 +51,14 @@ namespace prirotra.Interface
 
             Ward.Watch("IsOnInterfce", OnInterface.ToString(), false);
             
+            mouselast = mouse;
+            mouse = Mouse.GetState();
             // VERY IMPORTANT, tie this mouse directly to root
             vec = Root.Game.Frames.Main.TransformScreenToViewport(new Vector2(mouse.X, mouse.Y));
             X = (int)vec.X;
             Y = (int)vec.Y;
             Position = new Point(X, Y);
 
-            mouselast = mouse;
-            mouse = Mouse.GetState();
             // SETS OnInterface
             if (OnInterface = (Screen.Game.IsActive && (UsedBy != null || Root.CheckCollision(Position))))
             {
