@@ -218,8 +218,7 @@ namespace Shenzhen.Tests
 			Assert.Equal(400, count(new Rectangle(0, 0, 20, 20), Color.Blue));
 			Assert.Equal(400, count(new Rectangle(30, 0, 20, 20), Color.Red));
 			Assert.Equal(0, count(new Rectangle(0, 30, 30, 18), Color.White));
-			// Text is drawn white and smoothed at its edges: its bright pixels are counted.
-			Func<Rectangle, int> bright = r => Enumerable.Range(0, pixels.Length).Count(i => r.Contains(i % 300, i / 300) && pixels[i].R > 128 && pixels[i].G > 128 && pixels[i].B > 128);
+			Func<Rectangle, int> bright = r => Enumerable.Range(0, pixels.Length).Count(i => r.Contains(i % 300, i / 300) && Ui.Bright(pixels[i]));
 			Assert.True(bright(new Rectangle(50, 30, 50, 18)) > 20);
 			Assert.True(bright(new Rectangle(35, 60, 30, 30)) > 10);
 			Assert.Equal(100, count(new Rectangle(125, 5, 10, 10), Color.Lime));

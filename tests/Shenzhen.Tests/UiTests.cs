@@ -100,6 +100,9 @@ namespace Shenzhen.Tests
 			Step();
 		}
 
+		/// <summary>Text is drawn white and smoothed at its edges: its bright pixels.</summary>
+		public static bool Bright(Color c) => c.R > 128 && c.G > 128 && c.B > 128;
+
 		public static TextControl Find(Control parent, string text)
 		{
 			return parent.OfType<TextControl>().First(t => t.Text == text);

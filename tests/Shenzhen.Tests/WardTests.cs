@@ -67,9 +67,6 @@ namespace Shenzhen.Tests
 		}
 
 		/// <summary>Pixels of the back buffer inside r that match the colour.</summary>
-		/// <summary>Text is drawn white and smoothed at its edges: its bright pixels.</summary>
-		static bool Bright(Color c) => c.R > 128 && c.G > 128 && c.B > 128;
-
 		static int Count(TestGame g, Rectangle r, Func<Color, bool> match)
 		{
 			var data = new Color[g.GraphicsDevice.PresentationParameters.BackBufferWidth * g.GraphicsDevice.PresentationParameters.BackBufferHeight];
@@ -139,18 +136,18 @@ namespace Shenzhen.Tests
 			Ward.Object("Test line", Vector3.Transform(new Vector3(5, -4, -10), eye), Vector3.Transform(new Vector3(10, -4, -10), eye), Color.Magenta);
 			var overlay = new Rectangle(0, 0, 600, 720);
 			g.Step();
-			int before = Count(g, overlay, Bright);
+			int before = Count(g, overlay, Ui.Bright);
 			Ward.Count("WWWWWWWWWWWWWWWWWWWW");
 			g.Step();
-			Assert.True(Count(g, overlay, Bright) > before + 200);
+			Assert.True(Count(g, overlay, Ui.Bright) > before + 200);
 			var log = new Rectangle(880, 0, 400, 60);
 			Logger.DrawCount = 0;
 			g.Step();
-			int header = Count(g, log, Bright);
+			int header = Count(g, log, Ui.Bright);
 			Logger.DrawCount = 1;
 			Logger.Event("A logged line");
 			g.Step(2);
-			Assert.True(Count(g, log, Bright) > header);
+			Assert.True(Count(g, log, Ui.Bright) > header);
 			// The graph column is drawn left of its text.
 			Assert.True(Count(g, new Rectangle(5, 0, 40, 720), c => c == Color.Red) > 0);
 			Assert.Equal(256, Count(g, new Rectangle((int)centre.X - 8, (int)centre.Y - 8, 16, 16), c => c == Color.Lime));
