@@ -319,6 +319,36 @@ namespace Shenzhen.Tests
 		}
 
 		[Fact]
+		public void JoinIPWithABadOrEmptyAddressSaysSoAndStaysOnTheJoinPage()
+		{
+			using var page = new Ui.Page();
+			var guest = new NetworkInstanceControl(App, (ushort)Services.FreePort());
+			page.Add(guest, LayoutPositioning.TopLeft);
+			guest.MoveToMenu("join");
+			// The message box opens on the first page of the menu, as popups do.
+			var menu = page.Root;
+			menu.MoveToMenu();
+			try
+			{
+				foreach (var address in new[] { "no.such.host.invalid", "" })
+				{
+					field<TextBox>(guest, "txtJoinIP").SetText(address);
+					use(guest, "Join IP");
+					Assert.Equal("join", guest.CurrentSubmenu);
+					Assert.Equal(NetworkInstanceStatus.NotStarted, guest.Instance.Status);
+					var box = menu[0];
+					Ui.Find(box, "Invalid IP adress!");
+					Ui.Click(Ui.Find(box, "Ok"));
+					Assert.DoesNotContain(box, menu);
+				}
+			}
+			finally
+			{
+				guest.Instance.Shutdown();
+			}
+		}
+
+		[Fact]
 		public void MetricsReachTheServiceAndComeBack()
 		{
 			var log = new System.Collections.Generic.List<string>();

@@ -39,7 +39,7 @@ namespace prirotra.Network
             // characters change the request.
             var str = $"{ServerURL}?game={GameName}&name={name}&value={value}&event={(saveEvent?"1" : "0")}";
 
-            if (data != null)
+            if (data != null && saveEvent)
                 str += "&data=" + data;
 
             if (user != null)

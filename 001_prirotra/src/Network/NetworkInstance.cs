@@ -171,7 +171,10 @@ namespace prirotra.Network
 
         public bool JoinGame(string ipOrHostname, int port = -1)
         {
-            JoinGame(NetUtility.Resolve(ipOrHostname), port);
+            IPAddress ip = string.IsNullOrWhiteSpace(ipOrHostname) ? null : NetUtility.Resolve(ipOrHostname);
+            if (ip == null)
+                return false;
+            JoinGame(ip, port);
             return true;
         }
 

@@ -35,8 +35,7 @@ namespace prirotra.Tools
         }
 
         /// <summary>
-        /// Every parse failure is rethrown as an exception instead of returning false, so a false
-        /// result never comes back. A null str also ends up as that exception.
+        /// Returns false when str (or a null str) does not parse as an address with an optional port.
         /// </summary>
         public static bool TryParseIPEndPoint(this string str, out IPEndPoint ip, int defaultPort = 0)
         {
@@ -59,14 +58,15 @@ namespace prirotra.Tools
                 if (!int.TryParse(stringarray[1], out port))
                     throw new Exception("Error parsing port part of string");
 
-                // A port outside 0-65535 makes the IPEndPoint constructor throw, which is then
-                // wrapped by the catch.
+                // A port outside 0-65535 makes the IPEndPoint constructor throw, which the catch
+                // turns into false.
                 ip = new IPEndPoint(ADDRESS, port);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                throw new Exception("The string was not in the correct format: " + e);
+                ip = null;
+                return false;
             }
         }
 
