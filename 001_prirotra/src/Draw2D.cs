@@ -243,7 +243,7 @@ namespace prirotra
 			{
 				// Border copies are drawn before the text so that, in submission order, the text
 				// covers them.
-				sb.DrawString(font, text, position + Directions.ToVector(Directions.FromIndex(i), 0.7f), borderColor);
+				sb.DrawString(font, text, position + Directions.ToVector(Directions.FromIndex(i * 2), 0.7f), borderColor);
 			}
 			sb.DrawString(font, text, position, textColor);
 		}

@@ -41,7 +41,17 @@ namespace prirotra
 			}
 			else if (type == OgmoLayer.Types.TrimmedBitstring)
 			{
-				throw new NotImplementedException();
+				// Trailing empty cells and rows are left out, so the size comes from the level.
+				var rows = node.InnerText.Split( '\n' );
+
+				Grid = new bool[Width, Height];
+				for (int row = 0; row < rows.Length; row++)
+				{
+					for (int col = 0; col < rows[row].Length; col++)
+					{
+						Grid[col, row] = (rows[row][col] == '1');
+					}
+				}
 			}
 			else if (type == OgmoLayer.Types.Rectangles || type == OgmoLayer.Types.GridRectangles)
 			{
@@ -93,9 +103,51 @@ namespace prirotra
 
 
 
+		/// <summary>
+		/// Tests the box moved by velocity against each solid cell and clips velocity on the axis
+		/// of least penetration, as GridRectLayer does for its rects.
+		/// </summary>
 		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
 		{
-			throw new NotImplementedException( "Grid collision not implented yet" );
+			var aabb = new AABB( position, size );
+			var finalaabb = new AABB( aabb.X + velocity.X, aabb.Y + velocity.Y, aabb.Width, aabb.Height );
+
+			bool collided = false;
+			for (int x = 0; x < Grid.GetLength( 0 ); x++)
+			{
+				for (int y = 0; y < Grid.GetLength( 1 ); y++)
+				{
+					var r = new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
+					if (Grid[x, y] && finalaabb.Intersects( r ))
+					{
+						collided = true;
+
+						float dBottom = finalaabb.Bottom - r.Top;
+						float dTop = r.Bottom - finalaabb.Top;
+						float dLeft = r.Right - finalaabb.Left;
+						float dRight = finalaabb.Right - r.Left;
+
+						if (dBottom < dTop && dBottom < dRight && dBottom < dLeft)
+						{
+							velocity.Y = r.Top - aabb.Bottom;
+						}
+						else if (dLeft < dTop && dLeft < dRight)
+						{
+							velocity.X = r.Right - aabb.Left;
+						}
+						else if (dRight < dTop)
+						{
+							velocity.X = r.Left - aabb.Right;
+						}
+						else
+						{
+							velocity.Y = r.Bottom - aabb.Y;
+						}
+					}
+				}
+			}
+
+			return collided;
 		}
 	}
 }

@@ -179,22 +179,22 @@ namespace prirotra
 		{
 			system.Add( new physBox( Width + thickness * 2, thickness, 1 )
 			{
-				Position = new Vector2( -thickness, -thickness )
+				Position = new Vector2( -thickness, -thickness ), IsStatic = true
 			} );
 
 			system.Add( new physBox( Width + thickness * 2, thickness, 1 )
 			{
-				Position = new Vector2( -thickness, Height )
+				Position = new Vector2( -thickness, Height ), IsStatic = true
 			} );
 
 			system.Add( new physBox( thickness, Height, 1 )
 			{
-				Position = new Vector2( -thickness, 0 )
+				Position = new Vector2( -thickness, 0 ), IsStatic = true
 			} );
 
 			system.Add( new physBox( thickness, Height, 1 )
 			{
-				Position = new Vector2( Width, 0 )
+				Position = new Vector2( Width, 0 ), IsStatic = true
 			} );
 		}
 	}

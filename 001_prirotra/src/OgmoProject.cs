@@ -66,9 +66,9 @@ namespace prirotra
 				// TextureBaseDir is joined by plain concatenation, so it needs its own trailing
 				// separator. For example, "Textures/" and "gfx/tiles.png" load "Textures/tiles".
 				Texture = content.Load<Texture2D>( Project.TextureBaseDir + name );
-				// Integer division drops partial tiles and ignores TileSep. A 100x64 texture with
+				// Integer division drops partial tiles; tiles are TileSep apart. A 100x64 texture with
 				// 16x16 tiles gives 6x4, and a zero TileSize throws.
-				TileCount = new Point( Texture.Width / TileSize.X, Texture.Height / TileSize.Y );
+				TileCount = new Point( (Texture.Width + TileSep) / (TileSize.X + TileSep), (Texture.Height + TileSep) / (TileSize.Y + TileSep) );
 			}
 		}
 		public class EntityDefinition

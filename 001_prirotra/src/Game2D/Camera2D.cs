@@ -272,7 +272,7 @@ namespace prirotra.Game2D
                     if (dir != Vector2.Zero)
                         targetPos = Position + dir * 30 * (1f / zoom) * MoveMultiplier;
                     var movePos = Vectors.Inertia(Position, targetPos, ControlInertia);
-                    if (Math.Abs(movePos.X) + Math.Abs(movePos.Y) > 1)
+                    if (Math.Abs(movePos.X - Position.X) + Math.Abs(movePos.Y - Position.Y) > 1)
                     {
                         // Manual movement cancels all queued animations.
                         ClearAnimation();
@@ -329,7 +329,7 @@ namespace prirotra.Game2D
                 {
                     var gamepad = GamePad.GetState(PlayerIndex.One);
                     var zoomSpeed = gamepad.Triggers.Right*0.05f + gamepad.Triggers.Left*-0.05f;
-                    if (zoomSpeed > 0)
+                    if (zoomSpeed != 0)
                     {
                         setZoom(targetZoom*(1 + zoomSpeed));
                     }
@@ -339,7 +339,7 @@ namespace prirotra.Game2D
                     {
                         targetPos = Position + controlpos * 30 * (1f / zoom) * MoveMultiplier;
                         var movePos = Vectors.Inertia(Position, targetPos, ControlInertia);
-                        if (Math.Abs(movePos.X) + Math.Abs(movePos.Y) > 1)
+                        if (Math.Abs(movePos.X - Position.X) + Math.Abs(movePos.Y - Position.Y) > 1)
                         {
                             ClearAnimation();
                             Position = movePos;
@@ -410,7 +410,7 @@ namespace prirotra.Game2D
 
 			// Y
 			if (gameSize.Y < Max.Y - Min.Y)
-				adjustPosition.Y = (gameSize.Y - gameSize.Y / 2);
+				adjustPosition.Y = gameMin.Y + gameSize.Y / 2;
 			else
 			{
 				// The view fits on this axis, so it is shifted back by the amount of overshoot.
@@ -421,7 +421,7 @@ namespace prirotra.Game2D
 
 			// X
 			if (gameSize.X < Max.X - Min.X)
-				adjustPosition.X = (gameSize.X - gameSize.X / 2);
+				adjustPosition.X = gameMin.X + gameSize.X / 2;
 			else
 			{
 				if (Min.X < gameMin.X) adjustPosition.X += gameMin.X - Min.X;
@@ -543,6 +543,8 @@ namespace prirotra.Game2D
 					EndTime = StartTime + TimeSpan.FromMilliseconds(timeMS);
 					StartPos = Camera.Position;
 					StartZoom = Camera.Zoom;
+					if (Type == AnimationType.Wait)
+						TargetPos = StartPos;
 					Started = true;
 				}
 
@@ -685,8 +687,6 @@ namespace prirotra.Game2D
 
         public void QueAnimationWait( int waitMs )
         {
-            // TargetPos is the position at queue time. When the wait finishes, tryFinish sets
-            // Position back to it.
             AnimationQue.Add( new Animation( this, Position, -1, AnimationType.Wait, AnimationMode.Time, 0, waitMs ) );
         }
 	}

@@ -53,7 +53,7 @@ namespace prirotra.Game2D
         public void Duck()
         {
             if (IsDucking) return;
-            Vector2 change = new Vector2(0, SizeChange);
+            Vector2 change = new Vector2(0, -SizeChange);
             IsDucking = true;
             pBox.Size = pBox.Size + change;
             // Moving the position back by the same amount keeps the box's bottom edge in place
@@ -68,7 +68,7 @@ namespace prirotra.Game2D
         public void Unduck()
         {
             if (!IsDucking) return;
-            Vector2 change = new Vector2(0, SizeChange);
+            Vector2 change = new Vector2(0, -SizeChange);
             IsDucking = false;
             pBox.Size = pBox.Size - change;
             // Reverses Duck exactly, so SizeChange must not change while ducking or the box

@@ -152,6 +152,9 @@ namespace prirotra.Game2D
             // maximum below the minimum.
             p.LifeTime = Rnd.Float(LifeTimeMin, Math.Max(LifeTimeMin, LifeTimeMax));
             p.Rotation = 0;
+            p.Velocity = Vector2.Zero;
+            p.Scale = Vector2.One;
+            p.Origin = null;
             p.Color = Color;
             // When TexSources is set it takes priority over TexSource.
             if (TexSources == null) p.TexSource = TexSource;

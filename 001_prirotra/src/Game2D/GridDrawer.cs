@@ -24,6 +24,7 @@ namespace prirotra.Game2D
 
         private tile[ , ] drawCache;
         private int lastCacheUpdateIndex;
+        private bool lastPadBounds;
         
         public float Scale { get; set; } = 1f;
         public Color Color { get; set; } = Color.White;
@@ -65,6 +66,7 @@ namespace prirotra.Game2D
             // The change index is recorded first, so Preframe sees the cache as current until the
             // grid changes again.
             lastCacheUpdateIndex = grid.ChangeIndex;
+            lastPadBounds = padBounds;
 
             if (drawCache == null || drawCache.GetLength(0) != grid.GridWidth || drawCache.GetLength(1) != grid.GridHeight)
             {
@@ -126,11 +128,11 @@ namespace prirotra.Game2D
 
         public override void Preframe(GTime gt)
         {
-            // The cache is rebuilt lazily, only when the grid reports a change. That rebuild never
-            // pads the bounds.
+            // The cache is rebuilt lazily, only when the grid reports a change. That rebuild keeps
+            // the padBounds of the last UpdateCache.
             if (lastCacheUpdateIndex != grid.ChangeIndex)
             {
-                UpdateCache();
+                UpdateCache(lastPadBounds);
             }
             base.Preframe(gt);
         }
@@ -169,7 +171,7 @@ namespace prirotra.Game2D
                     for (int y = viewTopLeft.Y; y < viewBottomRight.Y; y++)
                     {
                         if (drawCache[x, y] != null)
-                            drawCache[x, y].Draw(sb, TexTile, TexPadding, ref color, ref scale, ref depth2, ref depth);
+                            drawCache[x, y].Draw(sb, TexTile, TexPadding, ref color, ref scale, ref depth, ref depth2);
                     }
                 }
             }

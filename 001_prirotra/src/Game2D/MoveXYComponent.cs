@@ -61,13 +61,13 @@ namespace prirotra.Game2D
             // Zero acceleration means reach MaxSpeed in a single frame.
             float acceleration = Acceleration == 0 ? MaxSpeed : Acceleration;
 
+            // Input is limited to length 1 so a diagonal cannot exceed MaxSpeed.
+            if (move.LengthSquared() > 1) move.Normalize();
             // Calc vel
             LastMoveDirection = move;
             // Speed grows by input length, so a partial stick push accelerates more slowly.
             float len = move.Length();
             CurrentSpeed = MathHelper.Clamp(CurrentSpeed + len * acceleration * SpeedMultiplier, -MaxSpeed * SpeedMultiplier, MaxSpeed * SpeedMultiplier);
-            // Velocity is the unnormalized input times speed, so a diagonal input longer than 1
-            // can exceed MaxSpeed.
             parent.Velocity = CurrentSpeed * LastMoveDirection;
             moved = true;
         }
@@ -87,9 +87,7 @@ namespace prirotra.Game2D
                 if (Sound != null)
                 {
                     float rate = FootstepSoundRate / SpeedMultiplier;
-                    // Only horizontal velocity advances footsteps, so purely vertical movement
-                    // plays no step sounds.
-                    foot += Math.Abs(parent.Velocity.X / MaxSpeed);
+                    foot += parent.Velocity.Length() / MaxSpeed;
                     if (foot >= rate)
                     {
                         foot -= rate;

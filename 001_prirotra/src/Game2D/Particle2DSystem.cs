@@ -34,8 +34,6 @@ namespace prirotra.Game2D
         public List<Emitter2D> Emitters = new List<Emitter2D>();
         /// <summary>
         /// Finished particles move into the pool and are reused by TrySpawnParticle.
-        /// InitializeParticle does not reset Velocity, Scale or Origin. A reused particle keeps
-        /// those from its last life unless OnInitializeParticle sets them.
         /// </summary>
         List<Particle2D> particles = new List<Particle2D>(); // active particles
         Stack<Particle2D> pool = new Stack<Particle2D>(); // placeholder particles

@@ -12,7 +12,7 @@ namespace prirotra.Game2D
         private float fps = 30;
         private float timePerFrame = 1000f / 30;
 
-        private float currentTimePerFrame = 1f; // used to apply the speed modifier 
+        private float speed = 1f; // used to apply the speed modifier 
 
         public string Name { get; private set; }
         public Rectangle[] Frames { get; private set; }
@@ -58,7 +58,7 @@ namespace prirotra.Game2D
         {
             if (Playing)
             {
-                FrameTime += ((float)gt.ElapsedSec * 1000);
+                FrameTime += ((float)gt.ElapsedSec * 1000 * speed);
                 if (FrameTime >= timePerFrame)
                 {
                     // Leftover time carries over into the next frame, but at most one frame
@@ -90,16 +90,7 @@ namespace prirotra.Game2D
 
         public void Play(float speed = 1, int startOnFrame = 0)
         {
-            // Speed 0 would divide by zero, so the time per frame is set to the largest float
-            // instead. currentTimePerFrame is not read anywhere in Update.
-            if (speed == 0)
-            {
-                currentTimePerFrame = float.MaxValue;
-            }
-            else
-            {
-                currentTimePerFrame = (1 / speed) * timePerFrame;
-            }
+            this.speed = speed;
             // startOnFrame is not checked against Frames.Length, so a value out of range throws
             // when Active is read.
             ActiveIndex = startOnFrame;

@@ -31,7 +31,7 @@ namespace prirotra.Game2D
 
         public override void Preframe(GTime gt)
         {
-            
+            SquashX = SquashY = 0;
             base.Preframe(gt);
         }
 
@@ -60,6 +60,7 @@ namespace prirotra.Game2D
         public void Squash(bool horizontal = true)
         {
             // The sound is skipped while the game window is inactive; OnSquashed still fires.
+            if (horizontal) SquashX = SquashTime; else SquashY = SquashTime;
             if (Screen.Game.IsActive) Audio.Play("deny1", 200);
             if (OnSquashed != null) OnSquashed(horizontal);
         }

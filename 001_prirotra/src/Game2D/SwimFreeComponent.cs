@@ -75,14 +75,6 @@ namespace prirotra.Game2D
 
         public override void Preframe(GTime gt)
         {
-            // These values overwrite the constructor arguments every frame, so setting the
-            // properties has no lasting effect.
-            MaxSpeed = 0.08f;
-            Acceleration = 0.006f;
-            Damping = 0.015f;
-            SwimBoost = 0.5f;
-            SwimTime = 30;
-            Gravity = -0.01f;
             // World gravity is off while in water; this component applies its own Gravity below.
             parent.IgnoreGravity = IsInWater;
             if (lastInput.X == 0 && speed.X != 0)
@@ -113,14 +105,12 @@ namespace prirotra.Game2D
                     if (lastInput != Vector2.Zero) Move(lastInput);
                 }
                 // CurrentSwim is a cooldown; a stroke is only possible once it reaches zero.
-                if (CurrentSwim == 0f)
+                if (CurrentSwim <= 0f)
                 {
                     // SwimPressed must be set, since it is called without a null check.
                     if (SwimPressed())
                     {
                         if (SoundSwim != null) Audio.Play(SoundSwim());
-                        // Counting down by ElapsedFraction may step past zero, so this only equals
-                        // zero again if the steps land on it exactly.
                         CurrentSwim = SwimTime;
                         Vector2 dir;
                         // If not moving, swim in last move direction
@@ -177,13 +167,9 @@ namespace prirotra.Game2D
             }
 
             speed = ClampV2(speed + move * Acceleration * SpeedMultiplier, -MaxSpeed * SpeedMultiplier, MaxSpeed * SpeedMultiplier);
-            // Any input without a positive X, including pure vertical, counts as facing left.
-            LastMoveRight = move.X > 0;
+            if (move.X != 0) LastMoveRight = move.X > 0;
             if (SoundMove != null)
             {
-                // Overwrites SoundMoveRate, so its setter and default of 15 have no effect once
-                // moving with a sound set.
-                SoundMoveRate = 30f;
                 // Sounds play by accumulated Manhattan input length, e.g. input (1, 1) adds 2,
                 // giving a sound every 15 frames at rate 30.
                 moveSound += Vectors.Manhattan(move);
