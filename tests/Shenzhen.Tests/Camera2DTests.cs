@@ -23,21 +23,36 @@ namespace Shenzhen.Tests
 			var world = new Vector2(40, -20);
 			Assert.True(Vector2.Distance(world, camera.FromScreenspace(camera.FromWorldspace(world))) < 0.01f);
 
+			// a wait after a move holds the moved-to place
 			camera.QueAnimationLinear(new Vector2(115, 100), 150);
-			camera.QueAnimationInstant(Vector2.Zero, 1);
+			camera.QueAnimationWait(30);
 			var gt = PhysicsTests.Frame();
 			var clock = Stopwatch.StartNew();
 			bool between = false;
-			while (camera.AnimationQue.Count > 0 && clock.ElapsedMilliseconds < 3000)
+			void run()
 			{
-				camera.Update(gt);
-				between |= camera.Position.Y > 10 && camera.Position.Y < 90;
-				Thread.Sleep(10);
+				while (camera.AnimationQue.Count > 0 && clock.ElapsedMilliseconds < 3000)
+				{
+					camera.Update(gt);
+					between |= camera.Position.Y > 10 && camera.Position.Y < 90;
+					Thread.Sleep(10);
+				}
 			}
+			run();
 			Assert.True(between);
+			Assert.Equal(new Vector2(115, 100), camera.Position);
+
+			// with arrow keys on and none held, a queued move away from the origin still runs
+			camera.ControlByArrows = true;
+			camera.QueAnimationLinear(Vector2.Zero, 100, 1);
+			run();
 			Assert.Empty(camera.AnimationQue);
 			Assert.Equal(Vector2.Zero, camera.Position);
 			Assert.Equal(1, camera.Zoom);
+
+			// a world smaller than the view is centred where it lies
+			camera.ClampPosition(new Vector2(1000, 500), new Vector2(1010, 510));
+			Assert.Equal(new Vector2(1005, 505), camera.Position);
 		}
 	}
 }

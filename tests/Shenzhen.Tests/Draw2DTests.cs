@@ -9,7 +9,7 @@ namespace Shenzhen.Tests
 {
 	public class Draw2DTests
 	{
-		static Color[] Render(Action<SpriteBatch> draw, SamplerState sampler = null)
+		static Color[] Render(Action<SpriteBatch> draw, SamplerState sampler = null, SpriteSortMode sort = SpriteSortMode.Deferred)
 		{
 			var gd = TestGame.Instance.GraphicsDevice;
 			using (var sb = new SpriteBatch(gd))
@@ -17,7 +17,7 @@ namespace Shenzhen.Tests
 			{
 				gd.SetRenderTarget(rt);
 				gd.Clear(Color.Black);
-				sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, sampler);
+				sb.Begin(sort, BlendState.AlphaBlend, sampler);
 				draw(sb);
 				sb.End();
 				gd.SetRenderTarget(null);
@@ -58,6 +58,41 @@ namespace Shenzhen.Tests
 					border |= At(px, x, y) == Color.Red;
 				}
 			Assert.True(white && border);
+
+			// the plain overload borders the text on the left too
+			px = Render(sb => Draw2D.DrawStringWithBorder(sb, font, "H", new Vector2(20, 20), Color.White, Color.Red));
+			int left = 64;
+			for (int i = 0; i < px.Length; i++)
+				if (px[i].G > 200) left = Math.Min(left, i % 64);
+			bool leftBorder = false;
+			for (int i = 0; i < px.Length; i++)
+				leftBorder |= i % 64 < left && px[i].R > 100;
+			Assert.True(leftBorder);
+		}
+
+		[Fact]
+		public void GridDrawerDrawsTilesBeforeTheirPadding()
+		{
+			Texture2D fill(Color c)
+			{
+				var t = new Texture2D(TestGame.Instance.GraphicsDevice, 64, 64);
+				var data = new Color[64 * 64];
+				Array.Fill(data, c);
+				t.SetData(data);
+				return t;
+			}
+			var grid = new physGrid(8, 8, 4, 4) { Position = new Vector2(16, 16) };
+			grid.Set(0, 0, true);
+			grid.Set(2, 2, true);
+			var drawer = new GridDrawer(grid) { TexTile = fill(Color.Red), TexPadding = fill(Color.Blue) };
+			drawer.UpdateCache(true);
+			grid.Set(3, 3, true);
+			drawer.Preframe(PhysicsTests.Frame());
+			var px = Render(sb => drawer.Draw(sb), null, SpriteSortMode.BackToFront);
+			Assert.Equal(Color.Red, At(px, 36, 34));
+			Assert.Equal(Color.Blue, At(px, 36, 29));
+			// the rebuild after the grid changed still pads the grid's outer edge
+			Assert.Equal(Color.Blue, At(px, 20, 13));
 		}
 
 		[Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using prirotra;
 using prirotra.Game2D;
 using prirotra.Tools;
@@ -25,6 +27,13 @@ namespace Shenzhen.Tests
 				Position = position;
 				Size = new Point2(width, height);
 			}
+		}
+
+		// a tileset texture 10 tiles of 16 wide, 2 pixels apart
+		class Sheet : ContentManager
+		{
+			public Sheet() : base(new GameServiceContainer()) { }
+			public override T Load<T>(string assetName) { return (T)(object)new Texture2D(TestGame.Instance.GraphicsDevice, 178, 16); }
 		}
 
 		[Fact]
@@ -75,10 +84,33 @@ namespace Shenzhen.Tests
 			Assert.Equal(32, onSolid.BoundingBox.Bottom, 3);
 			Assert.True(overHole.Position.Y > 48);
 
-			solids.EnableCollision = false;
 			var v = new Vector2(0, -10);
 			Assert.True(level.CollideAll(new Vector2(36, 20), new Vector2(8, 8), ref v));
 			Assert.Equal(new Vector2(0, -4), v);
+			v = new Vector2(0, 10);
+			Assert.True(level.CollideAll(new Vector2(4, 20), new Vector2(8, 8), ref v));
+			Assert.Equal(new Vector2(0, 4), v);
+
+			// a trimmed bitstring leaves out the empty end of rows and the level
+			project.LayerDefinitions["Trim"] = new OgmoProject.LayerDefinition("Trim", new Point(16, 16), new Point(1, 1), OgmoLayer.Types.TrimmedBitstring);
+			string trimmedPath = Path.GetTempFileName();
+			File.WriteAllText(trimmedPath, "<level width=\"64\" height=\"48\"><Trim exportMode=\"TrimmedBitstring\">0\n0\n01</Trim></level>");
+			var trimmed = new OgmoLevel(project, trimmedPath);
+			trimmed.LoadContent(null);
+			File.Delete(trimmedPath);
+			v = new Vector2(0, 10);
+			Assert.True(trimmed.CollideAll(new Vector2(20, 20), new Vector2(8, 8), ref v));
+			Assert.Equal(new Vector2(0, 4), v);
+
+			// the level's walls stay put under gravity
+			var walls = new physSystem();
+			level.AddBoundaryBoxes(walls);
+			for (int i = 0; i < 10; i++) walls.Update(PhysicsTests.Frame());
+			Assert.Equal(new Vector2(-32, 48), walls.Objects[1].Position);
+
+			var sheet = new OgmoProject.TileDefinition(project, "wide", "wide.png", new Point(16, 16), 2);
+			sheet.LoadContent(new Sheet());
+			Assert.Equal(new Point(10, 1), sheet.TileCount);
 		}
 	}
 }

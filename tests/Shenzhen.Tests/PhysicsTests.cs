@@ -117,7 +117,7 @@ namespace Shenzhen.Tests
 			var move = new MoveXComponent(body, () => input, 2f, 0.5f);
 			body.AddComponent(move);
 			body.AddComponent(new SprintComponent(body, () => sprint, move, 1.5f));
-			body.AddComponent(new DuckComponent(body, -4, () => duck, move, 0.5f));
+			body.AddComponent(new DuckComponent(body, 4, () => duck, move, 0.5f));
 			var s = World(Wall(-50, 50, 1000, 10), body);
 			Run(s, 10);
 			Assert.Equal(2f, StepX(s, body), 3);
@@ -139,6 +139,23 @@ namespace Shenzhen.Tests
 			Run(s, 60);
 			Assert.Equal(10, body.Size.Y);
 			Assert.Equal(0f, StepX(s, body));
+		}
+
+		[Fact]
+		public void TopDownWalkerMovesAtMaxSpeedDiagonallyAndStepsAnyWay()
+		{
+			var body = new physBox(10, 10, 1) { IgnoreGravity = true };
+			var input = new Vector2(1, 1);
+			int steps = 0;
+			body.AddComponent(new MoveXYComponent(body, () => input, 2f, 0) { Sound = () => { steps++; return null; } });
+			var s = World(body);
+			var start = body.Position;
+			Run(s, 1);
+			Assert.Equal(2f, Vector2.Distance(start, body.Position), 3);
+
+			input = new Vector2(0, 1);
+			Run(s, 30);
+			Assert.True(steps >= 2);
 		}
 
 		[Fact]
@@ -198,13 +215,15 @@ namespace Shenzhen.Tests
 			Assert.NotNull(TestGame.Instance);
 			var body = new physBox(10, 10, 1) { Position = new Vector2(0, 40) };
 			bool? squashedSideways = null;
-			body.AddComponent(new SquashComponent(body, h => squashedSideways = h));
+			var squash = new SquashComponent(body, h => squashedSideways = h);
+			body.AddComponent(squash);
 			var s = World(Wall(-50, 50, 100, 10), body);
 			Run(s, 30);
 			Assert.Null(squashedSideways);
 			s.Add(new physBox(10, 10, 1) { Position = new Vector2(0, 20) });
 			Run(s, 30);
 			Assert.False(squashedSideways);
+			Assert.True(squash.Squashed);
 		}
 
 		[Fact]
@@ -213,7 +232,8 @@ namespace Shenzhen.Tests
 			var ps = new Particle2DSystem("none");
 			var body = new physBox(10, 10, 1) { Position = new Vector2(0, 100) };
 			var move = Vector2.Zero;
-			var swim = new SwimFreeComponent(body, () => move, () => false, () => 50f) { BubbleEmitter = new Emitter2D(ps) };
+			bool stroke = false;
+			var swim = new SwimFreeComponent(body, () => move, () => stroke, () => 50f) { BubbleEmitter = new Emitter2D(ps), MaxSpeed = 0.2f, SwimTime = 4.5f };
 			body.AddComponent(swim);
 			var s = World(body);
 			Run(s, 30);
@@ -224,6 +244,14 @@ namespace Shenzhen.Tests
 			move = new Vector2(1, 0);
 			Run(s, 30);
 			Assert.True(body.Position.X > 5 && swim.LastMoveRight);
+			Assert.Equal(0.2f, swim.speed.X, 3);
+
+			// swimming straight down keeps the facing; a held stroke comes again once SwimTime has run out
+			move = new Vector2(0, 1);
+			stroke = true;
+			Run(s, 10);
+			Assert.True(swim.LastMoveRight);
+			Assert.True(swim.CurrentSwim > 0);
 		}
 	}
 }

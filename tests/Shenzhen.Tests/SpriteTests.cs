@@ -45,6 +45,12 @@ namespace Shenzhen.Tests
 			for (int i = 0; i < 10; i++) sprite.Update(gt);
 			Assert.True(done && sprite.Active.StoppedOrEndedLastFrame);
 			Assert.Equal(new Rectangle(112, 0, 16, 16), sprite.Active.Active);
+
+			// speed 2 runs 7 FPS frames twice as fast: 12 updates of 1/60 s pass two frames, not one
+			var fast = new SpriteAnimation("Fast", new Rectangle[4]) { FPS = 7 };
+			fast.Play(2);
+			for (int i = 0; i < 12; i++) fast.Update(gt);
+			Assert.Equal(2, fast.ActiveIndex);
 		}
 	}
 }
