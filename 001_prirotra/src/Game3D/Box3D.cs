@@ -28,6 +28,12 @@ namespace prirotra.Game3D
             int i = 0;
             int startnormals = 0;
 
+            // Colours are set only on the first build, while vertex 0 has no normal yet, so
+            // colours set with SetColor survive the rebuilds of later size changes.
+            if (vertices[0].Normal == Vector3.Zero)
+                for (int j = 0; j < vertices.Length; j++)
+                    vertices[j].Color = Color;
+
             // Face order: -Z, +Z, -Y, +X, +Y, -X, with vertices 4n to 4n+3 belonging to face n.
             indices[i++] = 3;
             indices[i++] = 1;
@@ -94,11 +100,6 @@ namespace prirotra.Game3D
             indices[i++] = 20;
             for (int n = startnormals; n < startnormals + 4; n++)
                 vertices[n].Normal = -Vector3.UnitX;
-
-            // Every rebuild resets colours, so per-vertex colours set with SetColor are lost
-            // whenever the box rebuilds.
-            for (int j = 0; j < vertices.Length; j++)
-                vertices[j].Color = Color;
 
             base.buildVerts();
         }

@@ -274,7 +274,7 @@ namespace prirotra.Game3D
 
         /// <summary>
         /// Exact comparison only: a normal that is not exactly a signed unit axis falls through to
-        /// unscaled XY.
+        /// XY.
         /// </summary>
         public static Vector2 UVFromAxis(ref Vector3 pos, ref Vector3 normalAxis, Vector2 scale)
         {
@@ -319,7 +319,7 @@ namespace prirotra.Game3D
                         pos.Y * scale.Y);
             }
 
-            return new Vector2(pos.X, pos.Y);
+            return new Vector2(pos.X * scale.X, pos.Y * scale.Y);
         }
 
         public static Vector2 UVFromAxis(Vector3 pos, Vector3 normalAxis, Vector2 scale)

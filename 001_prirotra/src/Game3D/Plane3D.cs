@@ -142,13 +142,16 @@ namespace prirotra.Game3D
                 {
                     tpos[x, y] = new Vector3(PivotOffset.X + w + x * stepw, PivotOffset.Y + h + y * steph,
                         PivotOffset.Z + getHeight(offset.X+x, offset.Y+y));
+                    if (y <= Segments.Y)
+                        vertices[y * (Segments.X + 1) + x].Position = tpos[x, y];
                 }
             }
+            CalcNormals();
         }
 
         /// <summary>
-        /// Each cell's normal is written to its top-left point; points on the far column and row
-        /// copy from their neighbour, and the far corner point is not set by either loop.
+        /// Each cell's normal is written to its top-left point; points on the far column and row,
+        /// the far corner included, copy from their neighbour.
         /// </summary>
         public void CalcNormals(float[,] dummyHeights = null)
         {
@@ -167,7 +170,7 @@ namespace prirotra.Game3D
                     var D = vertices[d].Position;
 
                     var normal1 = Mesh3D.CalcNormal(ref A, ref C, ref B);
-                    var normal2 = Mesh3D.CalcNormal(ref A, ref C, ref B);
+                    var normal2 = Mesh3D.CalcNormal(ref C, ref D, ref B);
 
                     Vector3 normal = (normal1 + normal2) / 2;
 
@@ -182,7 +185,7 @@ namespace prirotra.Game3D
                 int eb = Segments.X -1 + y * (Segments.X + 1); // previous
                 vertices[ea].Normal = vertices[eb].Normal;
             }
-            for (int x = 0; x < Segments.X; x++)
+            for (int x = 0; x <= Segments.X; x++)
             {
                 int ea = Segments.Y * (Segments.X + 1) + x; // bottom side
                 int eb = (Segments.Y - 1) * (Segments.X + 1) + x; // previous

@@ -254,6 +254,7 @@ namespace prirotra.Game3D
                 fx.World = World * Local;
                 fx.View = view;
                 fx.Projection = proj;
+                fx.Texture = texture;
                 fx.TextureEnabled = texture != null;
             }
             else 

@@ -146,19 +146,16 @@ namespace prirotra.Game3D
             
             Vector3 normal = new Vector3(pz, pc, sz);
             Vector3 position = new Vector3(pz * cz * radius, pc * cz * radius, sz * radius);
-            // Texture coordinates are divided by segments on both axes.
-            Vector2 texture = new Vector2((float)pieSegment / (float)segments,(float)zSegment / (float)segments);
+            // Texture coordinates run 0..1 around and pole to pole, times TextureScale.
+            Vector2 texture = new Vector2((float)pieSegment / (float)segments,(float)zSegment / (float)(segments - 2)) * TextureScale;
 
             return new VertexPNTC(position, normal, Color, texture);
         }
 
         protected override void updateCoords()
         {
-            // Only the first four vertices are given coordinates from TextureScale here.
-            vertices[0].TextureCoordinate = new Vector2(0, TextureScale.Y);
-            vertices[1].TextureCoordinate = new Vector2(0, 0);
-            vertices[2].TextureCoordinate = TextureScale;
-            vertices[3].TextureCoordinate = new Vector2(TextureScale.X, 0);
+            // Coordinates are written with the positions, scaled by TextureScale.
+            updateVerts();
 
             base.updateCoords();
         }

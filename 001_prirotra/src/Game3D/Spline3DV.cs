@@ -150,7 +150,7 @@ namespace prirotra.Game3D
         }
         /// <summary>
         /// The overlay is allocated with zeros on first use. The value replaces the previous one at
-        /// that index rather than accumulating. It does not mark vertices dirty.
+        /// that index rather than accumulating.
         /// </summary>
         public void SetSmoothRadiusAddative(int index, float radius)
         {
@@ -158,6 +158,7 @@ namespace prirotra.Game3D
                 radiusOverlay = new float[Spline.Smoothed.Count + 1];
 
             radiusOverlay[index] =  radius;
+            dirtyUpdate = true;
         }
 
         /// <summary>
@@ -298,9 +299,9 @@ namespace prirotra.Game3D
 
             Spline3D smoothed = Spline.Smoothed;
             float distance = 0;
-            // u steps by 1 / (segments + 1) around the ring. v is the arc length travelled along
-            // the spline times vScale.
-            float boxDist = 1.0f / (segments + 1);
+            // u steps by 1 / segments around the ring, so the seam column reaches 1. v is the arc
+            // length travelled along the spline times vScale.
+            float boxDist = 1.0f / segments;
             float vScale = 3;
 
             for (int i = 0; i < smoothed.Count + 1; i++)

@@ -407,7 +407,6 @@ namespace prirotra.Game3D
             ref Matrix view, ref Matrix proj,
             Camera3D camera)
         {
-            if (!Enabled) { return; }
             Update(view, proj, camera);
             Draw(ref view, ref proj, camera);
         }
@@ -424,12 +423,15 @@ namespace prirotra.Game3D
                 // picked. The mode is put back afterwards.
                 var opMode = Mode;
                 Mode = TransformMode.None;
+                var targets = graphics.GetRenderTargets();
+                var viewport = graphics.Viewport;
                 graphics.SetRenderTarget(render);
                 // Cleared to the background colour the pick loop skips: MonoGame's release build
                 // clears discarded targets to black, not XNA's purple.
                 graphics.Clear(cBg);
                 Draw(ref view, ref proj, cam);
-                graphics.SetRenderTarget(null);
+                graphics.SetRenderTargets(targets);
+                graphics.Viewport = viewport;
                 Mode = opMode;
             }
         }

@@ -241,9 +241,8 @@ namespace prirotra.Generation
             AllowConnectedRooms = Settings.AllowConnectedRooms.Next();
             LevelRatio = settings.LevelSizeRatio.Next();
 
-            // The loop condition draws LevelCount again on every pass, so the number of levels is
-            // not one single draw from the range.
-            for (var l = 0; l < settings.LevelCount.Next(); l++)
+            // The number of levels is one single draw from the range.
+            for (int l = 0, levelCount = settings.LevelCount.Next(); l < levelCount; l++)
                 Add(new Level(settings, this));
         }
 

@@ -488,19 +488,10 @@ namespace prirotra.Generation
 			{
 				for (int rY = 0; rY < h; rY++)
 				{
-					// With connected rooms allowed, plain cell markers count as free and only
-					// placed entities block; otherwise any non-null cell blocks.
-					if (Plan.AllowConnectedRooms)
-					{
-						// planentity will only be cells, not other planentities
-						if (grid[x + rX, y + rY] is PlanEntity)
-							return false;
-					}
-					else
-					{
-						if (grid[x + rX, y + rY] != null)
-							return false;
-					}
+					// Doors sit on wall cells, so with or without connected rooms plain cell
+					// markers count as free and only placed entities block.
+					if (grid[x + rX, y + rY] is PlanEntity)
+						return false;
 				}
 			}
 

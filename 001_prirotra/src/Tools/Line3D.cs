@@ -85,8 +85,8 @@ namespace prirotra.Tools
             foreach (var pass in Effect.CurrentTechnique.Passes)
             {
                 pass.Apply();
-                // With a LineList, one primitive uses both vertices.
-                Effect.GraphicsDevice.DrawUserPrimitives(PrimitiveType.LineList, verts, 0, 1);
+                // With a LineList, one primitive uses both vertices, drawn in the given colour.
+                Effect.GraphicsDevice.DrawUserPrimitives(PrimitiveType.LineList, new[] { new VertexPositionColor(Start, color), new VertexPositionColor(End, color) }, 0, 1);
             }
         }
 

@@ -185,8 +185,8 @@ namespace prirotra.Tools
             var rv = Matrix.Identity;
             rv.Forward = forward;
             rv.Right = Vector3.Normalize(Vector3.Cross(forward, worldUpAxis));
-            // Up comes from forward × right, so the three axes are mutually perpendicular.
-            rv.Up = Vector3.Cross(forward, rv.Right);
+            // Up comes from right × forward, so the three axes are mutually perpendicular.
+            rv.Up = Vector3.Cross(rv.Right, forward);
 
             return rv;
         }

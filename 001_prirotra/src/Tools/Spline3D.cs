@@ -111,8 +111,8 @@ namespace prirotra.Tools
         }
         public virtual void Draw(ref Matrix view, ref Matrix projection)
         {
-            // With fewer than two lines nothing is drawn.
-            if (Count < 2)
+            // With no lines nothing is drawn.
+            if (Count < 1)
                 return;
             if (Line3D.Effect == null)
                 throw new Exception("Call Line3D.Init3DRendering() first");
@@ -180,7 +180,8 @@ namespace prirotra.Tools
 
         public Vector3 Lerp(float phase)
         {
-            throw new NotImplementedException();
+            GetRelativeLengths();
+            return LerpLinear(phase);
         }
         /// <summary>
         /// The position is measured in summed squared lengths, not true distance. Past the end it
