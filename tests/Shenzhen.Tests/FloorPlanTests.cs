@@ -52,5 +52,14 @@ namespace Shenzhen.Tests
 				foreach (var s in switches) s.Value = false;
 			}
 		}
+
+		[Fact]
+		public void DefaultSettingsBuildRoomsForEverySeed()
+		{
+			Primitive3DTests.Init();
+			// Doors sit on the walls between rooms, whether connected rooms are drawn or not.
+			for (var seed = 1; seed <= 6; seed++)
+				Assert.NotEmpty(FloorPlan.Generate(new PlanSettings(), seed).Levels.SelectMany(l => l.Rooms));
+		}
 	}
 }

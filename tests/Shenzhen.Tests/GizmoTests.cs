@@ -22,9 +22,9 @@ namespace Shenzhen.Tests
 			Vector3 objPos = Vector3.Zero;
 			Matrix objRot = Matrix.Identity;
 			int reported = 0;
+			// A fresh gizmo is disabled: the first click both selects and enables it.
 			var gizmo = new TransformGizmo(gd)
 			{
-				Enabled = true,
 				CheckSelection = () => "box",
 				ObjGetPos = o => objPos,
 				ObjSetPos = (o, p) => objPos = p,
@@ -71,6 +71,21 @@ namespace Shenzhen.Tests
 				game.Step();
 				Assert.Equal(expected, objPos);
 			}
+
+			// Drawn into the caller's target with the camera moved, the gizmo redraws its pick map and
+			// gives back the target and viewport: what is drawn after it lands there.
+			var rt = new RenderTarget2D(gd, 64, 64);
+			gd.SetRenderTarget(rt);
+			gd.Viewport = new Viewport(0, 0, 32, 32);
+			view *= Matrix.CreateTranslation(0, 0, -.1f);
+			gizmo.UpdateAndDraw(ref view, ref proj, cam);
+			Assert.Equal(new Viewport(0, 0, 32, 32).Bounds, gd.Viewport.Bounds);
+			gd.Clear(Color.Red);
+			gd.SetRenderTarget(null);
+			var pixels = new Color[64 * 64];
+			rt.GetData(pixels);
+			rt.Dispose();
+			Assert.Equal(Color.Red, pixels[0]);
 		}
 	}
 }

@@ -79,6 +79,37 @@ namespace Shenzhen.Tests
 			Assert.False(plane.RayIntersection(new Ray(new Vector3(-3, 0, 1.5f), Vector3.UnitX)));
 			Assert.True(plane.RayIntersection(new Ray(new Vector3(1.5f, 1.5f, 3), -Vector3.UnitZ)));
 			Assert.False(plane.RayIntersection(new Ray(new Vector3(1.5f, 1.5f, -3), Vector3.UnitZ)));
+
+			// A heightmap sloping up along X: heights and every normal, the far corner's too, follow it.
+			plane.SetHeightmap((x, y) => x, Vector2.Zero);
+			Assert.Equal(3, plane.GetHeight(3, 1));
+			Assert.All(plane.ConvertToEditableMesh().EditVertices(), v => Assert.True(Vector3.Distance(Vector3.Normalize(new Vector3(-1, 0, 1)), v.Normal) < 1e-3f, v.Normal.ToString()));
+		}
+
+		[Fact]
+		public void ShapesKeepTheirTexturesColoursAndCoordinates()
+		{
+			Init();
+			// Two shapes on the shared default effect each draw with their own texture.
+			var ground = new Box3D { Size = new Vector3(2), TexturePath = "Textures/ground1" };
+			ground.LoadContent();
+			var alone = Render(() => ground.Draw(ref view, ref proj));
+			new Box3D { TexturePath = "Textures/logo" }.LoadContent();
+			Assert.Equal(alone, Render(() => ground.Draw(ref view, ref proj)));
+
+			// Colours set on a box survive a resize.
+			ground.SetColor(Color.Red);
+			ground.Size = new Vector3(3);
+			ground.Update();
+			Assert.All(ground.ConvertToEditableMesh().EditVertices(), v => Assert.Equal(Color.Red, v.Color));
+
+			// A sphere's coordinates run from the pole at 0 to TextureScale at the other pole.
+			var sphere = new Sphere3D();
+			sphere.LoadContent();
+			sphere.TextureScale = new Vector2(2);
+			var coords = sphere.ConvertToEditableMesh().EditVertices().Select(v => v.TextureCoordinate).ToList();
+			Assert.Equal(Vector2.Zero, coords[0]);
+			Assert.Equal(new Vector2(2), new Vector2(coords.Max(c => c.X), coords.Max(c => c.Y)));
 		}
 
 		[Fact]
@@ -110,8 +141,14 @@ namespace Shenzhen.Tests
 			Assert.Equal(Color.Black, box[0]);
 			Assert.Contains(Render(() => Draw3D.DrawLine(-Vector3.UnitX, Vector3.UnitX, Color.Red, Matrix.Identity, view, proj)).Skip(31 * 64).Take(128), c => c == Color.Red);
 			Line3D.Init3DRendering(gd);
-			var line = new Line3D(-Vector3.UnitZ, Vector3.UnitZ) { StartColor = Color.Red, EndColor = Color.Red };
+			// The line's own ends are white: Draw takes the colour it is given.
+			var line = new Line3D(-Vector3.UnitZ, Vector3.UnitZ);
 			Assert.Contains(Render(() => line.Draw(ref view, ref proj, Color.Red)), c => c == Color.Red);
+			// A spline of one line draws, and Lerp walks along it.
+			var spline = new Spline3D(-Vector3.UnitZ, Vector3.UnitZ);
+			spline.Update();
+			Assert.Contains(Render(() => spline.Draw(ref view, ref proj)), c => c == Color.Lime);
+			Assert.Equal(Vector3.Zero, spline.Lerp(.5f));
 			Assert.Contains(Render(() => Draw3D.DrawCircle(Vector3.UnitY, 1, Matrix.Identity, view, proj, Color.Blue)), c => c == Color.Blue);
 			// Labels are placed through the frame's camera and viewport.
 			var frame = TestGame.Instance.Frames.Default;
@@ -178,6 +215,15 @@ namespace Shenzhen.Tests
 			Assert.Equal((spline.Smoothed.Count + 1) * 7, verts.Count);
 			// Every ring point lies .3 from the straight spline's axis.
 			Assert.All(verts, v => Assert.Equal(.3f, new Vector2(v.Position.X, v.Position.Y).Length(), 3));
+			// The seam column closes the texture round the tube.
+			Assert.Equal(1, verts.Max(v => v.TextureCoordinate.X), 3);
+			// The additive overlay widens its ring at the next update.
+			tube.SetRadius(0, .3f);
+			tube.Update();
+			tube.SetSmoothRadiusAddative(0, .2f);
+			tube.Update();
+			var ring = tube.ConvertToEditableMesh().EditVertices()[0].Position;
+			Assert.Equal(.5f, new Vector2(ring.X, ring.Y).Length(), 3);
 			Assert.Contains(Render(() => tube.Draw(ref view, ref proj)), c => c != Color.Black);
 		}
 	}
