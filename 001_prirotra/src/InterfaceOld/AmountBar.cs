@@ -40,9 +40,8 @@ namespace prirotra.InterfaceOld
                 {
                     amount = value;
                     // Width scales with the fill ratio: Amount 30, Full 120 on a 200-wide bar
-                    // gives 50. This path does not clamp, so an Amount above Full makes the fill
-                    // wider than the bar, unlike updSize.
-                    fullBar.Width = (int)((float)Amount / (float)Full * Width);
+                    // gives 50. Clamped as in updSize, so an Amount above Full fills the bar.
+                    fullBar.Width = (int)(Math.Min(1f, (float)Amount / (float)Full) * Width);
                     writeAmount();
                 }
             }
@@ -60,7 +59,7 @@ namespace prirotra.InterfaceOld
                     max = value;
                     // Recomputed here too, because changing the maximum changes the ratio even
                     // when Amount stays the same.
-                    fullBar.Width = (int)((float)Amount / (float)Full * Width);
+                    fullBar.Width = (int)(Math.Min(1f, (float)Amount / (float)Full) * Width);
                     writeAmount();
                 }
             }
@@ -126,7 +125,7 @@ namespace prirotra.InterfaceOld
                 {
                     // The right label is inset from the right edge by edgeTextIndent. updSize then
                     // corrects its right edge whenever the bar is resized.
-                    Add(textR = new TextElement { Width = Width, Height = Height, LeftRel = edgeTextIndent }, -1);
+                    Add(textR = new TextElement { Width = Width - edgeTextIndent - edgeTextIndent, Height = Height, LeftRel = edgeTextIndent }, -1);
                     if (font != null)
                     {
                         textR.Font = font;
@@ -203,10 +202,10 @@ namespace prirotra.InterfaceOld
             }
             if (textR != null)
             {
-                textR.RightRel = Width - edgeTextIndent;
                 // The indent is subtracted twice, once for each side, so a 200-wide bar gives a
                 // right label 192 wide.
                 textR.Width = Width - edgeTextIndent - edgeTextIndent;
+                textR.RightRel = Width - edgeTextIndent;
                 textR.Height = Height;
             }
         }

@@ -61,9 +61,7 @@ namespace prirotra.InterfaceOld
             //Clear key
             if (key == Keys.None)
             {
-                // With None as the key, the lookup uses the None slot itself, so a clear only
-                // happens if some button is stored under None.
-                if (occupant != null && button.KeyboardShortcut != Keys.None)
+                if (button.KeyboardShortcut != Keys.None)
                 {
                     KeyboardShortcuts.Remove(button.KeyboardShortcut);
                     button.KeyboardShortcut = Keys.None;

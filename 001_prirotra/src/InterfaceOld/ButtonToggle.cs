@@ -45,8 +45,8 @@ namespace prirotra.InterfaceOld
         }
 
         /// <summary>
-        /// Value true is stored as 1 and false as 0. Toggle writes the opposite mapping (0 is
-        /// true), and the lambda below writes yet another value after it on every use.
+        /// Value true is stored as 1 and false as 0; Toggle and the lambda below both write
+        /// that mapping back on every use.
         /// </summary>
         public ButtonToggle(xWatchBool regVar)
         {
@@ -109,7 +109,7 @@ namespace prirotra.InterfaceOld
             SetLabel();
             if(bwatch != null)
             {
-                bwatch.Value = (ToggleValue == 0 ? true : false);
+                bwatch.Value = (ToggleValue == 0 ? false : true);
             }
             if (iwatch != null)
             {

@@ -57,6 +57,8 @@ namespace prirotra.InterfaceOld
 			LineColor = lineColor;
 
 			GridSize = new Point2(gridWidth, 0);
+			TreeIcon.Grid.Clear();
+			TreeIcon.GridMaxY = 5;
 			gridSpacing = spacing;
 			IconSize = iconSize;
 			// Cell pitch: with a 64x64 icon and 8x8 spacing, column 2 row 3 sits at (144, 216)
@@ -144,8 +146,8 @@ namespace prirotra.InterfaceOld
 			NListDel getConnections;
 			
 			/// <summary>
-			/// Grid and GridMaxY are static, so every ItemTree with the same N and T shares them,
-			/// and they survive across tree instances.
+			/// Grid and GridMaxY are static, so every ItemTree with the same N and T shares them;
+			/// each new tree starts them afresh.
 			/// </summary>
 			public static Dictionary<Point2, TreeIcon> Grid = new Dictionary<Point2, TreeIcon>();
 			public static int GridMaxY = 5;
@@ -166,9 +168,8 @@ namespace prirotra.InterfaceOld
 						
 						treePos = value;
 						
-						// X equal to GridSize.X is still accepted, so valid columns run
-						// 0..GridSize.X inclusive.
-						if (treePos.X < 0 || treePos.Y < 0 || treePos.X > treeParent.GridSize.X || Grid.ContainsKey(treePos))
+						// Valid columns run 0..GridSize.X - 1, as in the relocation loop.
+						if (treePos.X < 0 || treePos.Y < 0 || treePos.X >= treeParent.GridSize.X || Grid.ContainsKey(treePos))
 						{
 							for (int x = 0; x < treeParent.GridSize.X; x++)
 							{
@@ -211,11 +212,10 @@ namespace prirotra.InterfaceOld
 				treeParent = parent;
 				Stats = stats;
 				getPosition = statPosition;
-				// TreePos is set before the delegates are stored, so setPos is still null here and
-				// the initial placement is not reported.
+				// setPos is stored first, so a relocation of the initial placement is reported.
+				setPos = itemSetPos;
 				TreePos = getPosition(stats);
 				TexturePath = texPath;
-				setPos = itemSetPos;
 				onHover = itemOnHover;
 				onClick = itemOnClick;
 				onConnect = itemOnConnect;

@@ -166,10 +166,7 @@ namespace prirotra.InterfaceOld
 			get { return cursorIndex; }
 			set
 			{
-				// Returning early means the texture is not reapplied when the current index is
-				// reassigned. Out-of-range indices throw.
-				if (value == cursorIndex) return;
-
+				// Out-of-range indices throw.
 				if (value < 0 || value >= cursors.Length) throw new Exception("Invalid cursor index!");
 
 				cursorIndex = value;

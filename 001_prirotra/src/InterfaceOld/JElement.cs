@@ -609,7 +609,7 @@ namespace prirotra.InterfaceOld
 			}
 			set
 			{
-				topLeftAbsolute = value - Parent.TopLeftAbs;
+				TopLeftRel = value - Parent.TopLeftAbs;
 			}
 		}
 
@@ -693,7 +693,7 @@ namespace prirotra.InterfaceOld
 			
 			// The cursor indices stay -1 until set from outside, and without them the cursor is
 			// left unchanged.
-			if (CursorIndexResizeX > 0 && CursorIndexResizeY > 0)
+			if (CursorIndexResizeX >= 0 && CursorIndexResizeY >= 0)
 			{
 				if (dir == Direction.North || dir == Direction.South)
 					JCursor.Cursor = CursorIndexResizeY;
@@ -807,7 +807,7 @@ namespace prirotra.InterfaceOld
 			if (pointer.LeftDown)
 				return;
 			isDraggingEdge = false;
-			if (CursorIndexPointer > 0)
+			if (CursorIndexPointer >= 0)
 				JCursor.Cursor = CursorIndexPointer;
 			ResizingElement = null;
 		}
@@ -1185,13 +1185,14 @@ namespace prirotra.InterfaceOld
 							continue;
 						item.TopLeftRel = new Point2(borderPadding, vPos);
 						vPos += item.Height + itemPadding;
-						// Height leaves out the last itemPadding and the bottom border, and Width
-						// is the widest child without borderPadding. E.g. borderPadding 5,
-						// itemPadding 2 and heights 10 and 20 give tops 5 and 17 and Height 37.
-						if (vPos - itemPadding > Height)
-							Height = vPos - itemPadding;
-						if (item.Width > Width)
-							Width = item.Width;
+						// Height leaves out the last itemPadding but keeps the bottom border, and
+						// Width is the widest child plus borderPadding on both sides. E.g.
+						// borderPadding 5, itemPadding 2 and heights 10 and 20 give tops 5 and 17
+						// and Height 42.
+						if (vPos - itemPadding + borderPadding > Height)
+							Height = vPos - itemPadding + borderPadding;
+						if (item.Width + borderPadding * 2 > Width)
+							Width = item.Width + borderPadding * 2;
 					}
 					break;
 
@@ -1210,10 +1211,10 @@ namespace prirotra.InterfaceOld
 							continue;
 						item.TopLeftRel = new Point2(hPos, borderPadding);
 						hPos += item.Width + itemPadding;
-						if (hPos - itemPadding > Width)
-							Width = hPos - itemPadding;
-						if (item.Height > Height)
-							Height = item.Height;
+						if (hPos - itemPadding + borderPadding > Width)
+							Width = hPos - itemPadding + borderPadding;
+						if (item.Height + borderPadding * 2 > Height)
+							Height = item.Height + borderPadding * 2;
 					}
 					break;
 
@@ -1327,9 +1328,9 @@ namespace prirotra.InterfaceOld
 						{
 							if (!children[i].IgnoreAutoArrange)
 							{
-								// sizeX and sizeY must be at least the first child's width and
-								// height, or Random.Next throws.
-								children[i].TopLeftRel = new Point2(placer.Next(sizeX - children[0].width), placer.Next(sizeY - children[0].height));
+								// sizeX and sizeY must be at least each child's width and height,
+								// or Random.Next throws.
+								children[i].TopLeftRel = new Point2(placer.Next(sizeX - children[i].width), placer.Next(sizeY - children[i].height));
 
 								// The candidate is grown by itemPadding on every side, so accepted
 								// children end up at least that far apart.

@@ -32,9 +32,8 @@ namespace prirotra.InterfaceOld
 				if (value != val)
 				{
 					val = value;
-					// The marker position uses Value / (Max - Min) without subtracting Min, and
-					// divides by zero if Max equals Min.
-					marker.LeftRel = (int)(2 + (float)Value / (Max - Min) * Width);
+					// The marker position divides by zero if Max equals Min.
+					marker.LeftRel = (int)(2 + (Value - Min) / (Max - Min) * Width);
 				}
 			}
 		}
@@ -95,6 +94,7 @@ namespace prirotra.InterfaceOld
 			label.Width = Width;
 			label.Height = Height;
 			label.TextSet(Value.ToString());
+			Add(label);
 		}
 
 		public override void LoadContent(ContentManager content)
@@ -117,16 +117,15 @@ namespace prirotra.InterfaceOld
 			if (drag)
 			{
 				float beforeval = Value;
-				// The mouse's fraction of the width times the range, e.g. 50 of a 200 wide slider
-				// with range 0..100 gives 25.
-				Value = (float)(Input.MousePos.X - TopLeftAbs.X) / (float)Width * (Max - Min);
+				// Min plus the mouse's fraction of the width times the range, e.g. 50 of a 200 wide
+				// slider with range 0..100 gives 25.
+				Value = Min + (float)(Input.MousePos.X - TopLeftAbs.X) / (float)Width * (Max - Min);
 				if (Decimals >= 0) Value = (float)System.Math.Round(Value, Decimals);
 				if (!AllowOutOfBounds) Value = MathHelper.Clamp(Value, Min, Max);
 
-				// A right drag snaps down to a multiple: with 10, 37.6 becomes 30. The int cast
-				// truncates, so it never rounds up.
+				// A right drag snaps to the nearest multiple: with 10, 37.6 becomes 40.
 				if (Input.KeyDown(MouseKeys.Right) && RightClickRound > 0)
-					Value = ((int)(Value)) / RightClickRound * RightClickRound;
+					Value = (float)System.Math.Round(Value / RightClickRound) * RightClickRound;
 
 				// Compared against the value before this frame, so handlers run only when the
 				// dragged value really changes.

@@ -79,7 +79,7 @@ namespace prirotra.InterfaceOld
 
         public float ContentHeight
         {
-            get { return 10; }
+            get { return measures.Y * Scale.Y; }
         }
 
         public void CullSpritesBefore(int y)

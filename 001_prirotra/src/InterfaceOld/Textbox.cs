@@ -71,14 +71,17 @@ namespace prirotra.InterfaceOld
 		{
 			cursorElement.Texture = Globals.Pixel;
 			if (string.IsNullOrEmpty(FontPath))
-				font = content.Load<SpriteFont>(DefaultFontPath);
+				Font = content.Load<SpriteFont>(DefaultFontPath);
 			else
-				font = content.Load<SpriteFont>(FontPath);
+				Font = content.Load<SpriteFont>(FontPath);
 			base.LoadContent(content);
 		}
 
 		protected override void draw(SpriteBatch sb)
 		{
+			sb.Draw(Globals.Pixel, RectAbs, BackgroundColor);
+			for (int i = 0; i < lines.Count; i++)
+				sb.DrawString(font, lines[i], (Vector2)TopLeftAbs + new Vector2(0, lineHeight * i), Color);
 			base.draw(sb);
 		}
 
@@ -95,13 +98,13 @@ namespace prirotra.InterfaceOld
 					isSelecting = true;
 					// Mouse hits are turned into a text index, along with the row and column used
 					// below to place the cursor.
-					SelStart = Strings.CursorIndex(text, font, (Vector2)(Input.MousePos - TopLeftAbs), lineHeight, fontWidthAvg, true, out startRow, out startNum, out selLine);
+					SelStart = Strings.CursorIndex(string.Join("\n", lines), font, (Vector2)(Input.MousePos - TopLeftAbs), lineHeight, fontWidthAvg, true, out startRow, out startNum, out selLine);
 				}
 
 				if (isSelecting && Input.KeyDown(MouseKeys.Left))
 				{
 					if (IsClickstopper) pointer.Eaten = true;
-					SelEnd = Strings.CursorIndex(text, font, (Vector2)(Input.MousePos - TopLeftAbs), lineHeight, fontWidthAvg, true, out endRow, out endNum, out selLine);
+					SelEnd = Strings.CursorIndex(string.Join("\n", lines), font, (Vector2)(Input.MousePos - TopLeftAbs), lineHeight, fontWidthAvg, true, out endRow, out endNum, out selLine);
 				}
 
 				if (isSelecting && Input.KeyReleased(MouseKeys.Left))
@@ -147,11 +150,10 @@ namespace prirotra.InterfaceOld
 						}
 						else
 						{
-							// A word that does not fit starts a new line but is not itself added
-							// to it.
-							lines.Add("");
+							// A word that does not fit starts a new line.
+							lines.Add(c + " ");
 							lineIndex++;
-							length = 0;
+							length = wordLength;
 						}
 					}
 				}
