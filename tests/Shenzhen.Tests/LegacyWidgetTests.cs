@@ -21,7 +21,7 @@ namespace Shenzhen.Tests
 			b.Add(box(30, 10));
 			b.Add(box(40, 20));
 			Assert.Equal(new Point2(105, 67), b.Children[1].TopLeftAbs);
-			Assert.Equal(new Point2(40, 37), new Point2(b.Width, b.Height));
+			Assert.Equal(new Point2(50, 42), new Point2(b.Width, b.Height));
 		}
 
 		[Fact]
@@ -32,6 +32,8 @@ namespace Shenzhen.Tests
 			bar.Amount = 30;
 			Assert.Equal(50, bar.Children[0].Width);
 			Assert.Equal("HP 30 / 120", ((TextElement)bar.Children[1]).Text);
+			bar.Amount = 150;
+			Assert.Equal(200, bar.Children[0].Width);
 		}
 
 		[Fact]
@@ -45,6 +47,11 @@ namespace Shenzhen.Tests
 			toggle.OnUse();
 			Assert.False(watch.Value);
 			Assert.Equal("Sound: false", toggle.Children.OfType<Label>().Last().Text);
+			toggle.Toggle();
+			Assert.True(watch.Value);
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.F9, toggle);
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.None, toggle);
+			Assert.Equal(Microsoft.Xna.Framework.Input.Keys.None, toggle.KeyboardShortcut);
 		}
 
 		[Fact]
@@ -84,11 +91,11 @@ namespace Shenzhen.Tests
 			}
 		}
 
-		static void click(Point2 at)
+		static void click(Point2 at, int button = 1)
 		{
 			Ui.Point(at);
-			Ui.Button(1, true);
-			Ui.Button(1, false);
+			Ui.Button(button, true);
+			Ui.Button(button, false);
 		}
 
 		[Fact]
@@ -96,11 +103,9 @@ namespace Shenzhen.Tests
 		{
 			using var page = new Ui.Page();
 			var screen = Widgets.Screen();
-			// The old family's button art is not in the content.
-			Button.DefaultTexturePath = null;
 			int used = 0, changed = 0;
 			var button = new Button { TopLeftRel = new Point2(10, 10), OnUse = () => used++ };
-			var slider = new Slider { TopLeftRel = new Point2(10, 100), Width = 200, Height = 20, OnValueChanged = s => changed++ };
+			var slider = new Slider { TopLeftRel = new Point2(10, 100), Width = 200, Height = 20, Min = 20, RightClickRound = 25, OnValueChanged = s => changed++ };
 			var bar = new Scrollbar { TopLeftRel = new Point2(400, 10) };
 			var number = new NumericUpDown { TopLeftRel = new Point2(10, 200) };
 			float scrolled = -1;
@@ -119,7 +124,8 @@ namespace Shenzhen.Tests
 			Ui.Button(1, true);
 			Ui.Point(new Point2(110, 110));
 			Ui.Button(1, false);
-			Assert.Equal(50f, slider.Value, 0);
+			Assert.Equal(60f, slider.Value, 0);
+			Assert.Equal(102, slider.Children[0].LeftRel);
 			Assert.True(changed > 0);
 
 			click(new Point2(415, 10 + 270));
@@ -127,6 +133,10 @@ namespace Shenzhen.Tests
 
 			click(new Point2(number.RightRel - 5, 202));
 			Assert.Equal(1f, number.Value);
+
+			click(new Point2(82, 110), 3);
+			Assert.Equal(50f, slider.Value);
+			Assert.Contains(slider.Children, c => c is TextElement);
 		}
 
 		public class Skill { public DayOfWeek Name; public Point2 Cell; }
@@ -160,6 +170,48 @@ namespace Shenzhen.Tests
 			Assert.Equal(DayOfWeek.Monday, clicked.Name);
 		}
 
+		public enum Pointer { Char1, Char2 }
+
+		[Fact]
+		public void ArtLoadsCursorsShowAndTreesPlaceTheirIcons()
+		{
+			var g = TestGame.Instance;
+			var button = new Button();
+			var panel = new Panel(true, "default", true) { Width = 300, Height = 200 };
+			panel.Add(button);
+			panel.Add(new Scrollbar());
+			panel.LoadContent(g.Content);
+			Assert.Equal(new Point2(186, 31), new Point2(button.Width, button.Height));
+
+			// Cursor textures by enum name: Textures/char1 is index 0.
+			JCursor.Initialize<Pointer>(subpath: "Textures");
+			var cursor = new JCursor();
+			cursor.LoadContent(g.Content);
+			var pixels = new Color[100 * 100];
+			using (var target = new RenderTarget2D(g.GraphicsDevice, 100, 100))
+			using (var sb = new SpriteBatch(g.GraphicsDevice))
+			{
+				g.GraphicsDevice.SetRenderTarget(target);
+				g.GraphicsDevice.Clear(Color.Black);
+				sb.Begin();
+				cursor.Draw(sb);
+				sb.End();
+				g.GraphicsDevice.SetRenderTarget(null);
+				target.GetData(pixels);
+			}
+			Assert.Equal(new Color(200, 60, 60), pixels[50 * 100 + 50]);
+
+			// Sunday's cell lies past the grid's 4 columns: it moves to the first free cell of
+			// row 5, and a second tree places it the same.
+			var placed = new System.Collections.Generic.Dictionary<DayOfWeek, Point2>();
+			for (int i = 0; i < 2; i++)
+				new ItemTree<DayOfWeek, Skill>(4, new Point2(32, 32), new Point2(8, 8), 1, Color.White, ItemTree<DayOfWeek, Skill>.Type.DownwardHierarchy, false,
+					d => d <= DayOfWeek.Monday ? new Skill { Name = d, Cell = new Point2(d == DayOfWeek.Sunday ? 4 : 1, 0) } : null, s => true, s => s.Cell, s => "Textures/char1",
+					(s, p) => placed[s.Name] = p, null, null, null, s => null);
+			Assert.Equal(new Point2(0, 5), placed[DayOfWeek.Sunday]);
+			Assert.Equal(new Point2(1, 0), placed[DayOfWeek.Monday]);
+		}
+
 		[Fact]
 		public void TextInputBoxTakesTypedText()
 		{
@@ -183,7 +235,6 @@ namespace Shenzhen.Tests
 		public void ElementsDrawTheirTexturesSpritesAndText()
 		{
 			var g = TestGame.Instance;
-			Button.DefaultTexturePath = null;
 			var font = g.Content.Load<SpriteFont>(JElement.DefaultFontPath);
 			var label = new Label { TopLeftRel = new Point2(0, 30), Font = font, AlignH = HAlignment.Right };
 			label.TextSet("WWW");
@@ -198,7 +249,9 @@ namespace Shenzhen.Tests
 			var path = new Pathway { TopLeftRel = new Point2(200, 0), Color = Color.Yellow };
 			path.LoadContent(g.Content);
 			path.AddPoints(new[] { new Vector2(10, 10), new Vector2(50, 10) });
-			var all = new JElement { new ColoredElement { Width = 20, Height = 20, Color = Color.Blue },
+			var text = new Textbox { TopLeftRel = new Point2(100, 55), Width = 50, Text = "one two three four" };
+			text.LoadContent(g.Content);
+			var all = new JElement { text, new ColoredElement { Width = 20, Height = 20, Color = Color.Blue },
 				new TexElement { TopLeftRel = new Point2(30, 0), Width = 20, Height = 20, Texture = Globals.Pixel, Color = Color.Red },
 				label, button, sprites, tiles, path };
 
@@ -224,6 +277,9 @@ namespace Shenzhen.Tests
 			Assert.Equal(100, count(new Rectangle(125, 5, 10, 10), Color.Lime));
 			Assert.Equal(400, count(new Rectangle(150, 10, 20, 20), Color.White));
 			Assert.True(count(new Rectangle(200, 0, 100, 100), Color.Yellow) >= 30);
+			// The wrapped text's third line and its background.
+			Assert.True(bright(new Rectangle(100, 79, 50, 12)) > 10);
+			Assert.True(count(new Rectangle(100, 55, 50, 36), new Color(50, 50, 50)) > 900);
 		}
 
 		[Fact]
@@ -239,10 +295,12 @@ namespace Shenzhen.Tests
 
 			var box = new Textbox { Width = 80, Font = font, Text = "one two three four five six" };
 			Assert.True(box.Height >= 24);
-			var scrolling = new ScrollingTextbox { Font = font };
+			var scrolling = new ScrollingTextbox { Font = font, Height = 100 };
 			scrolling.AppendLine("one");
 			scrolling.AppendLine("two");
-			Assert.Equal("one\ntwo\n", scrolling.Children.OfType<TextElement>().Single().Text);
+			var lines = scrolling.Children.OfType<TextElement>().Single();
+			Assert.Equal("one\ntwo\n", lines.Text);
+			Assert.InRange(lines.TopRel + font.MeasureString(lines.Text).Y, 99, 101);
 		}
 	}
 }
