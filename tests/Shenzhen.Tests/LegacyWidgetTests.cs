@@ -134,6 +134,7 @@ namespace Shenzhen.Tests
 			click(new Point2(number.RightRel - 5, 202));
 			Assert.Equal(1f, number.Value);
 
+			// A right drag snaps to the nearest 25: 48.8 gives 50.
 			click(new Point2(82, 110), 3);
 			Assert.Equal(50f, slider.Value);
 			Assert.Contains(slider.Children, c => c is TextElement);
