@@ -111,10 +111,6 @@ namespace prirotra
             }
         }
 
-        /// <summary>
-        /// Only the Random mode honours the limit. Flux mode ignores it and can return values up to
-        /// Max.
-        /// </summary>
         public int Next(int limit)
         {
             if (Type == RndType.Random)
@@ -125,7 +121,7 @@ namespace prirotra
             }
             else
             {
-                return Owner.Flux.Next(Min, Max, Args);
+                return Owner.Flux.Next(Min, Math.Min(limit, Max), Args);
             }
         }
     }

@@ -82,6 +82,8 @@ namespace prirotra
         static void updateState()
         {
             Ward.Watch("Audio Master/SFX/Music/Dialog", MasterVolume + "/" + SFXVolume + "/" + MusicVolume + "/" + DialogVolume, false);
+            // A negative (disabled) volume is clamped to 0 by the media player.
+            MediaPlayer.Volume = MusicVolume;
             // Pause and Resume only run when songs are queued.
             if(MediaPlayer.Queue.Count> 0)
             {
@@ -450,7 +452,7 @@ namespace prirotra
 
                         if (fileName.Substring(0, 1) == "\\")
                         {
-                            fileName.Remove(0, 1);
+                            fileName = fileName.Remove(0, 1);
                         }
                         string directory = "";
                         string name;
@@ -606,7 +608,7 @@ namespace prirotra
                 SoundEffectAssetInstance instance;
                 if (loop)
                 {
-                    var existingActives = from r in activeSfx where r.Asset.Name == name && r.Instance.State != SoundState.Stopped && !r.Instance.IsDisposed select r;
+                    var existingActives = from r in activeSfx where r.Asset == soundEffect && r.Instance.State != SoundState.Stopped && !r.Instance.IsDisposed select r;
                     if (existingActives.Count() > 0)
                     {
                         return null;
@@ -648,15 +650,14 @@ namespace prirotra
         public static bool IsPlaying(string name)
         {
             // Entries that have stopped but have not yet been cleared by Update still count.
-            var existingActives = from r in activeSfx where r.Asset.Name == name select r;
+            name = name.ToLower().Replace('/', '\\');
+            var existingActives = from r in activeSfx where (r.Asset.Directory + r.Asset.Name).ToLower() == name select r;
             return existingActives.Count() > 0;
         }
         public static void Block(string name, int milliseconds)
         {
             SoundEffectAsset soundEffect;
-            // The name must already be a stored key, lowercase with backslashes, because it is not
-            // normalised the way Play normalises names.
-            if (string.IsNullOrEmpty(name) || !sfx.TryGetValue(name, out soundEffect))
+            if (string.IsNullOrEmpty(name) || !sfx.TryGetValue(name.ToLower().Replace('/', '\\'), out soundEffect))
             {
                 Logger.Event("Tried to block null sound", typeof(Audio), Logger.EventType.Default);
                 return;
@@ -676,7 +677,8 @@ namespace prirotra
         /// </summary>
         public static bool Stop(string name)
         {
-            var existingActives = from r in activeSfx where r.Asset.Name == name select r;
+            name = name.ToLower().Replace('/', '\\');
+            var existingActives = from r in activeSfx where (r.Asset.Directory + r.Asset.Name).ToLower() == name select r;
             if (existingActives.Count() > 0)
             {
                 existingActives.First().Instance.Stop();

@@ -64,7 +64,7 @@ namespace prirotra
 			set
 			{
 				// The size check runs before the field is overwritten. A change of position alone
-				// fires no size event.
+				// fires no size event, so only the bounds are refreshed.
 				bool sizeChanged = vp.Width != value.Width || vp.Height != value.Height;
 				vp = value;
 				// The relative fractions are recomputed from the pixel values so later rescaling
@@ -73,6 +73,10 @@ namespace prirotra
 				if (sizeChanged)
 				{
 					OnViewportSizeChanged?.Invoke();
+				}
+				else
+				{
+					calcBounds();
 				}
 			}
 		}
@@ -199,7 +203,7 @@ namespace prirotra
 		public void Update(GTime gt)
 		{
 			Interface.Update();
-			if (Camera3D != null)
+			if (Camera3D != null && Camera3D.Controller != null)
 			{
 				CenterMouse = Camera3D.Controller.CheckCenterMouse();
 			}

@@ -57,9 +57,8 @@ namespace prirotra
         #region ctor
         public FrameCounter(int avarageLength = 30, SpriteBatch sb = null)
         {
-            // The buffers are always 10 long, whatever value is passed for avarageLength.
-            fpsUpdate = new DateTime[10];
-            fpsDraw = new DateTime[10];
+            fpsUpdate = new DateTime[avarageLength];
+            fpsDraw = new DateTime[avarageLength];
             this.sb = sb;
         }
         #endregion
@@ -90,9 +89,7 @@ namespace prirotra
             {
                 fpsDrawI = 0;
             }
-            // This uses length + 1, so with the same timing it reports 11 / 0.5 = 22 instead of
-            // 20.
-            FramesPerSecond = (float)((fpsDraw.Length + 1) / (DateTime.Now - fpsDraw[fpsDrawI]).TotalSeconds);
+            FramesPerSecond = (float)(fpsDraw.Length / (DateTime.Now - fpsDraw[fpsDrawI]).TotalSeconds);
             fpsDraw[fpsDrawI] = DateTime.Now;
 
             if (Show && sb != null && Font != null)
@@ -100,9 +97,11 @@ namespace prirotra
                 sb.Begin();
                 string fpsDraw = string.Format("{0}\n{1}", UpdatesPerSecond.ToString("0.0"), FramesPerSecond.ToString("0.0"));
                 // The black copy is offset by one pixel to act as a shadow. Text is placed 46
-                // pixels from the right edge.
-                sb.DrawString(Font, fpsDraw, new Vector2(Screen.Width - 46, 6), Color.Black);
-                sb.DrawString(Font, fpsDraw, new Vector2(Screen.Width - 45, 5), Color.White);
+                // pixels from the right edge of the bound render target, or else of the window.
+                var targets = sb.GraphicsDevice.GetRenderTargets();
+                int width = targets.Length > 0 ? ((Texture2D)targets[0].RenderTarget).Width : Screen.Width;
+                sb.DrawString(Font, fpsDraw, new Vector2(width - 46, 6), Color.Black);
+                sb.DrawString(Font, fpsDraw, new Vector2(width - 45, 5), Color.White);
                 sb.End();
             }
         }

@@ -34,13 +34,10 @@ namespace prirotra
         {
             public string DebugFontPath { get; private set; }
 
-            /// <summary>
-            /// The constructor never assigns DebugFontPath, so LoadContent skips loading the font
-            /// and DebugFont stays unset unless it is assigned elsewhere.
-            /// </summary>
             public Component(Game game, Camera2D debugCamera = null, string debugfont = @"Fonts/default") : base(game) 
             {
                 DebugCamera = debugCamera;
+                DebugFontPath = debugfont;
             }
 
             protected override void LoadContent()

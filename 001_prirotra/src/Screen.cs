@@ -155,6 +155,7 @@ namespace prirotra
 
 
         private static WindowMode wmode = WindowMode.Window;
+        private static WindowMode? argWindowMode;
         private static ScalingMode smode = ScalingMode.Scale;
         private static bool resizable = true;
 
@@ -403,7 +404,7 @@ namespace prirotra
             
             
 
-            WindowMode winMode = WindowMode.Window;
+            WindowMode? winMode = null;
             int display = 0;
             int resX = -1;
             int resY = -1;
@@ -529,11 +530,11 @@ namespace prirotra
             if (resX > 0 && resY > 0)
                 SetResolution(resX, resY);
 
-            // Position is always assigned, (0,0) when no display index is given. WindowMode is
-            // applied last, after size and position.
+            // Position is always assigned, (0,0) when no display index is given. The window mode
+            // is applied by Initialize, after size and position.
             Position = displayOffset;
 
-            WindowMode = winMode;
+            argWindowMode = winMode;
         }
 
 
@@ -577,19 +578,19 @@ namespace prirotra
                 DefaultAspect = (float)defaultResolutionX / (float)defaultResolutionY;
 
                 toggleSize = DefaultRes;
-                readArguments(startupArguments);
                 SetResolution(defaultResolutionX, defaultResolutionY);
+                readArguments(startupArguments);
             }
 
 
             /// <summary>
-            /// Runs after the constructor, so DefaultWindowMode replaces the mode chosen from the
-            /// arguments.
+            /// Applies the window mode chosen from the arguments, or DefaultWindowMode when none
+            /// was given.
             /// </summary>
             public override void Initialize()
             {
                 base.Initialize();
-                WindowMode = DefaultWindowMode;
+                WindowMode = argWindowMode ?? DefaultWindowMode;
             }
 
 

@@ -1567,7 +1567,7 @@ namespace prirotra
             /// A slider is drawn only when a range was given; equal min and max means none.
             /// </summary>
             public override bool DrawsSlider{get{return min != max;}}
-            public override float SliderValue{get{return ((Value) / (max - min));}}
+            public override float SliderValue{get{return ((Value - min) / (max - min));}}
             public xWatchFloat(string name, float Value, float min = 0, float max = 1, string valueFormat = "0.000", bool saveLoadToRegistry = false)
                 : base(name, Value, saveLoadToRegistry)
             {
@@ -1971,8 +1971,9 @@ namespace prirotra
             {
                 if(obj == null)
                     return;
-                var str = obj.ToString().Split(' ');
-                if (str.Length != 3)
+                // saveToReg ends every element with a space, so the last one is trimmed first.
+                var str = obj.ToString().Trim().Split(' ');
+                if (str.Length != 16)
                     return;
                 float[] arr = new float[16];
                 for (int i = 0; i < arr.Length; i++)
