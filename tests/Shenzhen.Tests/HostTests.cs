@@ -71,6 +71,7 @@ namespace Shenzhen.Tests
 		{
 			var game = TestGame.Instance;
 			Assert.NotNull(game.DefaultFont);
+			Assert.NotNull(Globals.DebugFont);
 			Assert.Equal(1, game.Frames.Count);
 			Assert.Same(game.Frames[0], game.Frames.Default);
 			Assert.Same(game.Frames.Main.Interface, game.DefaultMenu);
@@ -111,6 +112,20 @@ namespace Shenzhen.Tests
 			Assert.False(frames.CullCheck(new Vector2(-5000, 0), 10));
 			frames[0].Enabled = false;
 			Assert.False(frames.CullCheck(new Vector2(5000, 0), 0));
+			// A frame moved by its viewport alone is placed on the screen where it now is.
+			frames[1].Viewport = new Viewport(320, 180, 320, 180);
+			Assert.Equal(frames[1].TransformViewportToScreen(Vector2.Zero), frames[1].ScreenBounds.Min);
+			// A frame whose 3D camera has no controller runs its frames.
+			var controller = game.Frames.Default.Camera3D.Controller;
+			game.Frames.Default.Camera3D.Controller = null;
+			try
+			{
+				game.Step(1);
+			}
+			finally
+			{
+				game.Frames.Default.Camera3D.Controller = controller;
+			}
 		}
 
 		[Fact]
@@ -209,6 +224,16 @@ namespace Shenzhen.Tests
 			Assert.Null(Audio.Play("nosuchsound"));
 			Assert.NotNull(Audio.Play("drop", 60000));
 			Assert.Null(Audio.Play("drop"));
+			// Names are found as Play finds them, in any case.
+			Audio.Block("UseDone", 5000);
+			Assert.Null(Audio.Play("usedone"));
+			Assert.True(Audio.IsPlaying("PickUp"));
+			Assert.True(Audio.Stop("PickUp"));
+			// The music volume is the media player's.
+			float musicVolume = Audio.MusicVolume;
+			Audio.MusicVolume = 0.5f;
+			Assert.Equal(0.5f, Microsoft.Xna.Framework.Media.MediaPlayer.Volume);
+			Audio.MusicVolume = musicVolume;
 			// Ctrl+M mutes the music and says so.
 			bool music = Audio.MusicEnabled;
 			game.Key(SDL.SDL_Keycode.SDLK_LCTRL, true);
@@ -241,6 +266,20 @@ namespace Shenzhen.Tests
 				Assert.Equal(0.625f, game.Frames.Scale);
 				Assert.Equal(new Vector2(0, 75), game.Frames.Location);
 
+				// F8 shows the frame counter, at the right edge of the game frame whatever the
+				// window's width.
+				bool fps = Screen.FPS.Show;
+				Screen.FPS.Show.Value = false;
+				game.Step(1);
+				var hidden = pixels(game.Frames.Main.RenderTarget);
+				game.Key(SDL.SDL_Keycode.SDLK_F8, true);
+				game.Step(1);
+				game.Key(SDL.SDL_Keycode.SDLK_F8, false);
+				Assert.True(Screen.FPS.Show);
+				var shown = pixels(game.Frames.Main.RenderTarget);
+				Assert.Contains(Enumerable.Range(0, 1280 * 40), i => i % 1280 > 1235 && shown[i].R > hidden[i].R + 100);
+				Screen.FPS.Show.Value = fps;
+
 				// Resized from outside (a resizable window), the game follows.
 				Screen.Resizable = true;
 				Screen.WindowSize = new Point2(1024, 576);
@@ -265,14 +304,6 @@ namespace Shenzhen.Tests
 				Screen.WindowMode = WindowMode.Window;
 				Assert.Equal(Screen.DefaultRes, Screen.Size);
 				Assert.False(game.Window.IsBorderless);
-
-				// F8 shows the frame counter.
-				bool fps = Screen.FPS.Show;
-				game.Key(SDL.SDL_Keycode.SDLK_F8, true);
-				game.Step(1);
-				game.Key(SDL.SDL_Keycode.SDLK_F8, false);
-				Assert.Equal(!fps, (bool)Screen.FPS.Show);
-				Screen.FPS.Show.Value = fps;
 			}
 			finally
 			{
@@ -282,6 +313,44 @@ namespace Shenzhen.Tests
 				game.Frames.Size = new Point2(1280, 720);
 				game.Step(1);
 			}
+		}
+
+		[Fact]
+		public void StartArgumentsChooseSizeAndWindowMode()
+		{
+			var game = TestGame.Instance;
+			try
+			{
+				var screen = new Screen.Component(game, game.gdm, new[] { "res", "800", "600", "bl" }, fpsSpritebatch: game.sb);
+				screen.Initialize();
+				Assert.Equal(new Point2(800, 600), Screen.Size);
+				Assert.Equal(WindowMode.BorderlessWindow, Screen.WindowMode);
+			}
+			finally
+			{
+				// Without arguments, the game's size and the default window mode.
+				var screen = new Screen.Component(game, game.gdm, null, fpsSpritebatch: game.sb);
+				screen.Initialize();
+				screen.LoadContent();
+				game.Step(1);
+			}
+			Assert.Equal(new Point2(1280, 720), Screen.Size);
+			Assert.Equal(Screen.DefaultWindowMode, Screen.WindowMode);
+		}
+
+		[Fact]
+		public void FrameCounterRatesCountTheirLastFrames()
+		{
+			var counter = new FrameCounter(3);
+			for (int i = 0; i < 6; i++)
+			{
+				counter.Update();
+				counter.Draw();
+				System.Threading.Thread.Sleep(30);
+			}
+			// Updates and draws made together count the same, over the last three.
+			Assert.True(counter.UpdatesPerSecond > 1);
+			Assert.InRange(counter.FramesPerSecond / counter.UpdatesPerSecond, 0.9f, 1.1f);
 		}
 
 		[Fact]

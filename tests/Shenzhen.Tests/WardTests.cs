@@ -19,6 +19,8 @@ namespace Shenzhen.Tests
 			Assert.Same(w, Ward.Watch("Reuse.speed", 3f, 0, 10));
 			Assert.Equal(3f, (float)w);
 			Assert.Equal("speed", w.FriendlyName);
+			// The slider shows where the value sits in its range.
+			Assert.Equal(0.5f, Ward.Watch("Reuse.level", 15f, 10, 20).SliderValue);
 			w.EditAdd();
 			Assert.Equal(3.03f, (float)w, 4);
 			// The name with another type gives a new watch of that type.
@@ -112,6 +114,10 @@ namespace Shenzhen.Tests
 			Ui.Key(SDLK_F12, SDLK_F3);
 			Ward.RemoveWatch("Keys.speed");
 			Assert.Equal((float)speed, (float)Ward.Watch("Keys.speed", 2f, 0, 10, null, true), 4);
+			var matrix = Ward.Watch("Keys.matrix", Matrix.Identity, true);
+			matrix.Value = Matrix.CreateTranslation(1, 2, 3);
+			Ward.RemoveWatch("Keys.matrix");
+			Assert.Equal(Matrix.CreateTranslation(1, 2, 3), (Matrix)Ward.Watch("Keys.matrix", Matrix.Identity, true));
 			Ward.Visible = false;
 		}
 
