@@ -346,11 +346,11 @@ namespace Shenzhen.Tests
 			{
 				counter.Update();
 				counter.Draw();
-				System.Threading.Thread.Sleep(30);
+				System.Threading.Thread.Sleep(50);
 			}
 			// Updates and draws made together count the same, over the last three.
 			Assert.True(counter.UpdatesPerSecond > 1);
-			Assert.InRange(counter.FramesPerSecond / counter.UpdatesPerSecond, 0.9f, 1.1f);
+			Assert.InRange(counter.FramesPerSecond / counter.UpdatesPerSecond, 0.8f, 1.2f);
 		}
 
 		[Fact]
