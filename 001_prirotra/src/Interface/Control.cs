@@ -831,11 +831,11 @@ namespace prirotra.Interface
 
 		protected virtual void takeNavigator(KeyNavigator nav)
 		{
-			// Enter is checked twice, so one press fires both Use and AltUse. Because of the else
-			// chain, an Enter press also blocks Back and the arrow keys.
+			// Because of the else chain, an Enter press also blocks AltEnter, Back and the arrow
+			// keys.
 			if (nav.Enter.Pressed)
 				Use(nav.GetPointerPos(this));
-			if (nav.Enter.Pressed)
+			else if (nav.AltEnter.Pressed)
 				AltUse(nav.GetPointerPos(this));
 
 			else if (nav.Back.Pressed)
@@ -1104,7 +1104,7 @@ namespace prirotra.Interface
 		{
 			if (IsNavigable)
 				return 1;
-			else if (children.Count == 0)
+			else if (!Visible || children.Count == 0)
 				return 0;
 
 			//Direct children elements take priority in an explicit focus
@@ -1363,9 +1363,9 @@ namespace prirotra.Interface
 				child.LoadContent(scontent);
 
 			// The counts are updated only when the child lands in the shown list and is navigable
-			// itself; a child with navigable descendants does not trigger an update here.
+			// itself or has navigable descendants.
 			if (menuChildren == children)
-				if (child.IsNavigable)
+				if (child.IsNavigable || child.NavigableSubChildren > 0)
 					navigableChildrenChanged();
 		}
 		/// <summary>
@@ -1411,10 +1411,8 @@ namespace prirotra.Interface
 		}
 		public void RemoveAllChildren()
 		{
-			// These children are only detached; they are not marked dead and are not unfocused, so
-			// a focused child stays in FocusedControl.
 			for (int i = children.Count - 1; i >= 0; i--)
-				children[i].Parent = null;
+				children[i].onRemoved();
 
 			children.Clear();
 			navigableChildrenChanged();
@@ -1440,9 +1438,9 @@ namespace prirotra.Interface
 		public bool CheckCollision(Point2 point)
 		{
 			//Duplicate, individual collision check since direct collision check omits explicitly enabled and visible checks for the return type
-			if (Enabled && VisibleByParent && Contains(point))
+			if (Enabled && VisibleByParent)
 			{
-				if (Collides)
+				if (Collides && Contains(point))
 					return true;
 				foreach (var child in children)
 					if (child.CheckCollision(point))
@@ -1503,8 +1501,8 @@ namespace prirotra.Interface
 			if (controls.Count == 0)
 				return Rectangle.Empty;
 
-			// Index 0 sets the starting min and max, and addBounds begins at 1. With
-			// includeAllSubmenus, though, the first control of each submenu list is skipped.
+			// Index 0 sets the starting min and max; addBounds walks every control of each list,
+			// so with includeAllSubmenus each submenu's first control counts as well.
 			Point2 min = controls[0].Position, max = controls[0].Position + controls[0].Size;
 			//Grab the bounds of all the submenus too (such as calculating brush tool size)
 			if (includeAllSubmenus && submenus != null)
@@ -1518,7 +1516,7 @@ namespace prirotra.Interface
 		}
 		private void addBounds(List<Control> list, ref Point2 min, ref Point2 max, bool ignoreAnchorResizable)
 		{
-			for (int i = 1; i < list.Count; i++)
+			for (int i = 0; i < list.Count; i++)
 			{
 				var elem = list[i];
 				var b = elem.Bounds;
@@ -1594,9 +1592,9 @@ namespace prirotra.Interface
 			var b = CreateButton("Ok", (p, s) => TopParent.Remove(box));
 			box.Add(b, LayoutPositioning.NewRowCenter);
 			box.AutoSize();
-			// The popup is added at the top of the tree, so it draws above the calling control and
-			// closes itself from there.
-			TopParent.Add(box, LayoutPositioning.ScreenCenter);
+			// The popup is added at the top of the tree, on the page being shown, so it draws above
+			// the calling control and closes itself from there.
+			TopParent.Add(TopParent.CurrentSubmenu, box, LayoutPositioning.ScreenCenter);
 			box.Focus();
 		}
 
@@ -1625,7 +1623,7 @@ namespace prirotra.Interface
 			}, 75);
 			box.Add(b, LayoutPositioning.RightOfLast);
 			box.AutoSize();
-			TopParent.Add(box, LayoutPositioning.ScreenCenter);
+			TopParent.Add(TopParent.CurrentSubmenu, box, LayoutPositioning.ScreenCenter);
 			box.Focus();
 		}
 
@@ -1661,7 +1659,7 @@ namespace prirotra.Interface
 			}, 75);
 			box.Add(b, LayoutPositioning.RightOfLast);
 			box.AutoSize();
-			TopParent.Add(box, LayoutPositioning.ScreenCenter);
+			TopParent.Add(TopParent.CurrentSubmenu, box, LayoutPositioning.ScreenCenter);
 			box.Focus();
 		}
 
@@ -1780,9 +1778,7 @@ namespace prirotra.Interface
 		}
 		public static TextControl CreateLabel(string text, int width, int height = DefaultHeightS, bool wordWrap = true, HAlign halign = HAlign.Left, VAlign valign = VAlign.Top, Direction anchor = Direction.NW, string fontPath = null)
 		{
-			// This overload passes fixed values for anchor and font, so the values given for those
-			// two parameters are not used.
-			return CreateLabel(text, halign, valign, width, height, wordWrap, Direction.NW, null);
+			return CreateLabel(text, halign, valign, width, height, wordWrap, anchor, fontPath);
 		}
 		//Note: Adjusting label width will not affect text size clipping
 		public static TextControl CreateLabel(string text, HAlign halign = HAlign.Left, VAlign valign = VAlign.Top, int width = DefaultWidthM, int height = DefaultHeightS, bool wordWrap = true, Direction anchor = Direction.NW, string fontPath = null)

@@ -179,12 +179,13 @@ namespace prirotra.Interface
         {
             if (dropdown != null)
             {
-                // Removes the container itself, so the next AddMenu builds a new one and adds
-                // ToggleOpen to OnUse again.
+                // Removes the container itself and its toggle, so the next AddMenu builds a new one
+                // and adds ToggleOpen to OnUse again.
                 dropdown.RemoveAllChildren();
                 dropdown.AutoSize(true);
                 Remove(dropdown);
                 dropdown = null;
+                OnUse -= ToggleOpen;
             }
         }
 

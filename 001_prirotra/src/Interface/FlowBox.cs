@@ -647,7 +647,7 @@ namespace prirotra.Interface
         }
 
         /// <summary>
-        /// Types without their own variable preset, Color included, fall back to VarObject.
+        /// Types without their own variable preset fall back to VarObject.
         /// </summary>
         public static FlowBoxTypes FromVar(Type t)
         {
@@ -663,6 +663,8 @@ namespace prirotra.Interface
                 return FlowBoxTypes.VarDouble;
             if (t == typeof(string))
                 return FlowBoxTypes.VarString;
+            if (t == typeof(Color))
+                return FlowBoxTypes.VarColor;
             if (t == typeof(Point2))
                 return FlowBoxTypes.VarPoint2;
             if (t == typeof(Point3))

@@ -155,13 +155,19 @@ namespace prirotra.Interface
 
         /// <summary>
         /// This throws if the connection is not on this port. Otherwise it removes the connection
-        /// from both ends without raising OnConnectionChanged.
+        /// from both ends and raises OnConnectionChanged on each, as Connect does.
         /// </summary>
         public void BreakConnection(FlowConnection connection)
         {
             if (!connections.Remove(connection))
                 throw new Exception("Connection must be connected to this row!");
-            connection.OtherParent(this).connections.Remove(connection);
+            var port = connection.OtherParent(this);
+            port.connections.Remove(connection);
+
+            if (OnConnectionChanged != null)
+                OnConnectionChanged();
+            if (port.OnConnectionChanged != null)
+                port.OnConnectionChanged();
         }
 
         public void BreakConnections()
@@ -225,7 +231,7 @@ namespace prirotra.Interface
                 port.ConnectionBox = port[IndexOfChild(ConnectionBox)];
                 port.ConnectionBox.OnDrag = port.drag;
                 port.ConnectionBox.OnDragEnd = port.dragEnd;
-                port.OnDrop = port.dropped;
+                port.ConnectionBox.OnDropped = port.dropped;
             }
             if (label != null)
                 port.label = port[IndexOfChild(label)] as TextControl;

@@ -94,8 +94,7 @@ namespace prirotra.Interface
             msg.Write((short)connections.Count);
             foreach (FlowConnection fc in connections)
             {
-                // IDs are child indices in this view, matching the load order only if every child
-                // before a box was also saved.
+                // IDs count only the saved children before a box, so they match the load order.
                 msg.Write(boxa = getBoxID(fc.ParentA.TopFlowParent));
                 msg.Write(porta = fc.ParentA.TopFlowParent.GetPortID(fc.ParentA));
                 msg.Write(boxb = getBoxID(fc.ParentB.TopFlowParent));
@@ -111,10 +110,13 @@ namespace prirotra.Interface
         /// </summary>
         short getBoxID(FlowBox b)
         {
+            short id = 0;
             for (int i = 0; i < ChildrenCount; i++)
             {
                 if (this[i] == b)
-                    return (short)i;
+                    return id;
+                if (Savable.CanSave(this[i]))
+                    id++;
             }
             return -1;
         }

@@ -52,9 +52,8 @@ namespace prirotra.Interface
 			}
 			set
 			{
-				// Requires an exact type match: a subtype or null value fails, and null throws in
-				// GetType.
-				if (value.GetType() != OutputType)
+				// A value of OutputType or a subtype fits, and so does null.
+				if (value != null && !OutputType.IsAssignableFrom(value.GetType()))
 				{
 					throw new Exception("Can't set different type");
 				}

@@ -69,9 +69,8 @@ namespace prirotra.Interface
             if (index == PlayerIndexExt.All || PlayerIndexExtended.IsGamepad(index))
                 setGamepadKeys();
 
-            // All gets both gamepad and keyboard bindings; the keyboard test relies on the enum
-            // ordering of One and later values.
-            if (index == PlayerIndexExt.All || index >= PlayerIndexExt.One)
+            // All gets both gamepad and keyboard bindings.
+            if (index == PlayerIndexExt.All || index == PlayerIndexExt.Keyboard)
                 setKeyboardKeys();
         }
 

@@ -12,6 +12,7 @@ namespace prirotra.Interface
     /// </summary>
     public class RootControl : Control
     {
+        private static readonly RasterizerState scissorTest = new RasterizerState { ScissorTestEnable = true };
         private PlayerIndexExt playerIndex;
 
         public Frame Frame { get; private set; }
@@ -84,7 +85,9 @@ namespace prirotra.Interface
         }
         public void Draw()
         {
-            Spritebatch.Begin();
+            // Immediate, so the scissor rectangle each control sets before it draws clips that
+            // control alone.
+            Spritebatch.Begin(SpriteSortMode.Immediate, null, null, null, scissorTest);
             Draw(Spritebatch);
             
             Spritebatch.End();

@@ -103,15 +103,14 @@ namespace prirotra.Interface
         public void UpdateNav(KeyNavigator nav)
         {
             float scrollSpeed = 0.01f;
-            // Keyboard scrolling does not clamp, so X and Y can leave the 0 to 1 range here.
             if (nav.ScrollUp.Down)
-                Y -= scrollSpeed;
+                Y = Math.Max(0, Y - scrollSpeed);
             if (nav.ScrollDown.Down)
-                Y += scrollSpeed;
+                Y = Math.Min(1, Y + scrollSpeed);
             if (nav.ScrollLeft.Down)
-                X -= scrollSpeed;
+                X = Math.Max(0, X - scrollSpeed);
             if (nav.ScrollRight.Down)
-                X += scrollSpeed;
+                X = Math.Min(1, X + scrollSpeed);
         }
 
         public void Draw(SpriteBatch sb)

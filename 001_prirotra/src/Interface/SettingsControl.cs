@@ -124,7 +124,7 @@ namespace prirotra.Interface
                 #endregion
                 this.sub.Add("graphics", Control.CreateLabel("Game Resolution", HAlign.Left, VAlign.Top, 150, 30, true, Direction.NW), LayoutPositioning.NewRowBelowLastLeft);
                 // The greslist field is kept so LoadContent can hook the frame size event to it;
-                // that event handler fails if graphics were excluded and the field stays null.
+                // the field stays null if graphics were excluded.
                 this.sub.Add("graphics", this.greslist = new DropDownMenuControl(Strings.ScreenResolution(Screen.GameWidth, Screen.GameHeight), null) { Width = 200 }, LayoutPositioning.RightOfLast);
 
                 #region Use standard resolution
@@ -172,7 +172,7 @@ namespace prirotra.Interface
             // exist first; the label follows any frame size change.
             Root.Game.Frames.OnSizeChanged += delegate(Point2 r)
                 {
-                    this.greslist.SetText(Strings.ScreenResolution(r.X, r.Y));
+                    this.greslist?.SetText(Strings.ScreenResolution(r.X, r.Y));
                 };
             
             base.LoadContent(content);

@@ -324,9 +324,8 @@ namespace prirotra.Interface
 
         public void AutoSizeFromText()
         {
-            // Size covers the measured text plus its offset, so leading padding is counted but
-            // trailing padding is not.
-            Size = (prirotra.Tools.Point2)Measures + drawOffset;
+            // Size covers the measured text plus its offset and the trailing padding.
+            Size = (prirotra.Tools.Point2)Measures + drawOffset + new prirotra.Tools.Point2(Style.Padding, Style.Padding);
         }
 
         public override string ToString()
