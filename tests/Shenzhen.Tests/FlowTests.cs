@@ -28,6 +28,9 @@ namespace Shenzhen.Tests
 			a.Value = 4;
 			b.Value = 2.5;
 			Assert.Throws<Exception>(() => a.Value = 1.5);
+			var o = box(FlowBoxTypes.VarObject) as MemberFlowBox;
+			o.Value = "any";
+			Assert.Equal("any", o.Output.GetOutput());
 			Assert.True(add.GetPort("A").Connect(a.Output));
 			Assert.True(add.GetPort("B").Connect(b.Output));
 			Assert.Equal(6.5, add.Output.GetOutput());
@@ -85,6 +88,11 @@ namespace Shenzhen.Tests
 			Assert.Equal(8, target.Speed);
 			Assert.True(twice.GetPort("x").Connect(speed.Output));
 			Assert.Equal(16, twice.Output.GetOutput());
+
+			// Unlinked, the browser drops the rows of the object it had.
+			browser.GetPort(0).BreakConnections();
+			Assert.DoesNotContain(speed, browser);
+			Assert.DoesNotContain(twice, browser);
 		}
 
 		[Fact]
@@ -95,6 +103,8 @@ namespace Shenzhen.Tests
 			Savable.AddSavable('M', typeof(MemberFlowBox));
 			Savable.AddSavable('O', typeof(ObjectBrowserFlowBox));
 			var view = new FlowView();
+			// The view's alt menu, a child ahead of the boxes, is not saved.
+			FlowBox.AddOperatorsToAltMenu(view);
 			var v = box(FlowBoxTypes.VarInt);
 			var add = box(FlowBoxTypes.MathAdd);
 			var not = box(FlowBoxTypes.LogicalNot);

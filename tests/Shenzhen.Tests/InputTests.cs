@@ -34,6 +34,10 @@ namespace Shenzhen.Tests
 			Assert.False(pad[Cmd.Use][0].KeyEquals(all[Cmd.Use][0]));
 			Assert.Empty(keyboard[Cmd.Pause]);
 			Assert.Null(keyboard[Cmd.Help]);
+			// A menu navigator for one pad binds that pad only.
+			var padNav = new prirotra.Interface.KeyNavigator(null, PlayerIndexExt.One);
+			padNav.Initialize();
+			Assert.Equal(InputKey.InputKeyType.Gamepad, Assert.Single(padNav.Enter.Key).Type);
 
 			game.Key(SDLK_x, true);
 			game.Key(SDLK_w, true);

@@ -1,6 +1,7 @@
 using System.Linq;
 using prirotra;
 using prirotra.Interface;
+using prirotra.Tools;
 using Xunit;
 
 namespace Shenzhen.Tests
@@ -37,6 +38,23 @@ namespace Shenzhen.Tests
 			Ui.Step(3);
 			Assert.False(game.Window.IsBorderless);
 			Assert.Equal(720, Screen.Height);
+		}
+
+		[Fact]
+		public void SettingsWithoutGraphicsFollowAGameResolutionChange()
+		{
+			using var menu = new Ui.Page();
+			var frames = TestGame.Instance.Frames;
+			menu.Add(new SettingsControl(includeGraphics: false), LayoutPositioning.TopLeft);
+			var size = frames.Size;
+			try
+			{
+				frames.Size = new Point2(1024, 768);
+			}
+			finally
+			{
+				frames.Size = size;
+			}
 		}
 	}
 }

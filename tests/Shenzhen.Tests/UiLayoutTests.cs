@@ -60,6 +60,24 @@ namespace Shenzhen.Tests
 			p.Add(Control.CreateButton("C", null, 40, 60), LayoutPositioning.NewRowBelowLastLeft);
 			p.AutoSize();
 			Assert.Equal(new Point2(4 + 150 + 4 + 150 + 4, 4 + 30 + 4 + 60 + 4), p.Size);
+			// A keyed page's controls count too, its first one included.
+			p.Add("more", Control.CreateButton("D", null, 400, 20), LayoutPositioning.TopLeft);
+			p.AutoSize();
+			Assert.Equal(4 + 400 + 4, p.Width);
+		}
+
+		[Fact]
+		public void FocusReachesIntoAddedPanelsAndLeavesClearedOnes()
+		{
+			var p = Control.CreatePanel();
+			var inner = Control.CreatePanel(200, 100);
+			var b = Control.CreateButton("B", (pt, s) => { });
+			inner.Add(b, LayoutPositioning.TopLeft);
+			p.Add(inner, LayoutPositioning.TopLeft);
+			p.Focus();
+			Assert.True(b.Focused);
+			p.RemoveAllChildren();
+			Assert.False(b.Focused);
 		}
 
 		[Fact]

@@ -137,9 +137,8 @@ namespace Shenzhen.Tests
 		public void PopupsRunTheChosenAnswer()
 		{
 			using var page = new Ui.Page();
-			// A popup opens on the first page of the menu: here the game's main menu.
+			// A popup opens on the page being shown: here the test's page of the game's menu.
 			var menu = page.Root;
-			menu.MoveToMenu();
 			string said = "";
 			menu.PopupYesNo("Do you want to go on?", () => said += "y", () => said += "n");
 			var box = menu[0];
@@ -201,6 +200,12 @@ namespace Shenzhen.Tests
 			Ui.Click(mode);
 			Ui.Click(Ui.Find(mode[0], "Fullscreen"));
 			Assert.Equal("Fullscreen", mode.Value);
+			// Given new values, the box still opens its rebuilt list.
+			mode.Values = new object[] { "Low", "High" };
+			Ui.Click(mode);
+			Assert.True(mode.Open);
+			Ui.Click(Ui.Find(mode[0], "Low"));
+			Assert.Equal("Low", mode.Value);
 			Ui.Click(dirs);
 			Ui.Click(Ui.Find(dirs[0], "East"));
 			Assert.Equal((int)(Direction.North | Direction.East), dirs.Value);
@@ -240,14 +245,19 @@ namespace Shenzhen.Tests
 			for (int i = 0; i < frames.Length; i++)
 				frames[i].Camera3D.Controller = looks[i];
 			Assert.True(rename.VisibleByParent);
-			Ui.Key(SDLK_RETURN);
+			// The item lies below the button it belongs to.
+			Assert.False(target.AbsBounds.Contains(rename.AbsBounds.Center));
+			Ui.Click(rename);
 			Assert.Equal("openrename", done);
 
 			Ui.Point(tip.AbsBounds.Center);
 			Thread.Sleep(400);
 			Ui.Step();
-			Assert.Equal("Does things", ((TextControl)tip[0][0]).Text);
+			var tipText = (TextControl)tip[0][0];
+			Assert.Equal("Does things", tipText.Text);
 			Assert.True(tip[0].VisibleByParent);
+			// Padding on both sides of the text.
+			Assert.Equal((int)tipText.Measures.X + 2 * tipText.Style.Padding, tipText.Width);
 		}
 
 		[Fact]
@@ -258,6 +268,9 @@ namespace Shenzhen.Tests
 			menu.Add(box, LayoutPositioning.TopLeft);
 			Ui.Click(box);
 			var top = pixels(box);
+			// Scrolling up by key at the top stays there.
+			Ui.Key(SDLK_PAGEUP);
+			Assert.Equal(top, pixels(box));
 			Ui.Button(5, true);
 			Ui.Button(5, false);
 			Assert.NotEqual(top, pixels(box));
@@ -298,10 +311,44 @@ namespace Shenzhen.Tests
 			Ui.Button(1, false);
 		}
 
-		static Color[] pixels(Control c)
+		[Fact]
+		public void EnterUsesAndBackspaceOpensTheAltMenu()
 		{
-			var data = new Color[c.Width * c.Height];
-			TestGame.Instance.Frames.Main.RenderTarget.GetData(0, c.AbsBounds, data, 0, data.Length);
+			using var menu = new Ui.Page();
+			string done = "";
+			var target = Control.CreateButton("Target", (p, s) => done += "use");
+			var rename = target.AddToAltMenu("Rename", (p, s) => done += "rename");
+			menu.Add(target, LayoutPositioning.TopLeft);
+			// After a click Enter uses the button again; its hidden alt menu stays shut.
+			Ui.Click(target);
+			Ui.Key(SDLK_RETURN);
+			Assert.Equal("useuse", done);
+			Assert.False(rename.VisibleByParent);
+			Ui.Key(SDLK_BACKSPACE);
+			Assert.True(rename.VisibleByParent);
+			Ui.Key(SDLK_RETURN);
+			Assert.Equal("useuserename", done);
+		}
+
+		[Fact]
+		public void TextIsClippedToItsBox()
+		{
+			using var menu = new Ui.Page();
+			var panel = Control.CreatePanel(200, 200);
+			var box = Control.CreateTextBoxMultiLine(string.Join("\n", Enumerable.Range(1, 30)), 150, 60);
+			menu.Add(panel, LayoutPositioning.TopLeft);
+			panel.Add(box, LayoutPositioning.TopLeft);
+			Ui.Step();
+			var b = box.AbsBounds;
+			Assert.DoesNotContain(pixels(new Rectangle(b.Left, b.Bottom + 2, b.Width, 100)), Ui.Bright);
+		}
+
+		static Color[] pixels(Control c) { return pixels(c.AbsBounds); }
+
+		static Color[] pixels(Rectangle r)
+		{
+			var data = new Color[r.Width * r.Height];
+			TestGame.Instance.Frames.Main.RenderTarget.GetData(0, r, data, 0, data.Length);
 			return data;
 		}
 	}
