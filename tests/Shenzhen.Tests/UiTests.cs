@@ -339,8 +339,9 @@ namespace Shenzhen.Tests
 			menu.Add(panel, LayoutPositioning.TopLeft);
 			panel.Add(box, LayoutPositioning.TopLeft);
 			Ui.Step();
+			// Below the box the panel shows its background only.
 			var b = box.AbsBounds;
-			Assert.DoesNotContain(pixels(new Rectangle(b.Left, b.Bottom + 2, b.Width, 100)), Ui.Bright);
+			Assert.Single(pixels(new Rectangle(b.Left, b.Bottom + 2, b.Width, 100)).Distinct());
 		}
 
 		static Color[] pixels(Control c) { return pixels(c.AbsBounds); }
