@@ -154,7 +154,9 @@ namespace prirotra.Interface
                 OnUse += ToggleOpen;
             }
 
-            DropDownMenuControl m = new DropDownMenuControl(caption, onUse);
+            // Items start at the container's left edge, inside its padding, so they are not cut to
+            // its bounds.
+            DropDownMenuControl m = new DropDownMenuControl(caption, onUse) { CullFromParentBounds = false };
             // Using a child closes this menu.
             m.OnUse += (p, s) =>
             {
