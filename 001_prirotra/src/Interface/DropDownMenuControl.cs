@@ -154,7 +154,9 @@ namespace prirotra.Interface
                 OnUse += ToggleOpen;
             }
 
-            DropDownMenuControl m = new DropDownMenuControl(caption, onUse);
+            // Items start at the container's left edge, inside its padding, so they are not cut to
+            // its bounds.
+            DropDownMenuControl m = new DropDownMenuControl(caption, onUse) { CullFromParentBounds = false };
             // Using a child closes this menu.
             m.OnUse += (p, s) =>
             {
@@ -179,12 +181,13 @@ namespace prirotra.Interface
         {
             if (dropdown != null)
             {
-                // Removes the container itself, so the next AddMenu builds a new one and adds
-                // ToggleOpen to OnUse again.
+                // Removes the container itself and its toggle, so the next AddMenu builds a new one
+                // and adds ToggleOpen to OnUse again.
                 dropdown.RemoveAllChildren();
                 dropdown.AutoSize(true);
                 Remove(dropdown);
                 dropdown = null;
+                OnUse -= ToggleOpen;
             }
         }
 
