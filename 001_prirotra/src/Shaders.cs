@@ -446,8 +446,11 @@
                 // SpriteBatch.
                 Game.GraphicsDevice.Textures[0] = frame.PostProcessingTargets.Full;
 
+                // Pass 0 copies the whole scene back: with an identity WVP the quad spans clip
+                // space, so it covers the frame whatever the caller's matrices are.
+                RippleEffect.Parameters["WVP"].SetValue(Matrix.Identity);
                 RippleEffect.Techniques[0].Passes[0].Apply();
-                DrawQuad(0, -200, 500, 500);
+                DrawQuad(-1, -1, 1, 1);
 
 
                 RippleEffect.Parameters["WVP"].SetValue(WorldViewProjection);

@@ -79,7 +79,7 @@ namespace prirotra.Tools {
         private static void DefineProperty(TypeBuilder tb, string propertyName, Type propertyType, object defaultValue=null) {
             MethodAttributes getset_method_attribs =
                             MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig |
-                                                                                  MethodAttributes.SpecialName;
+                                                                                  MethodAttributes.SpecialName | MethodAttributes.Virtual;
 
             FieldBuilder customerNameBldr = tb.DefineField($"_{propertyName}", propertyType, FieldAttributes.Private);
 

@@ -29,9 +29,9 @@ namespace prirotra.Tools
         /// losing the base colour.
         /// </summary>
         public byte r, g, b;
-        public byte R { get { return r; } set { r = value; color = new Color((byte)(r * (color.A / 255f)), g, b, color.A); } }
-        public byte G { get { return g; } set { g = value; color = new Color(r, (byte)(g * (color.A / 255f)), b, color.A); } }
-        public byte B { get { return b; } set { b = value; color = new Color(r, g, (byte)(b * (color.A / 255f)), color.A); } }
+        public byte R { get { return r; } set { SetX3(value, g, b); } }
+        public byte G { get { return g; } set { SetX3(r, value, b); } }
+        public byte B { get { return b; } set { SetX3(r, g, value); } }
 
         /// <summary>
         /// Returns the straight channels paired with the current alpha, so it is not premultiplied.
@@ -212,13 +212,13 @@ namespace prirotra.Tools
 
         public static Color Clamp(Color Color, byte minValue, byte maxValue)
         {
-            // Alpha is not passed through, so the result is always opaque. Convert.ToByte rounds,
-            // and throws OverflowException if a bound outside 0..255 pushes a channel out of
+            // Alpha is passed through unclamped. Convert.ToByte rounds, and throws
+            // OverflowException if a bound outside 0..255 pushes a channel out of
             // range.
             return new Color(
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.R), minValue, maxValue)),
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.G), minValue, maxValue)),
-                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)));
+                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)), Color.A);
         }
 
         public static Color Clamp(Color Color, int minValue, int maxValue)
@@ -226,7 +226,7 @@ namespace prirotra.Tools
             return new Color(
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.R), minValue, maxValue)),
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.G), minValue, maxValue)),
-                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)));
+                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)), Color.A);
         }
 
         public static Color Clamp(Color Color, float minValue, float maxValue)
@@ -234,7 +234,7 @@ namespace prirotra.Tools
             return new Color(
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.R), minValue, maxValue)),
                 Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.G), minValue, maxValue)),
-                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)));
+                Convert.ToByte(MathHelper.Clamp(Convert.ToSingle(Color.B), minValue, maxValue)), Color.A);
         }
 
         public static Color AlphaChange(Color SourceColor, byte AlphaValue)
@@ -357,10 +357,10 @@ namespace prirotra.Tools
             }
             else if (color.Length == 3) //#FFF
             {
-                // Each short digit is multiplied by 16, so "F80" gives (240, 128, 0).
-                int R = int.Parse(color[0].ToString(), System.Globalization.NumberStyles.HexNumber) * 16;
-                int G = int.Parse(color[1].ToString(), System.Globalization.NumberStyles.HexNumber) * 16;
-                int B = int.Parse(color[2].ToString(), System.Globalization.NumberStyles.HexNumber) * 16;
+                // Each short digit is multiplied by 17, so "F80" gives (255, 136, 0).
+                int R = int.Parse(color[0].ToString(), System.Globalization.NumberStyles.HexNumber) * 17;
+                int G = int.Parse(color[1].ToString(), System.Globalization.NumberStyles.HexNumber) * 17;
+                int B = int.Parse(color[2].ToString(), System.Globalization.NumberStyles.HexNumber) * 17;
                 return new Color(R, G, B);
             }
             throw new Exception("color hex was not in the correct value, should be either: #FFF, #FFFFFF, FFF, FFFFFF");
@@ -521,19 +521,20 @@ namespace prirotra.Tools
                 return (max - min) / (2f - max - min);
         }
 
-        public static void SetBrightness(this Color c, float brightness)
+        public static void SetBrightness(this ref Color c, float brightness)
         {
-            FromHSL(c.GetHue(), c.GetSaturation(), brightness);
+            c = FromHSL(c.GetHue() / 360f, c.GetSaturation(), brightness);
         }
 
-        public static void SetHue(this Color c, float hue)
+        /// <param name="hue">Value between 0..360, as GetHue returns it</param>
+        public static void SetHue(this ref Color c, float hue)
         {
-            FromHSL(hue, c.GetSaturation(), c.GetBrightness());
+            c = FromHSL(hue / 360f, c.GetSaturation(), c.GetBrightness());
         }
 
-        public static void SetSaturation(this Color c, float saturation)
+        public static void SetSaturation(this ref Color c, float saturation)
         {
-            FromHSL(c.GetHue(), saturation, c.GetBrightness());
+            c = FromHSL(c.GetHue() / 360f, saturation, c.GetBrightness());
         }
 
         /// <summary>
@@ -554,7 +555,7 @@ namespace prirotra.Tools
         /// <summary>
         /// sets the color by converting ARGB to RGB values
         /// </summary>
-        public static void SetARGB(this Color c, long arbg)
+        public static void SetARGB(this ref Color c, long arbg)
         {
             c.R = ((byte)((arbg >> 16) & 0xFF));
             c.G = ((byte)((arbg >> 8) & 0xFF));

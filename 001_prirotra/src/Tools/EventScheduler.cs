@@ -21,7 +21,7 @@ namespace prirotra.Tools
             global = useGlobalList;
             this.delay = RunDelay;
             this.delayMax = MaxRunDelay;
-            if (this.delayMax <= TimeSpan.Zero)
+            if (this.delay <= TimeSpan.Zero)
             {
                 throw new Exception("RunDelay must be positive!");
             }

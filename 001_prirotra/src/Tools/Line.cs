@@ -85,14 +85,11 @@ namespace prirotra.Tools
         }
 
         /// <summary>
-        /// Uses the slope, so the result is in (-Pi/2, Pi/2) and does not tell the two directions
-        /// apart. Equal X returns 0 rather than dividing by zero.
+        /// The angle from p1 to p2, in the same (0, 2Pi] range as the instance method.
         /// </summary>
         public static double RotationRadians(Vector2 p1, Vector2 p2)
         {
-            if (p1.X == p2.X)
-                return 0;
-            return Math.Atan((p1.Y - p2.Y) / (p1.X - p2.X));
+            return Math.Atan2(p1.Y - p2.Y, p1.X - p2.X) + Math.PI;
         }
 
         public virtual bool Intersects(Line line)

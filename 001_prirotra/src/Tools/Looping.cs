@@ -32,41 +32,41 @@ namespace prirotra.Tools
                     // First pass covers the diagonals that start on the y = minY row, where x >=
                     // y, beginning with the one at x = maxX - 1.
                     for (int i_2 = maxX - 1; i_2 >= minX; i_2--)
-                        for (int i_3 = minY; i_3 < Math.Min(maxX - i_2, maxY); i_3++)
-                            if (code(i_2 + i_3, i_3, i++)) return true;
+                        for (int i_3 = 0; i_3 < Math.Min(maxX - i_2, maxY - minY); i_3++)
+                            if (code(i_2 + i_3, minY + i_3, i++)) return true;
                     // Starts at minY + 1 because the diagonal through the corner was already
                     // visited in the first pass.
                     for (int i_3 = minY + 1; i_3 < maxY; i_3++)
-                        for (int i_4 = minX; i_4 < Math.Min(maxY - i_3, maxX); i_4++)
-                            if (code(i_4, i_3 + i_4, i++)) return true;
+                        for (int i_4 = 0; i_4 < Math.Min(maxY - i_3, maxX - minX); i_4++)
+                            if (code(minX + i_4, i_3 + i_4, i++)) return true;
                     break;
                 case DiagonalLoopDirection.BottomLeftUp:
                     // The Up variants visit the same diagonals in the same order but walk each
                     // diagonal in reverse.
                     for (int i_2 = maxX - 1; i_2 >= minX; i_2--)
-                        for (int i_3 = Math.Min(maxX - i_2, maxY) - 1; i_3 >= minY; i_3--)
-                            if (code(i_2 + i_3, i_3, i++)) return true;
+                        for (int i_3 = Math.Min(maxX - i_2, maxY - minY) - 1; i_3 >= 0; i_3--)
+                            if (code(i_2 + i_3, minY + i_3, i++)) return true;
                     for (int i_3 = minY + 1; i_3 < maxY; i_3++)
-                        for (int i_4 = Math.Min(maxY - i_3, maxX) - 1; i_4 >= 0; i_4--)
-                            if (code(i_4, i_3 + i_4, i++)) return true;
+                        for (int i_4 = Math.Min(maxY - i_3, maxX - minX) - 1; i_4 >= 0; i_4--)
+                            if (code(minX + i_4, i_3 + i_4, i++)) return true;
                     break;
                 case DiagonalLoopDirection.TopRightDown:
                     // TopRight variants reverse the order of the diagonals. With zero minimums and
                     // a 2x2 grid, TopRightDown gives (0,1), (0,0), (1,1), (1,0).
                     for (int i_3 = maxY - 1; i_3 >= minY + 1; i_3--)
-                        for (int i_4 = minX; i_4 < Math.Min(maxY - i_3, maxX); i_4++)
-                            if (code(i_4, i_3 + i_4, i++)) return true;
+                        for (int i_4 = 0; i_4 < Math.Min(maxY - i_3, maxX - minX); i_4++)
+                            if (code(minX + i_4, i_3 + i_4, i++)) return true;
                     for (int i_2 = minX; i_2 < maxX; i_2++)
-                        for (int i_3 = minY; i_3 < Math.Min(maxX - i_2, maxY); i_3++)
-                            if (code(i_2 + i_3, i_3, i++)) return true;
+                        for (int i_3 = 0; i_3 < Math.Min(maxX - i_2, maxY - minY); i_3++)
+                            if (code(i_2 + i_3, minY + i_3, i++)) return true;
                     break;
                 case DiagonalLoopDirection.TopRightUp:
                     for (int i_3 = maxY - 1; i_3 >= minY + 1; i_3--)
-                        for (int i_4 = Math.Min(maxY - i_3, maxX) - 1; i_4 >= 0; i_4--)
-                            if (code(i_4, i_3 + i_4, i++)) return true;
+                        for (int i_4 = Math.Min(maxY - i_3, maxX - minX) - 1; i_4 >= 0; i_4--)
+                            if (code(minX + i_4, i_3 + i_4, i++)) return true;
                     for (int i_2 = minX; i_2 < maxX; i_2++)
-                        for (int i_3 = Math.Min(maxX - i_2, maxY) - 1; i_3 >= minY; i_3--)
-                            if (code(i_2 + i_3, i_3, i++)) return true;
+                        for (int i_3 = Math.Min(maxX - i_2, maxY - minY) - 1; i_3 >= 0; i_3--)
+                            if (code(i_2 + i_3, minY + i_3, i++)) return true;
                     break;
                 default: throw new ArgumentOutOfRangeException("direction");
             }
@@ -174,8 +174,7 @@ namespace prirotra.Tools
         }
         /// <summary>
         /// Visits every cell sorted by squared distance from the centre, giving round shells. The
-        /// callback gets local coordinates from zero up to the size, and its return value is
-        /// ignored.
+        /// callback gets cells of [min, max), and its return value is ignored.
         /// </summary>
         public static void forMidC(Point3 min, Point3 max, forXYZ code)
         {
@@ -195,7 +194,7 @@ namespace prirotra.Tools
                 Math.Pow(b.X - mid.X, 2) + Math.Pow(b.Y - mid.Y, 2) + Math.Pow(b.Z - mid.Z, 2)
                     ));
             for (int i = 0; i < l.Count; i++)
-                code(l[i], i);
+                code(l[i] + min, i);
 
         }
         /// <summary>
@@ -227,7 +226,7 @@ namespace prirotra.Tools
                 Math.Abs(b.Z - mid.Z))))
                     );
             for (int i = 0; i < l.Count; i++)
-                code(l[i], i);
+                code(l[i] + min, i);
 
         }
 
@@ -339,7 +338,7 @@ namespace prirotra.Tools
         /// </summary>
         public struct Stepper3
         {
-            public Point3 To;
+            public Point3 From, To;
 
             public Point3 Value;
             public int Increment;
@@ -348,17 +347,17 @@ namespace prirotra.Tools
                 Value.X += Increment;
                 if (Value.X >= To.X)
                 {
-                    // Axes wrap to 0, not to the starting value given in the constructor.
-                    Value.X = 0;
+                    // Axes wrap to the starting value given in the constructor.
+                    Value.X = From.X;
                     Value.Y += Increment;
                     if (Value.Y >= To.Y)
                     {
-                        Value.Y = 0;
+                        Value.Y = From.Y;
                         Value.Z += Increment;
                         if (Value.Z >= To.Z)
                         {
-                            // Passing To on Z starts the whole sweep over at zero.
-                            Value = Point3.Zero;
+                            // Passing To on Z starts the whole sweep over at the start.
+                            Value = From;
                         }
                     }
                 }
@@ -369,13 +368,13 @@ namespace prirotra.Tools
                 // Both constructors set Increment explicitly, because default(Stepper3) has
                 // Increment 0.
                 Increment = 1;
-                Value = from;
+                Value = From = from;
                 To = to;
             }
             public Stepper3(Point3 to)
             {
                 Increment = 1;
-                Value = Point3.Zero;
+                Value = From = Point3.Zero;
                 To = to;
             }
         }

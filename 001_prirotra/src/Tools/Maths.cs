@@ -285,13 +285,12 @@ namespace prirotra.Tools
             if (source == target) return Vector2.Zero;
             Vector2 Direction = target - source;
             Direction.Normalize();
-            // When the step would carry source past target on X, the exact remaining offset is
+            // When the step would carry source past target, the exact remaining offset is
             // returned instead, so the caller lands on target. Example: source (0,0), target (3,0)
             // and movespeed 5 return (3,0).
             Vector2 newMove = Direction * movespeed;
             //see if we shot passed it
-            if ((source.X < target.X && source.X + newMove.X > target.X) ||
-                (source.X > target.X && source.X + newMove.X < target.X))
+            if (movespeed >= Vector2.Distance(source, target))
                 return target - source;
             return newMove;
         }
@@ -305,10 +304,11 @@ namespace prirotra.Tools
         /// <returns></returns>
         public static Vector3 Follow3D(Vector3 source, Vector3 target, float movespeed)
         {
-            // Same zero guard as Follow, but the step always has length movespeed, even when
-            // target is closer than that.
+            // Same zero guard and overshoot clamp as Follow.
             if (source == target) 
                 return Vector3.Zero;
+            if (movespeed >= Vector3.Distance(source, target))
+                return target - source;
             Vector3 Direction = target - source;
             Direction.Normalize();
             return Direction * movespeed;
@@ -1003,7 +1003,7 @@ namespace prirotra.Tools
                 float Dx = (p0 + 4 * p1 + p2) / 6;
 
                 output[0] = Dx;
-                for (int i = 1; i <= divisions - 1; i++)
+                for (int i = 1; i <= divisions; i++)
                 {
                     float t = (float)i / (float)divisions;
 

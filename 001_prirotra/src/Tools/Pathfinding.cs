@@ -55,9 +55,6 @@ namespace prirotra.Tools {
 
         //Returns true if reachable
         public static bool CalculatePath(Pathnode from, Pathnode to, ref List<Pathnode> path, PathnodeEval customEval = null) {
-            // A start equal to the goal returns before the path is cleared, so the caller's list
-            // keeps whatever it held.
-            if (from == to) return false;
             if (closed == null) {
                 closed = new List<Pathnode>();
                 open = new List<Pathnode>();
@@ -203,9 +200,9 @@ namespace prirotra.Tools {
 
         public void Walk(float distance) {
             PhasePosition += distance;
-            // Leftover distance carries into the next connection. At most one node is passed per
-            // call, even when the distance spans several connections.
-            if (CurrentConnection != null && PhasePosition >= CurrentConnection.Distance) {
+            // Leftover distance carries into the next connection, so a distance spanning several
+            // connections passes several nodes.
+            while (CurrentConnection != null && PhasePosition >= CurrentConnection.Distance) {
                 PhasePosition -= CurrentConnection.Distance;
                 if (Path.Count > 1) Path.RemoveAt(0);
                 CurrentConnection = Next != null ? Current.FindConnection(Next) : null;

@@ -87,7 +87,10 @@ namespace prirotra.Tools
         {
             if (Count == 0)
                 return;
-            GetSmoothedSpline().Draw(sb, color, thickness);
+            if (Method == SplineSmoothMethod.None)
+                base.Draw(sb, color, thickness);
+            else
+                GetSmoothedSpline().Draw(sb, color, thickness);
         }
 
         public void DrawBaseline(SpriteBatch sb, Color color, float thickness = 1)

@@ -128,10 +128,12 @@ namespace prirotra.Tools
                     // Math.Min keeps the index in range on the last segment, where a and b are
                     // then equal and the heading stays constant.
                     float b = this[Math.Min(i + 1, Count - 1)].RotationRadians();
-                    // When a is negative and b lies above pi, b is shifted down by a full turn so
+                    // When a and b lie more than half a turn apart, b is shifted by a full turn so
                     // the interpolation turns the short way round.
-                    if (a < 0 && b > MathHelper.Pi)
+                    if (b - a > MathHelper.Pi)
                         b -= MathHelper.Pi * 2.0f;
+                    else if (a - b > MathHelper.Pi)
+                        b += MathHelper.Pi * 2.0f;
                     rotation = MathHelper.Lerp(a, b, singlePhase);
 
                     //return actual pos
