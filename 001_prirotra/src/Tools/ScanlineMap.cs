@@ -42,7 +42,7 @@ namespace prirotra.Tools
 			Color line,
 			int lineOffset)
 		{
-			if (height < 2 || LineOffset < 2)
+			if (height < 2 || lineOffset < 2)
 				throw new Exception("Cannot rebuild ScanlineMap to negative height or oddball LineOffset ( < 2)");
 
 			// When nothing changed and a texture already exists, the texture is kept as it is.
