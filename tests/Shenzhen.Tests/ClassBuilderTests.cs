@@ -5,12 +5,17 @@ using Xunit;
 
 namespace Shenzhen.Tests
 {
+	public interface IHasX
+	{
+		int X { get; set; }
+	}
+
 	public class ClassBuilderTests
 	{
 		[Fact]
 		public void BuildsATypeWithAPropertyAndARawILMethod()
 		{
-			var cb = new ClassBuilder { Name = "BuiltByTest", Properties = new[] { new PropertyDefinition("X", typeof(int)) } };
+			var cb = new ClassBuilder { Name = "BuiltByTest", Properties = new[] { new PropertyDefinition("X", typeof(int)) }, Interfaces = new[] { typeof(IHasX) } };
 			cb.Build();
 			// int Abs(int a): ldarg.1; ldc.i4.0; bge.s +3; ldarg.1; neg; ret; ldarg.1; ret
 			ClassBuilder.DefineMethod(cb.TypeBuilder, "Abs", new byte[] { 0x03, 0x16, 0x2F, 0x03, 0x03, 0x65, 0x2A, 0x03, 0x2A }, typeof(int), typeof(int));
@@ -23,6 +28,7 @@ namespace Shenzhen.Tests
 			var x = o.GetType().GetProperty("X");
 			x.SetValue(o, 5);
 			Assert.Equal(5, x.GetValue(o));
+			Assert.Equal(5, ((IHasX)o).X);
 			var abs = o.GetType().GetMethod("Abs");
 			Assert.Equal(4, abs.Invoke(o, new object[] { -4 }));
 			Assert.Equal(3, abs.Invoke(o, new object[] { 3 }));

@@ -27,6 +27,8 @@ namespace Shenzhen.Tests
 			// Unreachable: false, and the route to the explored node nearest the goal.
 			Assert.False(Pathnode.CalculatePath(a, e, ref path));
 			Assert.Equal(new[] { a, b, c }, path);
+			Assert.True(Pathnode.CalculatePath(c, c, ref path));
+			Assert.Equal(new[] { c }, path);
 
 			var walker = new PathnodeWalker(a);
 			walker.CalculatePath(c);
@@ -35,6 +37,11 @@ namespace Shenzhen.Tests
 			walker.Walk(1f);
 			Assert.Equal(b, walker.Current);
 			Assert.Equal(new Vector3(1, 0.5f, 0), walker.GetCurrentPosition());
+			// One long step passes every node it covers and stops at the goal.
+			walker = new PathnodeWalker(a);
+			walker.CalculatePath(c);
+			walker.Walk(2.5f);
+			Assert.Equal(c.Position, walker.GetCurrentPosition());
 		}
 	}
 }

@@ -24,6 +24,7 @@ namespace Shenzhen.Tests
 			}
 			Assert.Equal(new Color(50, 50, 50), pixels[2 * 4 + 1]);
 			Assert.Equal(new Color(10, 10, 10), pixels[3 * 4 + 1]);
+			Assert.Throws<System.Exception>(() => map.RebuildMap(8, Color.Black, new Color(40, 40, 40), 0));
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using prirotra.Tools;
 using Xunit;
 
@@ -19,6 +20,11 @@ namespace Shenzhen.Tests
 			s.GetRelativeLengths();
 			Assert.Equal(40f, s.Length());
 			Near(new Vector2(10, 10), s.LerpLinear(0.5f));
+			// Headings just below and just above +X blend through +X, not round the back.
+			var across = new Spline(new Vector2(0, 0), new Vector2(10, -1), new Vector2(20, 0));
+			across.GetRelativeLengths();
+			across.LerpLinear(0.25f, out float heading);
+			Assert.True(System.Math.Cos(heading) > 0.99, heading.ToString());
 			s[1].End = new Vector2(10, 10);
 			Assert.Equal(10f, s[1].Length());
 
@@ -52,6 +58,27 @@ namespace Shenzhen.Tests
 			var d = def.GetSmoothedSpline();
 			Near(zigzag[0], d[0].Start);
 			Near(zigzag[3], d[d.Count - 1].End);
+		}
+
+		[Fact]
+		public void UnsmoothedSplinesDrawTheirBaseLines()
+		{
+			var gd = TestGame.Instance.GraphicsDevice;
+			var sm = new SmoothSpline { Method = SplineSmoothMethod.None };
+			sm.FromPoints(new[] { new Vector2(2, 8), new Vector2(14, 8) });
+			var px = new Color[16 * 16];
+			using (var sb = new SpriteBatch(gd))
+			using (var rt = new RenderTarget2D(gd, 16, 16))
+			{
+				gd.SetRenderTarget(rt);
+				gd.Clear(Color.Black);
+				sb.Begin();
+				sm.Draw(sb, Color.White, 2);
+				sb.End();
+				gd.SetRenderTarget(null);
+				rt.GetData(px);
+			}
+			Assert.Equal(Color.White, px[8 * 16 + 8]);
 		}
 
 		[Fact]

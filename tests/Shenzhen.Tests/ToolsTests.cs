@@ -36,6 +36,10 @@ namespace Shenzhen.Tests
 		public void EventSchedulerWaitsForQuietButNotPastItsMaximum()
 		{
 			int runs = 0;
+			// A maximum of 0 means no maximum.
+			var quiet = new EventScheduler(() => runs++, TimeSpan.FromMilliseconds(100), TimeSpan.Zero);
+			quiet.Call();
+			Assert.False(quiet.Update());
 			var ev = new EventScheduler(() => runs++, TimeSpan.FromMilliseconds(100), TimeSpan.FromMilliseconds(300));
 			ev.Call();
 			Assert.False(ev.Update());
@@ -59,7 +63,7 @@ namespace Shenzhen.Tests
 		public void ColorTools()
 		{
 			Assert.Equal(new Color(255, 0, 0), Colors.FromHSL(0, 1, 0.5f));
-			Assert.Equal(new Color(240, 128, 0), Colors.FromHex("#F80"));
+			Assert.Equal(new Color(255, 136, 0), Colors.FromHex("#F80"));
 			Assert.Equal(new Color(255, 128, 0), Colors.FromHex("FF8000"));
 			Assert.Equal("#F80", new Color(255, 128, 0).ToHex16());
 			// The text colour code read by the glyph text engine: "&RRGGBB".
@@ -67,6 +71,20 @@ namespace Shenzhen.Tests
 			Assert.Equal(4294967295L, Color.White.GetArgb());
 			Assert.Equal(new Color(255, 0, 0, 128), Colors.FromARGB(0x80FF0000));
 			Assert.Equal(30f, new Color(255, 128, 0).GetHue(), 0);
+			Assert.Equal(new Color(50, 150, 150, 128), Colors.Clamp(new Color(10, 200, 150, 128), 50, 150));
+
+			var c = new Color(255, 128, 0);
+			c.SetHue(120);
+			Assert.Equal(new Color(0, 255, 0), c);
+			c.SetBrightness(0.25f);
+			Assert.Equal(new Color(0, 127, 0), c);
+			c.SetARGB(0x80FF0000);
+			Assert.Equal(new Color(255, 0, 0, 128), c);
+
+			// ColorX keeps straight channels and premultiplies them all by alpha.
+			var x = new ColorX(200, 100, 50, 128);
+			x.G = 200;
+			Assert.Equal(new Color(100, 100, 25, 128), (Color)x);
 		}
 
 		[Fact]
@@ -79,6 +97,14 @@ namespace Shenzhen.Tests
 			Assert.Equal(new[] { 2, 3 }, f);
 			var aim = Maths.AimMovingTarget(Vector2.Zero, 5, new Vector2(10, 0), new Vector2(0, 3));
 			Assert.True(Vector2.Distance(new Vector2(0.8f, 0.6f), aim) < 1e-4f);
+			// A step longer than the distance lands on the target.
+			Assert.Equal(new Vector2(0, 3), Maths.Follow(Vector2.Zero, new Vector2(0, 3), 5));
+			Assert.Equal(new Vector3(0, 0, 3), Maths.Follow3D(Vector3.Zero, new Vector3(0, 0, 3), 5));
+			Assert.Equal(MathF.PI / 2, (float)Line.RotationRadians(Vector2.Zero, new Vector2(0, 4)), 4);
+			Assert.Equal(MathF.PI, (float)Line.RotationRadians(Vector2.Zero, new Vector2(-4, 0)), 4);
+			var spline = new float[3];
+			Maths.CalculateCubicBSpline(0, 6, 12, 18, 2, ref spline);
+			Assert.Equal(new[] { 6f, 9f, 12f }, spline);
 
 			Assert.Equal(Direction.NorthWest, Directions.Rotate(Direction.East, -135));
 			Assert.Equal(Direction.SouthEast, Directions.FromVector(new Vector2(1, 0.5f)));
@@ -94,6 +120,9 @@ namespace Shenzhen.Tests
 			var cells = new List<(int, int)>();
 			Looping.Diagonal(2, 2, (x, y, i) => { cells.Add((x, y)); return false; });
 			Assert.Equal(new[] { (1, 0), (0, 0), (1, 1), (0, 1) }, cells);
+			cells.Clear();
+			Looping.Diagonal(5, 7, 1, 3, (x, y, i) => { cells.Add((x, y)); return false; });
+			Assert.Equal(new[] { (6, 1), (5, 1), (6, 2), (5, 2) }, cells);
 
 			var order = new List<int>();
 			Looping.forMid(0, 4, order.Add);
@@ -107,6 +136,15 @@ namespace Shenzhen.Tests
 			Assert.Equal(new Point2(1, 1), flood[0]);
 			Assert.Equal(9, new HashSet<Point2>(flood).Count);
 			Assert.Equal(9, flood.Count);
+			var shells = new List<Point3>();
+			Looping.forMidC(new Point3(4, 4, 4), new Point3(5, 5, 6), (p, i) => { shells.Add(p); return false; });
+			Looping.forMidS(new Point3(4, 4, 4), new Point3(5, 5, 5), (p, i) => { shells.Add(p); return false; });
+			Assert.Equal(new[] { new Point3(4, 4, 5), new Point3(4, 4, 4), new Point3(4, 4, 4) }, shells);
+
+			var step = new Looping.Stepper3(new Point3(1, 1, 0), new Point3(3, 3, 1));
+			step.Step();
+			step.Step();
+			Assert.Equal(new Point3(1, 2, 0), step.Value);
 		}
 
 		[Fact]
