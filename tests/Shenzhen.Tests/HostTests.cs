@@ -325,6 +325,8 @@ namespace Shenzhen.Tests
 				// A ring around the square pushes its edge outwards (world in frame pixels, y up).
 				var projection = Matrix.CreateOrthographicOffCenter(0, 1280, 0, 720, -1, 1);
 				var ripples = new List<Shaders.Ripple> { new Shaders.Ripple { Position = new Vector2(640, 360), Phase = 45, Width = 40, Strength = 4 } };
+				// With no ripple the scene comes back whole.
+				Assert.Equal(Color.White, at(run(f => Shaders.ApplyRipple(f, new List<Shaders.Ripple>(), Matrix.Identity, Matrix.Identity, projection, projection)), 640, 360));
 				var rippled = run(f => Shaders.ApplyRipple(f, ripples, Matrix.Identity, Matrix.Identity, projection, projection));
 				Assert.True(at(rippled, 690, 360).R > 200 && at(rippled, 730, 360).R < 10 && at(rippled, 640, 360).R > 245, string.Join(" ", new[] { 600, 640, 670, 680, 685, 690, 700, 730 }.Select(x => x + ":" + at(rippled, x, 360))));
 			}
