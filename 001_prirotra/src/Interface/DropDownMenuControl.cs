@@ -154,9 +154,7 @@ namespace prirotra.Interface
                 OnUse += ToggleOpen;
             }
 
-            // Items start at the container's left edge, inside its padding, so they are not cut to
-            // its bounds.
-            DropDownMenuControl m = new DropDownMenuControl(caption, onUse) { CullFromParentBounds = false };
+            DropDownMenuControl m = new DropDownMenuControl(caption, onUse);
             // Using a child closes this menu.
             m.OnUse += (p, s) =>
             {
