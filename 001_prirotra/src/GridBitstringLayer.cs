@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 
 using Microsoft.Xna.Framework;
@@ -104,45 +105,54 @@ namespace prirotra
 
 
 		/// <summary>
-		/// Tests the box moved by velocity against each solid cell and clips velocity on the axis
-		/// of least penetration, as GridRectLayer does for its rects.
+		/// Collides against the solid cells as GridRectLayer does against its rects.
 		/// </summary>
 		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
+		{
+			var cells = new List<Rectangle>();
+			Foreach( ( x, y, w, h ) => cells.Add( new Rectangle( (int)x, (int)y, (int)w, (int)h ) ), false );
+			return collide( ref velocity, position, size, cells );
+		}
+
+		/// <summary>
+		/// GridRectLayer's collision, against any rects.
+		/// </summary>
+		protected static bool collide( ref Vector2 velocity, Vector2 position, Vector2 size, IEnumerable<Rectangle> rects )
 		{
 			var aabb = new AABB( position, size );
 			var finalaabb = new AABB( aabb.X + velocity.X, aabb.Y + velocity.Y, aabb.Width, aabb.Height );
 
 			bool collided = false;
-			for (int x = 0; x < Grid.GetLength( 0 ); x++)
+			foreach (var r in rects)
 			{
-				for (int y = 0; y < Grid.GetLength( 1 ); y++)
+				if (finalaabb.Intersects( r ))
 				{
-					var r = new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
-					if (Grid[x, y] && finalaabb.Intersects( r ))
+					collided = true;
+
+					float dBottom = finalaabb.Bottom - r.Top;
+					float dTop = r.Bottom - finalaabb.Top;
+					float dLeft = r.Right - finalaabb.Left;
+					float dRight = finalaabb.Right - r.Left;
+
+					// Ties fail the strict comparisons and fall to later branches. Example: bottom
+					// 100, rect top 104, velocity.Y 10 gives dBottom 6 and new velocity.Y 104-100
+					// = 4.
+					if (dBottom < dTop && dBottom < dRight && dBottom < dLeft)
 					{
-						collided = true;
-
-						float dBottom = finalaabb.Bottom - r.Top;
-						float dTop = r.Bottom - finalaabb.Top;
-						float dLeft = r.Right - finalaabb.Left;
-						float dRight = finalaabb.Right - r.Left;
-
-						if (dBottom < dTop && dBottom < dRight && dBottom < dLeft)
-						{
-							velocity.Y = r.Top - aabb.Bottom;
-						}
-						else if (dLeft < dTop && dLeft < dRight)
-						{
-							velocity.X = r.Right - aabb.Left;
-						}
-						else if (dRight < dTop)
-						{
-							velocity.X = r.Left - aabb.Right;
-						}
-						else
-						{
-							velocity.Y = r.Bottom - aabb.Y;
-						}
+						velocity.Y = r.Top - aabb.Bottom;
+					}
+					else if (dLeft < dTop && dLeft < dRight)
+					{
+						velocity.X = r.Right - aabb.Left;
+					}
+					else if (dRight < dTop)
+					{
+						velocity.X = r.Left - aabb.Right;
+					}
+					else
+					{
+						// Moves the box's top to the rect's bottom.
+						velocity.Y = r.Bottom - aabb.Y;
 					}
 				}
 			}

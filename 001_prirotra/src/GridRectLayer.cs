@@ -92,45 +92,7 @@ namespace prirotra
 		/// </summary>
 		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
 		{
-			var aabb = new AABB( position, size );
-			var finalaabb = new AABB( aabb.X + velocity.X, aabb.Y + velocity.Y, aabb.Width, aabb.Height );
-
-			bool collided = false;
-			foreach (var r in Rectangles)
-			{
-				if (finalaabb.Intersects( r ))
-				{
-					collided = true;
-
-					float dBottom = finalaabb.Bottom - r.Top;
-					float dTop = r.Bottom - finalaabb.Top;
-					float dLeft = r.Right - finalaabb.Left;
-					float dRight = finalaabb.Right - r.Left;
-
-					// Ties fail the strict comparisons and fall to later branches. Example: bottom
-					// 100, rect top 104, velocity.Y 10 gives dBottom 6 and new velocity.Y 104-100
-					// = 4.
-					if (dBottom < dTop && dBottom < dRight && dBottom < dLeft)
-					{
-						velocity.Y = r.Top - aabb.Bottom;
-					}
-					else if (dLeft < dTop && dLeft < dRight)
-					{
-						velocity.X = r.Right - aabb.Left;
-					}
-					else if (dRight < dTop)
-					{
-						velocity.X = r.Left - aabb.Right;
-					}
-					else
-					{
-						// Moves the box's top to the rect's bottom.
-						velocity.Y = r.Bottom - aabb.Y;
-					}
-				}
-			}
-
-			return collided;
+			return collide( ref velocity, position, size, Rectangles );
 		}
 	}
 }
