@@ -14,6 +14,25 @@ namespace Shenzhen.Tests
 	{
 		static JElement box(int w, int h) { return new ColoredElement { Width = w, Height = h }; }
 
+		/// <summary>Draws on a w x h target cleared to black and reads it back.</summary>
+		static Color[] render(int w, int h, Action<SpriteBatch> draw)
+		{
+			var device = TestGame.Instance.GraphicsDevice;
+			var pixels = new Color[w * h];
+			using (var target = new RenderTarget2D(device, w, h))
+			using (var sb = new SpriteBatch(device))
+			{
+				device.SetRenderTarget(target);
+				device.Clear(Color.Black);
+				sb.Begin();
+				draw(sb);
+				sb.End();
+				device.SetRenderTarget(null);
+				target.GetData(pixels);
+			}
+			return pixels;
+		}
+
 		[Fact]
 		public void ArrangedBoxStacksItsChildren()
 		{
@@ -188,18 +207,7 @@ namespace Shenzhen.Tests
 			JCursor.Initialize<Pointer>(subpath: "Textures");
 			var cursor = new JCursor();
 			cursor.LoadContent(g.Content);
-			var pixels = new Color[100 * 100];
-			using (var target = new RenderTarget2D(g.GraphicsDevice, 100, 100))
-			using (var sb = new SpriteBatch(g.GraphicsDevice))
-			{
-				g.GraphicsDevice.SetRenderTarget(target);
-				g.GraphicsDevice.Clear(Color.Black);
-				sb.Begin();
-				cursor.Draw(sb);
-				sb.End();
-				g.GraphicsDevice.SetRenderTarget(null);
-				target.GetData(pixels);
-			}
+			var pixels = render(100, 100, cursor.Draw);
 			Assert.Equal(new Color(200, 60, 60), pixels[50 * 100 + 50]);
 
 			// Sunday's cell lies past the grid's 4 columns: it moves to the first free cell of
@@ -256,18 +264,7 @@ namespace Shenzhen.Tests
 				new TexElement { TopLeftRel = new Point2(30, 0), Width = 20, Height = 20, Texture = Globals.Pixel, Color = Color.Red },
 				label, button, sprites, tiles, path };
 
-			var pixels = new Color[300 * 100];
-			using (var target = new RenderTarget2D(g.GraphicsDevice, 300, 100))
-			using (var sb = new SpriteBatch(g.GraphicsDevice))
-			{
-				g.GraphicsDevice.SetRenderTarget(target);
-				g.GraphicsDevice.Clear(Color.Black);
-				sb.Begin();
-				all.Draw(sb);
-				sb.End();
-				g.GraphicsDevice.SetRenderTarget(null);
-				target.GetData(pixels);
-			}
+			var pixels = render(300, 100, all.Draw);
 			Func<Rectangle, Color, int> count = (r, c) => Enumerable.Range(0, pixels.Length).Count(i => r.Contains(i % 300, i / 300) && pixels[i] == c);
 			Assert.Equal(400, count(new Rectangle(0, 0, 20, 20), Color.Blue));
 			Assert.Equal(400, count(new Rectangle(30, 0, 20, 20), Color.Red));
