@@ -325,9 +325,7 @@ namespace Shenzhen.Tests
 			var guest = new NetworkInstanceControl(App, (ushort)Services.FreePort());
 			page.Add(guest, LayoutPositioning.TopLeft);
 			guest.MoveToMenu("join");
-			// The message box opens on the first page of the menu, as popups do.
 			var menu = page.Root;
-			menu.MoveToMenu();
 			try
 			{
 				foreach (var address in new[] { "no.such.host.invalid", "" })
