@@ -70,6 +70,9 @@ namespace Shenzhen.Tests
 		{
 			var p = TestGame.Instance.Frames.Main.TransformViewportToScreen(at);
 			Mouse.SetPosition((int)p.X, (int)p.Y);
+			// On a busy machine the game may see the warp some frames later.
+			for (int i = 0; i < 60 && Mouse.GetState().Position != new Point((int)p.X, (int)p.Y); i++)
+				Step();
 			Step();
 		}
 
