@@ -66,13 +66,21 @@ namespace Shenzhen.Tests
 
 		public static void Step(int frames = 1) { TestGame.Instance.Step(frames); }
 
+		/// <summary>
+		/// The menus skip input while the window is inactive, as it is for a while after a test
+		/// changed the window (X gives the focus back some frames later).
+		/// </summary>
+		static void active()
+		{
+			for (int i = 0; i < 120 && !TestGame.Instance.IsActive; i++)
+				Step();
+		}
+
 		public static void Point(Point2 at)
 		{
+			active();
 			var p = TestGame.Instance.Frames.Main.TransformViewportToScreen(at);
 			Mouse.SetPosition((int)p.X, (int)p.Y);
-			// On a busy machine the game may see the warp some frames later.
-			for (int i = 0; i < 60 && Mouse.GetState().Position != new Point((int)p.X, (int)p.Y); i++)
-				Step();
 			Step();
 		}
 
@@ -95,6 +103,7 @@ namespace Shenzhen.Tests
 
 		public static void Key(params SDL.SDL_Keycode[] keys)
 		{
+			active();
 			foreach (var k in keys)
 				TestGame.Instance.Key(k, true);
 			Step();
