@@ -66,19 +66,8 @@ namespace Shenzhen.Tests
 
 		public static void Step(int frames = 1) { TestGame.Instance.Step(frames); }
 
-		/// <summary>
-		/// The menus skip input while the window is inactive, as it is for a while after a test
-		/// changed the window (X gives the focus back some frames later).
-		/// </summary>
-		static void active()
-		{
-			for (int i = 0; i < 120 && !TestGame.Instance.IsActive; i++)
-				Step();
-		}
-
 		public static void Point(Point2 at)
 		{
-			active();
 			var p = TestGame.Instance.Frames.Main.TransformViewportToScreen(at);
 			Mouse.SetPosition((int)p.X, (int)p.Y);
 			Step();
@@ -103,7 +92,6 @@ namespace Shenzhen.Tests
 
 		public static void Key(params SDL.SDL_Keycode[] keys)
 		{
-			active();
 			foreach (var k in keys)
 				TestGame.Instance.Key(k, true);
 			Step();
