@@ -85,6 +85,8 @@ namespace Shenzhen.Tests
 
 		public static void Click(Control c, int button = 1)
 		{
+			// A control just added may take input only from the next frame.
+			Step();
 			Point(c.AbsBounds.Center);
 			Button(button, true);
 			Button(button, false);
