@@ -89,14 +89,25 @@ namespace prirotra
 			}
 			else
 			{
-				for (int x = 0; x < Grid.GetLength( 0 ); x++)
+				foreach (var r in solidCells())
 				{
-					for (int y = 0; y < Grid.GetLength( 1 ); y++)
+					run( r.X, r.Y, r.Width, r.Height );
+				}
+			}
+		}
+
+		/// <summary>
+		/// The solid cells as grid-sized rects in pixels.
+		/// </summary>
+		IEnumerable<Rectangle> solidCells()
+		{
+			for (int x = 0; x < Grid.GetLength( 0 ); x++)
+			{
+				for (int y = 0; y < Grid.GetLength( 1 ); y++)
+				{
+					if (Grid[x, y])
 					{
-						if (Grid[x, y])
-						{
-							run( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
-						}
+						yield return new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
 					}
 				}
 			}
@@ -109,9 +120,7 @@ namespace prirotra
 		/// </summary>
 		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
 		{
-			var cells = new List<Rectangle>();
-			Foreach( ( x, y, w, h ) => cells.Add( new Rectangle( (int)x, (int)y, (int)w, (int)h ) ), false );
-			return collide( ref velocity, position, size, cells );
+			return collide( ref velocity, position, size, solidCells() );
 		}
 
 		/// <summary>

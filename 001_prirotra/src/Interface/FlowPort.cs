@@ -139,10 +139,7 @@ namespace prirotra.Interface
             connections.Add(connection);
             port.connections.Add(connection);
 
-            if (OnConnectionChanged != null)
-                OnConnectionChanged();
-            if (port.OnConnectionChanged != null)
-                port.OnConnectionChanged();
+            connectionChanged(port);
 
             return true;
         }
@@ -164,6 +161,14 @@ namespace prirotra.Interface
             var port = connection.OtherParent(this);
             port.connections.Remove(connection);
 
+            connectionChanged(port);
+        }
+
+        /// <summary>
+        /// Raises OnConnectionChanged on this port and on the other end.
+        /// </summary>
+        void connectionChanged(FlowPort port)
+        {
             if (OnConnectionChanged != null)
                 OnConnectionChanged();
             if (port.OnConnectionChanged != null)
