@@ -379,7 +379,8 @@ namespace prirotra
 			}
 			GraphicsDevice gd = Collection.Game.GraphicsDevice;
 			PresentationParameters pp = gd.PresentationParameters;
-			rt = new RenderTarget2D(gd, Viewport.Width, Viewport.Height, false, pp.BackBufferFormat, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
+			// Kept on rebinding: the gizmo binds its pick map mid-frame and then this target again.
+			rt = new RenderTarget2D(gd, Viewport.Width, Viewport.Height, false, pp.BackBufferFormat, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.PreserveContents);
 			rtDirty = false;
 		}
 

@@ -116,11 +116,70 @@ namespace prirotra
 
 
 		/// <summary>
-		/// Collides against the solid cells as GridRectLayer does against its rects.
+		/// The solid cells joined into rects in pixels: each run of a row, reaching down over the
+		/// rows that hold the same run, so no edge lies between two cells of one rect.
+		/// </summary>
+		IEnumerable<Rectangle> solidRects()
+		{
+			for (int y = 0; y < Grid.GetLength( 1 ); y++)
+			{
+				for (int x = 0; x < Grid.GetLength( 0 ); x++)
+				{
+					if (!Grid[x, y] || (x > 0 && Grid[x - 1, y]))
+					{
+						continue;
+					}
+
+					int w = 1, h = 1;
+					while (x + w < Grid.GetLength( 0 ) && Grid[x + w, y])
+					{
+						w++;
+					}
+
+					// A run the row above holds too is part of that row's rect.
+					if (y > 0 && isRun( x, y - 1, w ))
+					{
+						continue;
+					}
+
+					while (y + h < Grid.GetLength( 1 ) && isRun( x, y + h, w ))
+					{
+						h++;
+					}
+
+					yield return new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, w * Definition.Grid.X, h * Definition.Grid.Y );
+				}
+			}
+		}
+
+		/// <summary>
+		/// Whether row y holds the run of w solid cells from x, with no solid cell beside it.
+		/// </summary>
+		bool isRun( int x, int y, int w )
+		{
+			if ((x > 0 && Grid[x - 1, y]) || (x + w < Grid.GetLength( 0 ) && Grid[x + w, y]))
+			{
+				return false;
+			}
+
+			for (int i = 0; i < w; i++)
+			{
+				if (!Grid[x + i, y])
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Collides against the solid cells, joined into rects, as GridRectLayer does against its
+		/// rects.
 		/// </summary>
 		public override bool Collide( ref Vector2 velocity, Vector2 position, Vector2 size )
 		{
-			return collide( ref velocity, position, size, solidCells() );
+			return collide( ref velocity, position, size, solidRects() );
 		}
 
 		/// <summary>

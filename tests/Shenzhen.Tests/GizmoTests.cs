@@ -72,20 +72,20 @@ namespace Shenzhen.Tests
 				Assert.Equal(expected, objPos);
 			}
 
-			// Drawn into the caller's target with the camera moved, the gizmo redraws its pick map and
-			// gives back the target and viewport: what is drawn after it lands there.
-			var rt = new RenderTarget2D(gd, 64, 64);
+			// Drawn into a frame's target with the camera moved, the gizmo redraws its pick map and
+			// gives back the target and viewport, keeping what was drawn there before it.
+			var rt = game.Frames.Main.RenderTarget;
 			gd.SetRenderTarget(rt);
 			gd.Viewport = new Viewport(0, 0, 32, 32);
+			gd.Clear(Color.Red);
 			view *= Matrix.CreateTranslation(0, 0, -.1f);
 			gizmo.UpdateAndDraw(ref view, ref proj, cam);
+			Assert.Same(rt, gd.GetRenderTargets()[0].RenderTarget);
 			Assert.Equal(new Viewport(0, 0, 32, 32).Bounds, gd.Viewport.Bounds);
-			gd.Clear(Color.Red);
 			gd.SetRenderTarget(null);
-			var pixels = new Color[64 * 64];
+			var pixels = new Color[rt.Width * rt.Height];
 			rt.GetData(pixels);
-			rt.Dispose();
-			Assert.Equal(Color.Red, pixels[0]);
+			Assert.Equal(Color.Red, pixels[pixels.Length - 1]);
 		}
 	}
 }

@@ -94,13 +94,17 @@ namespace Shenzhen.Tests
 			// a trimmed bitstring leaves out the empty end of rows and the level
 			project.LayerDefinitions["Trim"] = new OgmoProject.LayerDefinition("Trim", new Point(16, 16), new Point(1, 1), OgmoLayer.Types.TrimmedBitstring);
 			string trimmedPath = Path.GetTempFileName();
-			File.WriteAllText(trimmedPath, "<level width=\"64\" height=\"48\"><Trim exportMode=\"TrimmedBitstring\">0\n0\n01</Trim></level>");
+			File.WriteAllText(trimmedPath, "<level width=\"64\" height=\"48\"><Trim exportMode=\"TrimmedBitstring\">0\n0\n011</Trim></level>");
 			var trimmed = new OgmoLevel(project, trimmedPath);
 			trimmed.LoadContent(null);
 			File.Delete(trimmedPath);
 			v = new Vector2(0, 10);
 			Assert.True(trimmed.CollideAll(new Vector2(20, 20), new Vector2(8, 8), ref v));
 			Assert.Equal(new Vector2(0, 4), v);
+			// a box landing across the join of two floor cells is stopped, not pushed aside
+			v = new Vector2(0, 7);
+			Assert.True(trimmed.CollideAll(new Vector2(28, 22), new Vector2(8, 8), ref v));
+			Assert.Equal(new Vector2(0, 2), v);
 
 			// the level's walls stay put under gravity
 			var walls = new physSystem();
