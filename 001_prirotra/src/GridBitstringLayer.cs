@@ -89,31 +89,18 @@ namespace prirotra
 			}
 			else
 			{
-				foreach (var r in solidCells())
+				for (int x = 0; x < Grid.GetLength( 0 ); x++)
 				{
-					run( r.X, r.Y, r.Width, r.Height );
-				}
-			}
-		}
-
-		/// <summary>
-		/// The solid cells as grid-sized rects in pixels.
-		/// </summary>
-		IEnumerable<Rectangle> solidCells()
-		{
-			for (int x = 0; x < Grid.GetLength( 0 ); x++)
-			{
-				for (int y = 0; y < Grid.GetLength( 1 ); y++)
-				{
-					if (Grid[x, y])
+					for (int y = 0; y < Grid.GetLength( 1 ); y++)
 					{
-						yield return new Rectangle( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
+						if (Grid[x, y])
+						{
+							run( x * Definition.Grid.X, y * Definition.Grid.Y, Definition.Grid.X, Definition.Grid.Y );
+						}
 					}
 				}
 			}
 		}
-
-
 
 		/// <summary>
 		/// The solid cells joined into rects in pixels: each run of a row, reaching down over the
