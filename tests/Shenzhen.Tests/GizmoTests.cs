@@ -86,6 +86,23 @@ namespace Shenzhen.Tests
 			var pixels = new Color[rt.Width * rt.Height];
 			rt.GetData(pixels);
 			Assert.Equal(Color.Red, pixels[pixels.Length - 1]);
+
+			// Seen from the side, the Z arrow follows the X arrow's rule: a drag right moves along +Z.
+			eye = objPos + new Vector3(3, -3, 1);
+			cam.LookAt(objPos, eye);
+			view = cam.GetView();
+			var onZ = gd.Viewport.Project(Vector3.Lerp(eye, objPos, .6f / 4.3589f) + new Vector3(0, 0, .1f), proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
+			start = new Point2((int)onZ.X, (int)onZ.Y);
+			Ui.Point(start);
+			frame();
+			Assert.Equal(TransformMode.MoveZ, gizmo.Mode);
+			Ui.Button(1, true);
+			frame();
+			Ui.Point(start + new Point2(50, 0));
+			frame();
+			Ui.Button(1, false);
+			frame();
+			Assert.Equal(new Vector3(.5f, 0, .5f), objPos);
 		}
 	}
 }

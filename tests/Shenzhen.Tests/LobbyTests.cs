@@ -8,7 +8,7 @@ namespace Shenzhen.Tests
 {
 	public class LobbyTests
 	{
-		public enum Cmd { Join, Back }
+		public enum Cmd { Join, Back, Fire }
 
 		static InputScheme<Cmd>.InputMap map(Keys join, Keys back)
 		{
@@ -44,6 +44,21 @@ namespace Shenzhen.Tests
 			Ui.Key(SDLK_k);
 			Assert.Equal(1, lobby.ReadyPlayers);
 			Ui.Key(SDLK_k);
+			Assert.Equal(1, lobby.JoinedPlayers);
+		}
+
+		[Fact]
+		public void AMapWithoutJoinOrBackNeverJoinsWhileTheOthersDo()
+		{
+			using var menu = new Ui.Page();
+			var fireOnly = new InputScheme<Cmd>();
+			fireOnly.AddMapping(Cmd.Fire, Keys.J);
+			var lobby = new LocalLobbyControl<Cmd>(2, 1, new[] { fireOnly.CreateInput(PlayerIndexExt.Keyboard), map(Keys.U, Keys.I) }, Cmd.Join, Cmd.Back);
+			menu.Add(lobby, LayoutPositioning.TopLeft);
+
+			Ui.Key(SDLK_j);
+			Assert.Equal(0, lobby.JoinedPlayers);
+			Ui.Key(SDLK_u);
 			Assert.Equal(1, lobby.JoinedPlayers);
 		}
 	}

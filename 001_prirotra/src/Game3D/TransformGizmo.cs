@@ -103,11 +103,8 @@ namespace prirotra.Game3D
                     }
                     else if (mode == TransformMode.MoveZ || mode == TransformMode.RotateZ)
                     {
-                        // The rotate case uses the negative Z axis while move uses positive Z, so
-                        // dragging the same way turns the Z ring in the opposite sense to the X
-                        // and Y rings.
                         TransformVector = Vector3.UnitZ;
-                        TransformVector = -Vector3.UnitZ;
+                        TransformVector = Vector3.UnitZ;
                     }
                     else
                     {

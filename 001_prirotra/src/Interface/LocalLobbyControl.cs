@@ -83,8 +83,7 @@ namespace prirotra.Interface
                 }
                 else
                 {
-                    // A map with no join keys is only logged, but update reads its keys without a
-                    // null check.
+                    // A map with no join keys is only logged; update skips it.
                     Logger.Warning("Control map missing JoinCommand");
                 }
             }
@@ -135,7 +134,9 @@ namespace prirotra.Interface
             foreach (var m in controlMaps)
             {
                 // Every map is checked each update; one map can both join a free box and ready up
-                // in separate frames.
+                // in separate frames. A map without the join or back binding never joins or leaves.
+                if (m[this.JoinCommand] == null || m[this.BackCommand] == null)
+                    continue;
                 bool joinIsDown = m[this.JoinCommand].KeyPressed();
                 bool backIsDown = m[this.BackCommand].KeyPressed();
 
