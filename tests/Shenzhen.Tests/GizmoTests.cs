@@ -44,18 +44,24 @@ namespace Shenzhen.Tests
 			frame();
 			Assert.Equal("box", gizmo.SelectedObject);
 
+			// Hovers the handle point at, checks the mode it picks and drags it 50 pixels right.
+			Action<Vector3, TransformMode> drag = (at, mode) =>
+			{
+				var onScreen = gd.Viewport.Project(at, proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
+				var start = new Point2((int)onScreen.X, (int)onScreen.Y);
+				Ui.Point(start);
+				frame();
+				Assert.Equal(mode, gizmo.Mode);
+				Ui.Button(1, true);
+				frame();
+				Ui.Point(start + new Point2(50, 0));
+				frame();
+				Ui.Button(1, false);
+				frame();
+			};
+
 			// The gizmo is drawn .6 in front of the camera toward the object: the X arrow runs right.
-			var onX = gd.Viewport.Project(eye * .88f + new Vector3(.1f, 0, 0), proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
-			var start = new Point2((int)onX.X, (int)onX.Y);
-			Ui.Point(start);
-			frame();
-			Assert.Equal(TransformMode.MoveX, gizmo.Mode);
-			Ui.Button(1, true);
-			frame();
-			Ui.Point(start + new Point2(50, 0));
-			frame();
-			Ui.Button(1, false);
-			frame();
+			drag(eye * .88f + new Vector3(.1f, 0, 0), TransformMode.MoveX);
 			// 100 pixels of drag are one unit.
 			Assert.Equal(new Vector3(.5f, 0, 0), objPos);
 			Assert.Equal(1, reported);
@@ -91,17 +97,7 @@ namespace Shenzhen.Tests
 			eye = objPos + new Vector3(3, -3, 1);
 			cam.LookAt(objPos, eye);
 			view = cam.GetView();
-			var onZ = gd.Viewport.Project(Vector3.Lerp(eye, objPos, .6f / 4.3589f) + new Vector3(0, 0, .1f), proj, view * Matrix.CreateTranslation(0, 0, -.05f), Matrix.Identity);
-			start = new Point2((int)onZ.X, (int)onZ.Y);
-			Ui.Point(start);
-			frame();
-			Assert.Equal(TransformMode.MoveZ, gizmo.Mode);
-			Ui.Button(1, true);
-			frame();
-			Ui.Point(start + new Point2(50, 0));
-			frame();
-			Ui.Button(1, false);
-			frame();
+			drag(Vector3.Lerp(eye, objPos, .6f / (eye - objPos).Length()) + new Vector3(0, 0, .1f), TransformMode.MoveZ);
 			Assert.Equal(new Vector3(.5f, 0, .5f), objPos);
 		}
 	}
