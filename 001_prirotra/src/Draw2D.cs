@@ -190,7 +190,7 @@ namespace prirotra
 			{
 				Vector2 pos = d.pos[i] * radius + centerPos;
 				Vector2 t = d.rot[i] * radius;
-				float length = t.Length() / 5.10116f * 2; // tangent
+				float length = t.Length() * MathHelper.TwoPi / segments; // tangent
 				float angle = (float)Maths.V2toRot(t);
 
 				sb.Draw(Globals.Pixel, pos, null, color, angle, new Vector2(0, 0.5f), new Vector2(length, thickness), SpriteEffects.None, LineDrawingDepth);
