@@ -300,7 +300,10 @@ namespace prirotra
 				vpPosFromRel();
 				vpSizeFromRel();
 				Camera2D.SetDirtySize();
-				Camera3D.Aspect = (float) Viewport.Width / Viewport.Height;
+				if (Camera3D != null)
+				{
+					Camera3D.Aspect = (float) Viewport.Width / Viewport.Height;
+				}
 				// The render target is only marked dirty here. The RenderTarget getter recreates
 				// it lazily at the new size.
 				rtDirty = true;
