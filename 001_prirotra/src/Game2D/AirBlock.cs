@@ -163,6 +163,7 @@ namespace prirotra.Game2D
                 rush.Define(Position.X + width, Position.Y, width, height);
                 rush.Tag = EffectWaterRush;
                 rush.ParticleSpawnTag = this;
+                rush.Trigger(gt);
             }
             if (EffectWaterPour != Direction.None)
             {
