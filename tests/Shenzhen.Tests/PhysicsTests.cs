@@ -224,6 +224,13 @@ namespace Shenzhen.Tests
 			Run(s, 30);
 			Assert.False(squashedSideways);
 			Assert.True(squash.Squashed);
+			// A body set on the floor is pressed from one side only, also with a longer squash time.
+			bool restingSquashed = false;
+			var resting = new physBox(10, 10, 1) { Position = new Vector2(30, 40) };
+			resting.AddComponent(new SquashComponent(resting, h => restingSquashed = true, 3));
+			s.Add(resting);
+			Run(s, 5);
+			Assert.False(restingSquashed);
 		}
 
 		[Fact]

@@ -9,7 +9,7 @@ namespace prirotra.Game2D
         /// <summary>
         /// Frames since each side last touched something, indexed in the same order as dir.
         /// </summary>
-        private float[] lastCollision = new float[4];
+        private float[] lastCollision = { float.MaxValue, float.MaxValue, float.MaxValue, float.MaxValue };
         private static Direction[] dir = { Direction.North, Direction.South, Direction.East, Direction.West };
         public bool Squashed
         {
