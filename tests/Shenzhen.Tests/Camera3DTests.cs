@@ -28,6 +28,9 @@ namespace Shenzhen.Tests
 			Assert.Equal(ContainmentType.Disjoint, c.GetBoundingFrustum().Contains(new Vector3(20, 0, 0)));
 			c.Position = new Vector3(-20, 0, 0);
 			Assert.Equal(ContainmentType.Disjoint, c.GetBoundingFrustum().Contains(Vector3.Zero));
+			// A view that only moves the camera back to where it looked from before.
+			c.LookAt(Vector3.Zero, new Vector3(10, 0, 0));
+			Assert.NotEqual(ContainmentType.Disjoint, c.GetBoundingFrustum().Contains(Vector3.Zero));
 		}
 
 		[Fact]

@@ -159,11 +159,11 @@ namespace prirotra.Game3D
         public void SetView(Matrix view)
         {
             this.view = view;
-            world = Matrix.Invert(view);
+            Matrix inverse = Matrix.Invert(view);
             // Pulling translation out through the setters keeps the dirty flags and audio in step.
-            Position = new Vector3(world.M41, world.M42, world.M43);
+            Position = new Vector3(inverse.M41, inverse.M42, inverse.M43);
             // Translating by minus Position removes the translation row, leaving just rotation.
-            Rotation = world * Matrix.CreateTranslation(-Position);
+            Rotation = inverse * Matrix.CreateTranslation(-Position);
             if (controller != null)
                 controller.UpdateFromCamera();
         }
