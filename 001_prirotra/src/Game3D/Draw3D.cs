@@ -85,7 +85,7 @@ namespace prirotra.Game3D
             // coordinates.
             Matrix viewMatrix = Matrix.CreateOrthographicOffCenter(camera.Min.X * .001f, camera.Max.X * .001f, camera.Max.Y * .001f, camera.Min.Y * .001f, near, far);
             Matrix projectionMatrix = Matrix.CreatePerspectiveFieldOfView(fov, aspect, near, far);
-            DrawModel(model, Matrix.Identity, viewMatrix, projectionMatrix);
+            DrawModel(model, transf, viewMatrix, projectionMatrix);
         }
 
         #endregion
