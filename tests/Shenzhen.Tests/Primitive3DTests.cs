@@ -64,6 +64,7 @@ namespace Shenzhen.Tests
 			var sphere = new Sphere3D { Radius = 1, Segments = 12 };
 			sphere.LoadContent();
 			Assert.NotEqual(Color.Black, Render(() => sphere.Draw(ref view, ref proj))[32 * 64 + 32]);
+			Assert.All(sphere.ConvertToEditableMesh().EditVertices().Where(v => v.Position != Vector3.Zero), v => Assert.Equal(1, v.Normal.Length(), 3));
 		}
 
 		[Fact]

@@ -144,7 +144,7 @@ namespace prirotra.Game3D
             float pz = (float)Math.Sin(pAngle);
             float pc = (float)Math.Cos(pAngle);
             
-            Vector3 normal = new Vector3(pz, pc, sz);
+            Vector3 normal = new Vector3(pz * cz, pc * cz, sz);
             Vector3 position = new Vector3(pz * cz * radius, pc * cz * radius, sz * radius);
             // Texture coordinates run 0..1 around and pole to pole, times TextureScale.
             Vector2 texture = new Vector2((float)pieSegment / (float)segments,(float)zSegment / (float)(segments - 2)) * TextureScale;
