@@ -225,6 +225,10 @@ namespace Shenzhen.Tests
 			tube.Update();
 			var ring = tube.ConvertToEditableMesh().EditVertices()[0].Position;
 			Assert.Equal(.5f, new Vector2(ring.X, ring.Y).Length(), 3);
+			// The radii follow the spline when it gains a point.
+			spline.FromPoints(new[] { new Vector3(0, 0, -2), new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(0, 0, 2), new Vector3(0, 0, 3) }, false);
+			tube.Update();
+			Assert.Equal(.3f, tube.GetRadius(spline.Count));
 			Assert.Contains(Render(() => tube.Draw(ref view, ref proj)), c => c != Color.Black);
 		}
 	}

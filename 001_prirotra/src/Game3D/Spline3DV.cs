@@ -63,7 +63,7 @@ namespace prirotra.Game3D
             Spline = spline;
             // Spline point count changes need new buffers, while property changes only move
             // vertices.
-            Spline.OnSizeChanged += () => dirtyBuild = true;
+            Spline.OnSizeChanged += () => { dirtyBuild = true; dirtyRadiuses = true; };
             Spline.OnPropertiesChanges += () => dirtyUpdate = true;
             DefaultRadius = defaultRadius;
         }
