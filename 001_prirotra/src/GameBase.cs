@@ -277,7 +277,7 @@ namespace prirotra {
 			SDL.SDL_ShowMessageBox(ref mbData, out buttonID);
 			// Indexing buttons by the returned id works only while each button's id equals its
 			// position in the array.
-			System.IO.File.AppendAllText("crash.log", msg+mbData.buttons[buttonID].text+"\r\n\r\n");
+			System.IO.File.AppendAllText("crash.log", msg+(buttonID >= 0 && buttonID < mbData.buttons.Length ? mbData.buttons[buttonID].text : "Closed")+"\r\n\r\n");
 			// Abort (button id 1) rethrows the inner exception if there is one, else the caught
 			// one. Retry returns, and the failing Update, Draw or constructor step simply
 			// continues past the failure.
