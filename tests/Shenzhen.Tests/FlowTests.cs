@@ -169,6 +169,9 @@ namespace Shenzhen.Tests
 			Assert.Equal(new Point2(70, 60), v.Position);
 			drag(v.Output.ConnectionBox.AbsBounds.Center, add.GetPort("A").ConnectionBox.AbsBounds.Center);
 			Assert.Same(v.Output, add.GetPort("A").GetConnectedPort(0));
+			// Deleting the variable breaks its link into the adder.
+			view.Remove(v);
+			Assert.Equal(0, add.GetPort("A").Connections);
 		}
 	}
 }

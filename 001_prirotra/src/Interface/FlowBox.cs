@@ -270,6 +270,8 @@ namespace prirotra.Interface
         protected override void onRemoved()
         {
             base.onRemoved();
+            if (Output != null)
+                Output.BreakConnections();
             if (portArray != null)
             {
                 for (int i = portArray.Length - 1; i >= 0; i--)
