@@ -44,13 +44,17 @@ namespace prirotra.Interface
         /// </summary>
         public int AddSprite(Vector2 pos, Vector2 size)
         {
-            sprites.Add(new Sprite() { relPos = pos, size = size });
+            size.X /= texture.Width;
+            size.Y /= texture.Height;
+            sprites.Add(new Sprite() { relPos = pos, size = size, color = Color.White });
             // The index is the list position. It stays valid only until the sprites are cleared.
             return sprites.Count - 1;
         }
 
         public int AddSprite(Vector2 pos, Vector2 size, Vector4 color)
         {
+            size.X /= texture.Width;
+            size.Y /= texture.Height;
             sprites.Add(new Sprite() { relPos = pos, size = size, color = new Color(color) });
             return sprites.Count - 1;
         }
@@ -62,8 +66,8 @@ namespace prirotra.Interface
         {
             // SpriteBatch takes a scale, so the pixel size is divided by the crop size. For
             // example, 64×32 over a 32×32 crop gives 2×1. AddSplitUV passes a crop equal to the
-            // size, which gives a scale of about 1. Overloads without a crop pass size straight
-            // through as a scale.
+            // size, which gives a scale of about 1. Overloads without a crop divide by the
+            // texture's size.
             size.X /= crop.Width;
             size.Y /= crop.Height;
 
