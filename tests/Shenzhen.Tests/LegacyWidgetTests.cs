@@ -71,6 +71,19 @@ namespace Shenzhen.Tests
 			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.F9, toggle);
 			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.None, toggle);
 			Assert.Equal(Microsoft.Xna.Framework.Input.Keys.None, toggle.KeyboardShortcut);
+			// Moving a shortcut frees its old key, and pressing one on a button without OnUse does nothing.
+			var plain = new Button { RegistryName = "Plain" };
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.F9, plain);
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.F10, plain);
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.F9, toggle);
+			Assert.Equal(Microsoft.Xna.Framework.Input.Keys.F10, plain.KeyboardShortcut);
+			TestGame.Instance.Key(SDL2.SDL.SDL_Keycode.SDLK_F10, true);
+			Ui.Step();
+			Button.HandleKeyboardShortcuts();
+			TestGame.Instance.Key(SDL2.SDL.SDL_Keycode.SDLK_F10, false);
+			Ui.Step();
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.None, plain);
+			Button.AssignKeyToggle(Microsoft.Xna.Framework.Input.Keys.None, toggle);
 		}
 
 		[Fact]

@@ -72,6 +72,10 @@ namespace prirotra.InterfaceOld
             //Occupant is empty
             else if (occupant == null)
             {
+                if (button.KeyboardShortcut != Keys.None)
+                {
+                    KeyboardShortcuts.Remove(button.KeyboardShortcut);
+                }
                 KeyboardShortcuts.Add(key, button);
                 button.KeyboardShortcut = key;
                 SaveShortcut(button);
@@ -98,6 +102,10 @@ namespace prirotra.InterfaceOld
             {
                 occupant.KeyboardShortcut = Keys.None;
                 SaveShortcut(occupant);
+                if (button.KeyboardShortcut != Keys.None)
+                {
+                    KeyboardShortcuts.Remove(button.KeyboardShortcut);
+                }
                 button.KeyboardShortcut = key;
                 // Plain assignment here, since the key already exists and Add would throw.
                 KeyboardShortcuts[key] = button;
@@ -124,7 +132,10 @@ namespace prirotra.InterfaceOld
                     if (Input.KeyPressed(shortcut.Key))
                     {
                         //Use button
-                        shortcut.Value.onUse();
+                        if (shortcut.Value.onUse != null)
+                        {
+                            shortcut.Value.onUse();
+                        }
                         //And its sounds
                         if (!string.IsNullOrEmpty(shortcut.Value.OnLeftClickSound))
                         {
