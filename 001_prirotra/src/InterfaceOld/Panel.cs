@@ -136,6 +136,7 @@ namespace prirotra.InterfaceOld
 			// Without an overlay path, the overlay element is detached.
 			if (!string.IsNullOrEmpty(settings.OverlayTexturePath)) overlay.Texture = content.Load<Texture2D>(settings.OverlayTexturePath);
 			else overlay.ClearParent();
+			updSize();
 
 			genSourceRectangles();
 			genDestRectangles();
