@@ -265,6 +265,7 @@ namespace Shenzhen.Tests
 			var sprites = new TexSpriteElement { TopLeftRel = new Point2(120, 0) };
 			sprites.SetTextureAndClear(Globals.Pixel);
 			sprites.AddSprite(new Vector2(5, 5), new Vector2(10, 10), Color.Lime.ToVector4());
+			sprites.AddSprite(new Vector2(20, 5), new Vector2(10, 10));
 			var tiles = new TexUVElement { TopLeftRel = new Point2(150, 0) };
 			tiles.SetTextureAndClear(Globals.Pixel);
 			tiles.BuildUVs(new[] { new UVTarget { PositionPixels = new Vector2(0, 30), Size = new Vector2(20, 20), UVSize = Vector2.One } });
@@ -286,6 +287,7 @@ namespace Shenzhen.Tests
 			Assert.True(bright(new Rectangle(50, 30, 50, 18)) > 20);
 			Assert.True(bright(new Rectangle(35, 60, 30, 30)) > 10);
 			Assert.Equal(100, count(new Rectangle(125, 5, 10, 10), Color.Lime));
+			Assert.Equal(100, count(new Rectangle(140, 5, 10, 10), Color.White));
 			Assert.Equal(400, count(new Rectangle(150, 10, 20, 20), Color.White));
 			Assert.True(count(new Rectangle(200, 0, 100, 100), Color.Yellow) >= 30);
 			// The wrapped text's third line and its background.
