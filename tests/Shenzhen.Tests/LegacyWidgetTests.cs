@@ -251,6 +251,14 @@ namespace Shenzhen.Tests
 			TestGame.Instance.Type("\r");
 			Ui.Step(2);
 			Assert.Equal("Hi there", entered);
+			// Backspace at the start of a clicked second line joins the lines.
+			box.Multiline = true;
+			box.Text = "ab\ncd";
+			click(box.TopLeftAbs + new Point2(0, (int)(box.Font.LineSpacing * 1.5f)));
+			Ui.Step(2);
+			TestGame.Instance.Type("\b");
+			Ui.Step(2);
+			Assert.Equal("abcd", box.Text);
 		}
 
 		[Fact]

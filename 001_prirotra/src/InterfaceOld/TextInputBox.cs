@@ -300,6 +300,9 @@ namespace prirotra.InterfaceOld
 					// If not calculated by the mouse select then the SelStart needs to be converted into Row and LineIndex
 					if (selLine == null) // This means mouse select wasnt used
 					{
+						var beforeSel = text.Substring(0, SelStart);
+						selRow = beforeSel.Split('\n').Length - 1;
+						selLineIndex = SelStart - (beforeSel.LastIndexOf('\n') + 1);
 						if (text.Length == 0)
 						{
 							selLine = "";
