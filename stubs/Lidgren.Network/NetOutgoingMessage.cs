@@ -81,7 +81,7 @@ namespace Lidgren.Network
             source.CopyTo(reserve(source.Length));
         }
 
-        internal void Write(byte[] source, int offset, int count)
+        public void Write(byte[] source, int offset, int count)
         {
             new ReadOnlySpan<byte>(source, offset, count).CopyTo(reserve(count));
         }

@@ -208,7 +208,7 @@ namespace prirotra.Network
         public void ResendMessage(DataMessageType type, NetIncomingMessage msg)
         {
             var newMsg = NetPeer.CreateMessage(msg.LengthBytes);
-            newMsg.Write(msg.Data);
+            newMsg.Write(msg.Data, 0, msg.LengthBytes);
             SendMessage(newMsg);
         }
     }
