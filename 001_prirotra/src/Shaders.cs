@@ -468,6 +468,7 @@
                     RippleEffect.Parameters["Width"].SetValue(ripple.Width);
                     RippleEffect.Parameters["Strength"].SetValue(ripple.Strength);
                     RippleEffect.Parameters["Phase"].SetValue(ripple.Phase);
+                    RippleEffect.Techniques[0].Passes[1].Apply();
                     // Each ripple's quad is a fixed 200x200 around its position, independent of
                     // its Width.
                     DrawQuad(ripple.Position.X - 100, ripple.Position.Y - 100, ripple.Position.X + 100, ripple.Position.Y + 100);
