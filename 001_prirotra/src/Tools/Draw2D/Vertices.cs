@@ -22,15 +22,18 @@ namespace Tools.Draw2D
         }
 
         /// <summary>
-        /// Line lists and strips count two vertices per primitive, all other types three. For
+        /// Line lists count two vertices per primitive, line strips and triangle strips give one
+        /// and two fewer primitives than vertices, all other types count three. For
         /// example, 7 vertices as triangles give 2 primitives, and the leftover vertex is not
         /// drawn.
         /// </summary>
         public override void Draw(IndexBuffer indices, PrimitiveType primitiveType)
         {
-            int primitiveCount = primitiveType == PrimitiveType.LineStrip || primitiveType == PrimitiveType.LineList
-                               ? this.vertices.Count / 2
+            int primitiveCount = primitiveType == PrimitiveType.LineStrip ? this.vertices.Count - 1
+                               : primitiveType == PrimitiveType.TriangleStrip ? this.vertices.Count - 2
+                               : primitiveType == PrimitiveType.LineList ? this.vertices.Count / 2
                                : this.vertices.Count / 3;
+            primitiveCount = System.Math.Max(primitiveCount, 0);
             this.Draw(indices, primitiveType, primitiveCount, 0, 0);
         }
 
