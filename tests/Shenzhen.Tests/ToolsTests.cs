@@ -102,6 +102,7 @@ namespace Shenzhen.Tests
 			Assert.Equal(new Vector3(0, 0, 3), Maths.Follow3D(Vector3.Zero, new Vector3(0, 0, 3), 5));
 			Assert.Equal(MathF.PI / 2, (float)Line.RotationRadians(Vector2.Zero, new Vector2(0, 4)), 4);
 			Assert.Equal(MathF.PI, (float)Line.RotationRadians(Vector2.Zero, new Vector2(-4, 0)), 4);
+			Assert.Equal(new Vector2(2, 1), new SimpleLine(Vector2.Zero, new Vector2(4, 2), false, true).CenterPoint);
 			var spline = new float[3];
 			Maths.CalculateCubicBSpline(0, 6, 12, 18, 2, ref spline);
 			Assert.Equal(new[] { 6f, 9f, 12f }, spline);

@@ -46,7 +46,7 @@ namespace prirotra.Tools
         private Vector2 endPoint;
 
         private bool isDouble;
-        private Vector2 centerPoint;
+        private Vector2 centerPoint = new Vector2(float.NaN, float.NaN);
         private bool isStatic = true;
 
         /// <summary>
