@@ -44,8 +44,8 @@ namespace Ixnotor
                 Texture = content.Load<Texture2D>(TexturePath);
             // Runs after the texture load so the full-texture rectangle can be taken from it; a
             // zero-sized rectangle means none was given. With no texture path, Texture stays null
-            // here and this line throws.
-            if (DefaultSourceRect.Width == 0 && DefaultSourceRect.Height == 0)
+            // here and the rectangle is left as it is.
+            if (Texture != null && DefaultSourceRect.Width == 0 && DefaultSourceRect.Height == 0)
                 DefaultSourceRect = new Rectangle(0,0,Texture.Width, Texture.Height);
         }
 
