@@ -49,6 +49,7 @@ namespace Ixnotor
                 sb.DrawString(font1, Title, Position, Color.Gray);
                 // The text sits 14 pixels below the title.
                 sb.DrawString(font1, Text, Position + new Vector2(0, 14), Color.Gray, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.8f);
+                DrawTime--;
             }
 
             base.Draw(sb);
