@@ -129,7 +129,7 @@ namespace prirotra.Interface
 		public Rectangle BoundsInternal { get { return new Rectangle(Position.X + Style.Padding, Position.Y + Style.Padding, Width - Style.Padding * 2, Height - Style.Padding * 2); } }
 		public Rectangle AbsBounds { get { var pos = AbsPosition; return new Rectangle(pos.X, pos.Y, Width, Height); } }
 		public virtual Rectangle AbsBoundsInternal { get { var pos = AbsPosition; return new Rectangle(pos.X + Style.Padding, pos.Y + Style.Padding, Width - Style.Padding * 2, Height - Style.Padding * 2); } }
-		public Rectangle DrawArea { get { return Parent != null ? AbsBounds.Union(Parent.AbsBounds) : AbsBounds; } }
+		public Rectangle DrawArea { get { return Parent != null ? AbsBounds.Overlap(Parent.AbsBounds) : AbsBounds; } }
 		public bool DrawAreaValid { get; private set; }
 		public Point2 Position 
 		{
@@ -419,7 +419,7 @@ namespace prirotra.Interface
 					// the NoPadding layouts place them) and the viewport. When the result is not valid
 					// the control lies fully outside and is skipped, and DrawAreaValid records that for
 					// the frame.
-					var drawArea = DrawArea.Union(sb.GraphicsDevice.Viewport.ToRectangle());
+					var drawArea = DrawArea.Overlap(sb.GraphicsDevice.Viewport.ToRectangle());
 					if ((DrawAreaValid = drawArea.IsValid()))
 					{
 						sb.GraphicsDevice.ScissorRectangle = drawArea;

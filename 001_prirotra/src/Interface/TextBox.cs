@@ -187,7 +187,7 @@ namespace prirotra.Interface
 
             // Clips drawing to this control's inner bounds combined with the viewport before the
             // string is drawn.
-            Rectangle scissor = AbsBoundsInternal.Union(sb.GraphicsDevice.Viewport.ToRectangle());
+            Rectangle scissor = AbsBoundsInternal.Overlap(sb.GraphicsDevice.Viewport.ToRectangle());
             sb.GraphicsDevice.ScissorRectangle = scissor;
 
             prirotra.Tools.Point2 pos = AbsPosition + drawOffset;

@@ -40,10 +40,10 @@ namespace prirotra.Tools
         }
 
         /// <summary>
-        /// Despite the name, this computes the overlap of the two rectangles. Disjoint inputs give
-        /// a negative width or height, which IsValid reports as false.
+        /// The overlap of the two rectangles. Disjoint inputs give a negative width or height, which
+        /// IsValid reports as false.
         /// </summary>
-        public static Rectangle Union(this Rectangle rect, Rectangle target)
+        public static Rectangle Overlap(this Rectangle rect, Rectangle target)
         {
             var x1 = Math.Max(rect.X, target.X);
             var y1 = Math.Max(rect.Y, target.Y);
