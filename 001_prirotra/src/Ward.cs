@@ -937,7 +937,7 @@ namespace prirotra
 			var member = (MemberInfo)(obj.GetType().GetProperty(fieldOrPropertyName));
             if (member == null)
             {
-                member = (MemberInfo)obj.GetType().GetField(fieldOrPropertyName);
+                member = obj.GetType().GetField(fieldOrPropertyName);
                 type = member == null ? null : (member as FieldInfo).FieldType;
             }
             else
@@ -1625,7 +1625,7 @@ namespace prirotra
             public static float IncreasePerFrame = 0.003f;
             public int min, max;
             public override bool DrawsSlider { get { return min != max; } }
-            public override float SliderValue{ get{ return (float)(((float)Value) / (float)(max - min)); } }
+            public override float SliderValue{ get{ return (float)Value / (max - min); } }
             public xWatchInt(string name, int Value, int min = 0, int max = 1, bool saveLoadToRegistry = false)
                 : base(name, Value, saveLoadToRegistry)
             {

@@ -49,7 +49,7 @@ namespace Shenzhen
         public Station(StationType type, bool lookingLeft)
         {
             this.Type = type;
-            ((Entity)this).Sprite.MirrorHorizontal += () => { return lookingLeft; };
+            Sprite.MirrorHorizontal += () => { return lookingLeft; };
         }
         public override void LoadContent(ContentManager content)
         {

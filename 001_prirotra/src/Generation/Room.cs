@@ -466,11 +466,11 @@ namespace prirotra.Generation
 				Direction d = ((RoomConnector)a).RelDirection(this);
 
 				if (d == Direction.East)
-					return ((Point3)b.Pos).X.CompareTo(a.Pos.X);
+					return b.Pos.X.CompareTo(a.Pos.X);
 				else if (d == Direction.West)
-					return ((Point3)b.Pos).X.CompareTo(a.Pos.X);
+					return b.Pos.X.CompareTo(a.Pos.X);
 				else
-					return ((Point3)b.Pos).Y.CompareTo(a.Pos.Y);
+					return b.Pos.Y.CompareTo(a.Pos.Y);
 			});
 
 			foreach (PlanEntity objFound in objs)
