@@ -385,8 +385,10 @@ namespace Shenzhen.Tests
 				Assert.Equal(Math.Max(best, Master.Score), pb.Score);
 				Services.WaitFor(() => services.StandIn.Requests.Any(r => r.Contains("submit.php") && r.Contains("score=" + Master.Score + "&") && r.EndsWith("mode=2")), () => Run());
 				var screen = Draw(() => W.DrawInterface(G.Frames.Default));
-				// The record line is drawn centred in orange at twice the font size, in dollars.
-				float width = 2 * G.DefaultFont.MeasureString($"Personal record ${pb.Score / 100d:0.00} ({pb.Date:dd/MM/yy H:mm:ss})").X;
+				// The record line is drawn centred in orange at twice the font size, in dollars. A download
+				// begun before the submission may have put the server's record in place meanwhile.
+				var drawn = G.Highscore.StatPersonalBest;
+				float width = 2 * G.DefaultFont.MeasureString($"Personal record ${drawn.Score / 100d:0.00} ({drawn.Date:dd/MM/yy H:mm:ss})").X;
 				var xs = Enumerable.Range(0, Screen.GameWidth).Where(x => Enumerable.Range(480, 40).Any(y => screen[y * Screen.GameWidth + x] == Color.Orange)).ToList();
 				Assert.InRange(xs.Max() - xs.Min(), width - 20, width + 4);
 			}
