@@ -44,11 +44,8 @@ namespace prirotra.Interface
         /// </summary>
         public int AddSprite(Vector2 pos, Vector2 size)
         {
-            size.X /= texture.Width;
-            size.Y /= texture.Height;
-            sprites.Add(new Sprite() { relPos = pos, size = size, color = Color.White });
             // The index is the list position. It stays valid only until the sprites are cleared.
-            return sprites.Count - 1;
+            return AddSprite(pos, size, Color.White.ToVector4());
         }
 
         public int AddSprite(Vector2 pos, Vector2 size, Vector4 color)

@@ -46,16 +46,7 @@ namespace prirotra.InterfaceOld
         /// </summary>
         public int AddSprite(Vector2 pos, Vector2 size)
         {
-            size.X /= Texture.Width;
-            size.Y /= Texture.Height;
-
-            sprites.Add(new sprite()
-            {
-                pos = pos,
-                size = size,
-                color = Color.White,
-            });
-            return sprites.Count - 1;
+            return AddSprite(pos, size, Color.White.ToVector4());
         }
 
         public int AddSprite(Vector2 pos, Vector2 size, Vector4 color)
