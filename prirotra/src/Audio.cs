@@ -464,7 +464,7 @@ namespace prirotra
                         }
                         else
                         {
-                            name = fileName;
+                            name = fileName.ToLower();
                         }
 
                         // Only the part before the first underscore names the asset. Later

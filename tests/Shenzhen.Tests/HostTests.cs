@@ -244,6 +244,23 @@ namespace Shenzhen.Tests
 			game.Step(1);
 			Assert.Equal(!music, Audio.MusicEnabled);
 			Audio.MusicEnabled = music;
+			// Variants straight in the effects folder join one asset whatever their case.
+			string root = game.Content.RootDirectory, sfxDirectory = Audio.SFXDirectory;
+			var instance = Audio.Instance;
+			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "AudioCase"));
+			foreach (var variant in new[] { "Clack_1", "Clack_2" })
+				System.IO.File.Copy(System.IO.Path.Combine(root, "Audio", "drop.xnb"), System.IO.Path.Combine(root, "AudioCase", variant + ".xnb"), true);
+			try
+			{
+				Audio.SFXDirectory = "AudioCase";
+				new Audio.Component(game).LoadContent();
+				Assert.NotNull(Audio.Play("Clack"));
+			}
+			finally
+			{
+				Audio.SFXDirectory = sfxDirectory;
+				Audio.Instance = instance;
+			}
 		}
 
 		[Fact]
