@@ -117,11 +117,19 @@ namespace Shenzhen.Tests
 		public void Mesh3DBuildsEditableMeshes()
 		{
 			Init();
-			var mesh = new EditableMesh();
-			Mesh3D.CreateQuad(mesh, Vector3.Zero, Vector3.UnitX, new Vector3(1, 0, 1), Vector3.UnitZ);
-			Mesh3D.ContinueQuad(mesh, new Vector3(2, 0, 1), new Vector3(2, 0, 0));
-			Mesh3D.ContinueTriangle(mesh, new Vector3(3, 0, 0));
+			EditableMesh strip(bool reuseVertices)
+			{
+				var built = new EditableMesh();
+				Mesh3D.CreateQuad(built, Vector3.Zero, Vector3.UnitX, new Vector3(1, 0, 1), Vector3.UnitZ);
+				Mesh3D.ContinueQuad(built, new Vector3(2, 0, 1), new Vector3(2, 0, 0), reuseVertices);
+				Mesh3D.ContinueTriangle(built, new Vector3(3, 0, 0), reuseVertices);
+				return built;
+			}
+			var mesh = strip(true);
 			Assert.Equal((7, 5), (mesh.VertexCount, mesh.TriangleCount));
+			// Copies of the shared vertices wind each face as the shared vertices do.
+			var copied = strip(false);
+			Assert.Equal(mesh.EditIndices().Select(i => mesh.EditVertices()[i].Position), copied.EditIndices().Select(i => copied.EditVertices()[i].Position));
 			Vector3 normal = mesh.EditVertices()[0].Normal;
 			Mesh3D.FlipTriangleList(mesh);
 			Assert.Equal(-normal, mesh.EditVertices()[0].Normal);

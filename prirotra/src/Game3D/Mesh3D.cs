@@ -92,8 +92,8 @@ namespace prirotra.Game3D
             }
             else
             {
-                addVert(mesh, verts, leftBottomExisting.Position, n0);
                 addVert(mesh, verts, rightBottomExisting.Position, n);
+                addVert(mesh, verts, leftBottomExisting.Position, n0);
             }
 
             addVert(mesh, verts, p2, n);
@@ -210,8 +210,8 @@ namespace prirotra.Game3D
             }
             else {
                 // create copies that have a different normal
-                addVert(mesh, verts, newVert1.Position, n);
                 addVert(mesh, verts, newVert2.Position, n);
+                addVert(mesh, verts, newVert1.Position, n);
             }
 
             addVert(mesh, verts, p2, n);
