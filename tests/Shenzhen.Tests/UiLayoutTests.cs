@@ -89,6 +89,10 @@ namespace Shenzhen.Tests
 			p.Add(main, LayoutPositioning.TopLeft);
 			p.Add("options", opt, LayoutPositioning.TopLeft);
 			Assert.Equal(new Control[] { main }, p);
+			// A clone shows its own copies and leaves the original's pages alone.
+			var clone = p.Clone();
+			Assert.Equal(new Control[] { main }, p);
+			Assert.NotSame(main, Assert.Single(clone));
 
 			p.MoveToMenu("options");
 			Assert.Equal(new Control[] { opt }, p);

@@ -1722,7 +1722,7 @@ namespace prirotra.Interface
 			//Clone sub-menues under the default first if applicable
 			if (defaultSubmenu != null)
 			{
-				newObj.defaultSubmenu = new List<Control>();
+				newObj.children = newObj.defaultSubmenu = new List<Control>();
 				for (int i = 0; i < defaultSubmenu.Count; i++)
 					newObj.children.Add(defaultSubmenu[i].Clone(newObj));
 
