@@ -41,6 +41,9 @@ namespace Shenzhen.Tests
 			b.Add(box(40, 20));
 			Assert.Equal(new Point2(105, 67), b.Children[1].TopLeftAbs);
 			Assert.Equal(new Point2(50, 42), new Point2(b.Width, b.Height));
+			// Placing the box itself, which has no parent, moves it and its children.
+			b.TopLeftAbs = new Point2(200, 50);
+			Assert.Equal(new Point2(205, 67), b.Children[1].TopLeftAbs);
 		}
 
 		[Fact]

@@ -609,7 +609,7 @@ namespace prirotra.InterfaceOld
 			}
 			set
 			{
-				TopLeftRel = value - Parent.TopLeftAbs;
+				TopLeftRel = Parent == null ? value : value - Parent.TopLeftAbs;
 			}
 		}
 
