@@ -79,6 +79,12 @@ namespace Shenzhen.Tests
 				rt.GetData(px);
 			}
 			Assert.Equal(Color.White, px[8 * 16 + 8]);
+			// Their smoothed copies are the base lines.
+			Assert.Equal(sm, sm.GetSmoothedSpline());
+			var sm3 = new SmoothSpline3D { Method = SplineSmoothMethod.None };
+			sm3.FromPoints(System.Array.ConvertAll(zigzag, p => new Vector3(p, 0)));
+			sm3.Update();
+			Assert.Equal(sm3, sm3.Smoothed);
 		}
 
 		[Fact]

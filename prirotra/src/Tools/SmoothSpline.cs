@@ -123,10 +123,6 @@ namespace prirotra.Tools
 
         private static void CalculateSpline(Spline input, Spline output, int itterations, SplineSmoothMethod method, bool connectedEnds)
         {
-            // With None the output is left untouched, so GetSmoothedSpline returns whatever was
-            // built before.
-            if (method == SplineSmoothMethod.None)
-                return;
             int l = input.Count;
             // The point buffer is static and shared by every instance, so two smooths must never
             // run at the same time on different threads.
@@ -136,9 +132,9 @@ namespace prirotra.Tools
                 points.Clear();
             output.Clear();
 
-            // One or two lines cannot be curved, so they are copied through unchanged and share
-            // the same line objects with the input.
-            if (l <= 2)
+            // One or two lines cannot be curved, and None curves none, so they are copied through
+            // unchanged and share the same line objects with the input.
+            if (l <= 2 || method == SplineSmoothMethod.None)
             {
                 for (int i = 0; i < l; i++)
                 {

@@ -118,9 +118,6 @@ namespace prirotra.Tools
         private static List<Vector3> points;
         private static void CalculateSpline(Spline3D input, Spline3D output, int itterations, SplineSmoothMethod method, bool connectedEnds)
         {
-            if (method == SplineSmoothMethod.None)
-                return;
-
             int count = input.Count;
 
             if (points == null)
@@ -134,9 +131,9 @@ namespace prirotra.Tools
             Line3DCached lineEnd;
             int i;
 
-            // Two or fewer segments are copied unchanged, since every curve method below needs at
-            // least three segments to build control points.
-            if (count <= 2)
+            // Two or fewer segments, or any with None, are copied unchanged, since every curve
+            // method below needs at least three segments to build control points.
+            if (count <= 2 || method == SplineSmoothMethod.None)
             {
                 for (i = 0; i < count; i++)
                 {
