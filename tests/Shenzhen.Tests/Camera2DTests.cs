@@ -53,6 +53,15 @@ namespace Shenzhen.Tests
 			// a world smaller than the view is centred where it lies
 			camera.ClampPosition(new Vector2(1000, 500), new Vector2(1010, 510));
 			Assert.Equal(new Vector2(1005, 505), camera.Position);
+
+			// moves by speed, with a zoom, land on their targets: one whose step is longer than
+			// the way, then one that starts where it ends
+			camera.QueAnimationLinear(new Vector2(1008, 509), 8f, 2);
+			camera.QueAnimationLinear(new Vector2(1008, 509), 8f, 1);
+			run();
+			Assert.Empty(camera.AnimationQue);
+			Assert.Equal(new Vector2(1008, 509), camera.Position);
+			Assert.Equal(1, camera.Zoom);
 		}
 	}
 }

@@ -557,9 +557,14 @@ namespace prirotra.Game2D
 							Camera.Position = Vector2.Lerp(StartPos, TargetPos, prc);
 						else
 						{
+							// A step never passes the target, so the last one lands on it.
 							var dir = TargetPos - Camera.Position;
-							dir.Normalize();
-							var move = dir*Speed;
+							var move = dir;
+							if (dir.Length() > Speed)
+							{
+								dir.Normalize();
+								move = dir*Speed;
+							}
 							Camera.Position += move;
 						}
 						break;
@@ -607,7 +612,10 @@ namespace prirotra.Game2D
 			}
 			public float GetProgress()
 			{
-				// Uses wall-clock time, not game time, and is not clamped, so it can go past 1.
+				// Uses wall-clock time, not game time, and is not clamped, so it can go past 1. Speed
+				// mode has no duration: its progress is the share of the way moved (1 with none).
+				if (Mode == AnimationMode.Speed)
+					return StartPos == TargetPos ? 1 : 1 - Vector2.Distance(Camera.Position, TargetPos) / Vector2.Distance(StartPos, TargetPos);
 				return (float) ((DateTime.Now - StartTime).TotalMilliseconds/TotalTime.TotalMilliseconds);
 			}
 
