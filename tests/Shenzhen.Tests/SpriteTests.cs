@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -20,7 +21,18 @@ namespace Shenzhen.Tests
 			sprite.Conditions.Add(new Condition("Walk", () => walk));
 			sprite.Conditions.Add(new Condition("Idle", () => true));
 			sprite.MirrorHorizontal += () => walk;
-			sprite.LoadContent(new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Data")));
+			// decimals read the same where the culture writes them with a comma
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				sprite.LoadContent(new ContentManager(new GameServiceContainer(), Path.Combine(AppContext.BaseDirectory, "Data")));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Equal(new Vector2(1.5f, 0), sprite.DefaultCenter);
 			sprite.SetOnAnimationComplete("Hit", () => done = true);
 
 			Assert.Equal(new[] { new Rectangle(0, 32, 32, 32), new Rectangle(32, 32, 32, 32), new Rectangle(64, 32, 32, 32) }, sprite.Animations["Walk"].Frames);
@@ -28,6 +40,7 @@ namespace Shenzhen.Tests
 			Assert.Equal(new[] { new Rectangle(96, 0, 16, 16), new Rectangle(112, 0, 16, 16) }, hitAnim.Frames);
 			Assert.Equal(20, hitAnim.FPS);
 			Assert.Equal(new Vector2(4, 0), hitAnim.OffsetOverride);
+			Assert.Equal(new Vector2(0, 2.5f), hitAnim.CenterOverride);
 
 			var gt = PhysicsTests.Frame();
 			sprite.Update(gt);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Microsoft.Xna.Framework;
 using prirotra.Tools;
@@ -146,17 +147,17 @@ namespace prirotra.Game2D
                             case "gridy": thisRect.Y = Convert.ToInt32(attrValue) * parent.DefaultHeight; break;
                             case "x": thisRect.X = Convert.ToInt32(attrValue); break;
                             case "y": thisRect.Y = Convert.ToInt32(attrValue); break;
-                            case "offsetx": offset = new Vector2(Convert.ToSingle(attrValue), offset?.Y ?? 0); break;
-                            case "offsety": offset = new Vector2(offset?.X ?? 0, Convert.ToSingle(attrValue)); break;
-                            case "centerx": center = new Vector2(Convert.ToSingle(attrValue), center?.Y ?? 0); break;
-                            case "centery": center = new Vector2(center?.X ?? 0, Convert.ToSingle(attrValue)); break;
+                            case "offsetx": offset = new Vector2(Convert.ToSingle(attrValue, CultureInfo.InvariantCulture), offset?.Y ?? 0); break;
+                            case "offsety": offset = new Vector2(offset?.X ?? 0, Convert.ToSingle(attrValue, CultureInfo.InvariantCulture)); break;
+                            case "centerx": center = new Vector2(Convert.ToSingle(attrValue, CultureInfo.InvariantCulture), center?.Y ?? 0); break;
+                            case "centery": center = new Vector2(center?.X ?? 0, Convert.ToSingle(attrValue, CultureInfo.InvariantCulture)); break;
                             case "width": thisRect.Width = Convert.ToInt32(attrValue); break;
                             case "height": thisRect.Height = Convert.ToInt32(attrValue); break;
                             case "count": frameCount = Convert.ToInt32(attrValue); break;
                             case "loop": loop = Convert.ToBoolean(attrValue); break;
                             // speed is a multiplier of the sheet's default FPS. Example: 0.5 with
                             // a DefaultFPS of 24 gives 12 FPS.
-                            case "speed": fps = Convert.ToSingle(attrValue) * parent.DefaultFPS; break;
+                            case "speed": fps = Convert.ToSingle(attrValue, CultureInfo.InvariantCulture) * parent.DefaultFPS; break;
                             default: Logger.Event(string.Format("Unknown attribute '{0}'in {1} XML file", attr.Name, nameof(SpritesheetAnimationSet)), typeof(SpriteAnimation)); break;
                         }
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
@@ -151,27 +152,27 @@ namespace prirotra.Game2D
                 }
                 else if (nameL == "defaultoffsetx")
                 {
-                    DefaultOffset = new Vector2(Convert.ToSingle(node.InnerText), DefaultOffset.Y);
+                    DefaultOffset = new Vector2(Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture), DefaultOffset.Y);
                 }
                 else if (nameL == "defaultoffsety")
                 {
-                    DefaultOffset = new Vector2(DefaultOffset.X, Convert.ToSingle(node.InnerText));
+                    DefaultOffset = new Vector2(DefaultOffset.X, Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture));
                 }
                 else if (nameL == "defaultcenterx")
                 {
-                    DefaultCenter = new Vector2(Convert.ToSingle(node.InnerText), DefaultCenter.Y);
+                    DefaultCenter = new Vector2(Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture), DefaultCenter.Y);
                 }
                 else if (nameL == "defaultcentery")
                 {
-                    DefaultCenter = new Vector2(DefaultCenter.X, Convert.ToSingle(node.InnerText));
+                    DefaultCenter = new Vector2(DefaultCenter.X, Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture));
                 }
                 else if (nameL == "defaultbodywidth")
                 {
-                    DefaultBodySize = new Vector2(Convert.ToSingle(node.InnerText), DefaultBodySize.Y);
+                    DefaultBodySize = new Vector2(Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture), DefaultBodySize.Y);
                 }
                 else if (nameL == "defaultbodyheight")
                 {
-                    DefaultBodySize = new Vector2(DefaultBodySize.X, Convert.ToSingle(node.InnerText));
+                    DefaultBodySize = new Vector2(DefaultBodySize.X, Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture));
                 }
                 else if (nameL == "anim")
                 {
