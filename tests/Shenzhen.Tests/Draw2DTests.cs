@@ -93,6 +93,10 @@ namespace Shenzhen.Tests
 			Assert.Equal(Color.Blue, At(px, 36, 29));
 			// the rebuild after the grid changed still pads the grid's outer edge
 			Assert.Equal(Color.Blue, At(px, 20, 13));
+			// without its padding texture a grid draws nothing, and fails nowhere
+			var bare = new GridDrawer(grid) { TexTile = fill(Color.Red) };
+			bare.Preframe(PhysicsTests.Frame());
+			Assert.All(Render(sb => bare.Draw(sb)), c => Assert.Equal(Color.Black, c));
 		}
 
 		[Fact]

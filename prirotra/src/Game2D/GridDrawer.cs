@@ -128,9 +128,9 @@ namespace prirotra.Game2D
 
         public override void Preframe(GTime gt)
         {
-            // The cache is rebuilt lazily, only when the grid reports a change. That rebuild keeps
-            // the padBounds of the last UpdateCache.
-            if (lastCacheUpdateIndex != grid.ChangeIndex)
+            // The cache is rebuilt lazily, only when the grid reports a change and the padding
+            // texture is there. That rebuild keeps the padBounds of the last UpdateCache.
+            if (lastCacheUpdateIndex != grid.ChangeIndex && TexPadding != null)
             {
                 UpdateCache(lastPadBounds);
             }
@@ -158,8 +158,8 @@ namespace prirotra.Game2D
             }
 
             // On the first draw the cache is built on demand, so Draw works before any Preframe
-            // has run.
-            if (drawCache == null) UpdateCache();
+            // has run; it needs the padding texture, without which nothing is drawn.
+            if (drawCache == null && TexPadding != null) UpdateCache();
             float depth = DrawDepth, depth2 = DrawDepthPadding;
             Color color = Color;
             float scale = Scale;
