@@ -370,9 +370,9 @@ namespace prirotra.Common.Draw2D
                 Size = new Vector2(Size.X, font.lineSpacingF - pos.Y);
             }
             else
-            if (textVAlign == VerticalAlignment.Centre || textVAlign == VerticalAlignment.Top)
+            if (textVAlign == VerticalAlignment.Centre || textVAlign == VerticalAlignment.Bottom)
             {
-                // Top shifts everything by the whole free height in -Y, Centre by half, floored;
+                // Bottom shifts everything by the whole free height in -Y, Centre by half, floored;
                 // no shift when the text fills or exceeds the area.
                 float pixelsAvailable = pixelArea.Y - (font.lineSpacingF - pos.Y);
                 if (pixelsAvailable > 0)
