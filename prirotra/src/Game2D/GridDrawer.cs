@@ -57,12 +57,13 @@ namespace prirotra.Game2D
         }
 
         /// <summary>
-        /// Rebuilds the cached tile and padding sprites for every cell. TexPadding must already be
-        /// set. The cache is only reallocated when the grid dimensions change. padBounds also puts
-        /// padding on edges that face outside the grid.
+        /// Rebuilds the cached tile and padding sprites for every cell. Without TexPadding nothing
+        /// is built (and nothing is drawn). The cache is only reallocated when the grid dimensions
+        /// change. padBounds also puts padding on edges that face outside the grid.
         /// </summary>
         public void UpdateCache(bool padBounds = false)
         {
+            if (TexPadding == null) return;
             // The change index is recorded first, so Preframe sees the cache as current until the
             // grid changes again.
             lastCacheUpdateIndex = grid.ChangeIndex;
@@ -128,9 +129,9 @@ namespace prirotra.Game2D
 
         public override void Preframe(GTime gt)
         {
-            // The cache is rebuilt lazily, only when the grid reports a change and the padding
-            // texture is there. That rebuild keeps the padBounds of the last UpdateCache.
-            if (lastCacheUpdateIndex != grid.ChangeIndex && TexPadding != null)
+            // The cache is rebuilt lazily, only when the grid reports a change. That rebuild keeps
+            // the padBounds of the last UpdateCache.
+            if (lastCacheUpdateIndex != grid.ChangeIndex)
             {
                 UpdateCache(lastPadBounds);
             }
@@ -158,8 +159,8 @@ namespace prirotra.Game2D
             }
 
             // On the first draw the cache is built on demand, so Draw works before any Preframe
-            // has run; it needs the padding texture, without which nothing is drawn.
-            if (drawCache == null && TexPadding != null) UpdateCache();
+            // has run.
+            if (drawCache == null) UpdateCache();
             float depth = DrawDepth, depth2 = DrawDepthPadding;
             Color color = Color;
             float scale = Scale;
