@@ -250,7 +250,7 @@ namespace prirotra
                                 }
                             }
                         }
-                        if (xWatch.editIndex >= 0 && xWatch.editIndex < Watches.Count)
+                        if (xWatch.editIndex >= 0 && xWatch.editIndex < WatchesSorted.Count)
                         {
                             xWatch watch = WatchesSorted[xWatch.editIndex];
                             if (Input.KeyDown(editIncr))

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using prirotra;
 using prirotra.Tools;
@@ -118,6 +119,17 @@ namespace Shenzhen.Tests
 			matrix.Value = Matrix.CreateTranslation(1, 2, 3);
 			Ward.RemoveWatch("Keys.matrix");
 			Assert.Equal(Matrix.CreateTranslation(1, 2, 3), (Matrix)Ward.Watch("Keys.matrix", Matrix.Identity, true));
+
+			// A selection past the shown rows, with a hidden watch and none editable, edits nothing.
+			var watches = (System.Collections.IDictionary)typeof(Ward).GetField("Watches", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Ward.Watch("Keys.hidden", 1f, 0, 10).Visible = false;
+			foreach (Ward.xWatch w in watches.Values)
+				w.Editable = false;
+			Ward.xWatch.editIndex = watches.Count - 1;
+			g.Key(SDLK_F12, true);
+			g.Step();
+			g.Key(SDLK_F12, false);
+			Ui.Key(SDLK_LSHIFT, SDLK_F1);
 			Ward.Visible = false;
 		}
 
