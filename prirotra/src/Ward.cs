@@ -1071,7 +1071,7 @@ namespace prirotra
             // the member is itself a string, because memberSet drops values of another type.
             return WatchDynamic(name, () =>
             {
-                return memberGet(member, obj).ToString();
+                return (memberGet(member, obj) ?? "").ToString();
             }, (string f) =>
             {
                 memberSet(member, obj, f);

@@ -11,7 +11,7 @@ namespace Shenzhen.Tests
 {
 	public class WardTests
 	{
-		public class Watched { public float Speed = 4; public int Count { get; set; } = 10; public Vector2 Pos = new Vector2(1, 2); public Point Cell; }
+		public class Watched { public float Speed = 4; public int Count { get; set; } = 10; public Vector2 Pos = new Vector2(1, 2); public Point Cell; public string Label; }
 
 		[Fact]
 		public void SecondWatchOfANameGivesBackTheFirst()
@@ -56,6 +56,8 @@ namespace Shenzhen.Tests
 			Assert.Equal(new Vector2(1.003f, 2.003f), o.Pos);
 			o.Cell = new Point(3, 4);
 			Assert.Equal(o.Cell, ((Ward.xWatchPoint)Ward.WatchVariable("O", o, "Cell")).Value);
+			// A member holding null reads as empty text.
+			Assert.Equal("", ((Ward.xWatchString)Ward.WatchVariable("O", o, "Label")).Value);
 		}
 
 		static Ward.Component ward;
