@@ -2159,9 +2159,10 @@ namespace prirotra
                     // set, and stays in the list afterwards.
                     if (ActualSlow == null)
                         SlowList.Add(ActualSlow = new TextColorValue("Missing", new Color(100, 100, 100), ActualTotal.LatestTime, 0, 0));
-                    ActualSlow.Value -= Total;
+                    // The entry eases toward the total's time less the sum of the graph's timers.
+                    var missing = new Timer(null, ActualSlow.Text, ActualTotal.Color, ActualTotal.LatestTime - Total);
                     if (ActualTotal.LatestTime > 0)
-                        RateSlow(ActualTotal, ActualSlow);
+                        RateSlow(missing, ActualSlow);
                     else
                     {
                         // With no measured total time, the Missing entry reads 0.

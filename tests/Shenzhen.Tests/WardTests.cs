@@ -145,6 +145,8 @@ namespace Shenzhen.Tests
 			Ui.Key(SDLK_LSHIFT, SDLK_F1);
 			Ward.SetGraph("Test graph", 10, 40, 30, false, Color.Black);
 			Ward.CreateTimer("Test graph", "red", Color.Red).LatestTime = 5;
+			// A total of 8 ms beside the graph's 5 ms leaves 3 ms missing.
+			Ward.SetGraphTotal("Test graph", new Ward.Timer(null, "total", Color.Gray, 8));
 			// A box 20 pixels wide round a point of the screen away from the game's menu.
 			var cam = g.Frames[0].Camera2D;
 			var centre = new Vector2(1000, 600);
@@ -170,6 +172,9 @@ namespace Shenzhen.Tests
 			Assert.True(Count(g, log, Ui.Bright) > header);
 			// The graph column is drawn left of its text.
 			Assert.True(Count(g, new Rectangle(5, 0, 40, 720), c => c == Color.Red) > 0);
+			var graph = ((System.Collections.IDictionary)typeof(Ward).GetField("Timers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["Test graph"];
+			var missing = (Ward.TextColorValue)graph.GetType().GetField("ActualSlow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graph);
+			Assert.Equal(3f, missing.Value, 3);
 			Assert.Equal(256, Count(g, new Rectangle((int)centre.X - 8, (int)centre.Y - 8, 16, 16), c => c == Color.Lime));
 			Assert.True(Count(g, new Rectangle((int)start.X + 100, (int)start.Y - 8, 100, 16), c => c.R > 0 && c.R == c.B && c.G == 0) > 20);
 			Logger.DrawCount = 30;
