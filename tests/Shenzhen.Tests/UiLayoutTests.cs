@@ -64,6 +64,8 @@ namespace Shenzhen.Tests
 			p.Add("more", Control.CreateButton("D", null, 400, 20), LayoutPositioning.TopLeft);
 			p.AutoSize();
 			Assert.Equal(4 + 400 + 4, p.Width);
+			// The default page still counts, past its first control.
+			Assert.Equal(4 + 30 + 4 + 60 + 4, p.Height);
 		}
 
 		[Fact]

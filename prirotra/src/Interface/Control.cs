@@ -1503,11 +1503,13 @@ namespace prirotra.Interface
 				return Rectangle.Empty;
 
 			// Index 0 sets the starting min and max; addBounds walks every control of each list,
-			// so with includeAllSubmenus each submenu's first control counts as well.
+			// so with includeAllSubmenus the default page and each submenu's first control count
+			// as well.
 			Point2 min = controls[0].Position, max = controls[0].Position + controls[0].Size;
 			//Grab the bounds of all the submenus too (such as calculating brush tool size)
 			if (includeAllSubmenus && submenus != null)
 			{
+				addBounds(defaultSubmenu, ref min, ref max, ignoreAnchorResizable);
 				foreach (var kv in submenus)
 					addBounds(kv.Value, ref min, ref max, ignoreAnchorResizable);
 			}
