@@ -80,6 +80,18 @@ namespace Shenzhen.Tests
 			Assert.True(b.Focused);
 			p.RemoveAllChildren();
 			Assert.False(b.Focused);
+
+			// Hiding the focused control's panel hands focus to a control still shown.
+			var hidden = Control.CreatePanel(200, 100);
+			var d = Control.CreateButton("D", (pt, s) => { });
+			var shown = Control.CreateButton("C", (pt, s) => { });
+			hidden.Add(d, LayoutPositioning.TopLeft);
+			p.Add(hidden, LayoutPositioning.TopLeft);
+			p.Add(shown, LayoutPositioning.RightOfLast);
+			d.Focus();
+			hidden.Visible = false;
+			p.Update();
+			Assert.True(shown.Focused);
 		}
 
 		[Fact]

@@ -383,6 +383,9 @@ namespace prirotra.Interface
 				for (int i = 0; i < children.Count; i++)
 					children[i].Update();
 			}
+			// A hidden control is not updated, so it and the controls below it give up focus here.
+			else
+				Unfocus();
 
 			// This must be reset after the exit check, or the control would never see that the
 			// pointer left.
