@@ -97,6 +97,12 @@ namespace Shenzhen.Tests
 			var alone = Render(() => ground.Draw(ref view, ref proj));
 			new Box3D { TexturePath = "Textures/logo" }.LoadContent();
 			Assert.Equal(alone, Render(() => ground.Draw(ref view, ref proj)));
+			// With textures off it draws as a box without one.
+			var plain = new Box3D { Size = new Vector3(2) };
+			plain.LoadContent();
+			ground.TexturesEnabled = false;
+			Assert.Equal(Render(() => plain.Draw(ref view, ref proj)), Render(() => ground.Draw(ref view, ref proj)));
+			ground.TexturesEnabled = true;
 
 			// Colours set on a box survive a resize.
 			ground.SetColor(Color.Red);

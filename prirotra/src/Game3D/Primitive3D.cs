@@ -255,7 +255,7 @@ namespace prirotra.Game3D
                 fx.View = view;
                 fx.Projection = proj;
                 fx.Texture = texture;
-                fx.TextureEnabled = texture != null;
+                fx.TextureEnabled = texture != null && texturesEnabled;
             }
             else 
             {
@@ -497,8 +497,8 @@ namespace prirotra.Game3D
         public bool TexturesEnabled
         {
             get { return HasBasicEffect && BasicEffect.TextureEnabled; }
-            set { if (HasBasicEffect ) BasicEffect.TextureEnabled = value; }
-        }
+            set { texturesEnabled = value; if (HasBasicEffect ) BasicEffect.TextureEnabled = value; }
+        } private bool texturesEnabled = true;
 
         public bool LightingEnabled
         {
