@@ -85,6 +85,7 @@ namespace Shenzhen.Tests
 			var x = new ColorX(200, 100, 50, 128);
 			x.G = 200;
 			Assert.Equal(new Color(100, 100, 25, 128), (Color)x);
+			Assert.Equal((Color)x, (Color)(x * 1));
 		}
 
 		[Fact]

@@ -136,7 +136,9 @@ namespace prirotra.Tools
 
         public static ColorX operator *(ColorX a, float b)
         {
-            return new ColorX(a.color * b);
+            Color c = a.color * b;
+            a.SetX4(c.R, c.G, c.B, c.A);
+            return a;
         }
 
         /// <summary>
