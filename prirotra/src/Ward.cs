@@ -2160,9 +2160,8 @@ namespace prirotra
                     if (ActualSlow == null)
                         SlowList.Add(ActualSlow = new TextColorValue("Missing", new Color(100, 100, 100), ActualTotal.LatestTime, 0, 0));
                     // The entry eases toward the total's time less the sum of the graph's timers.
-                    var missing = new Timer(null, ActualSlow.Text, ActualTotal.Color, ActualTotal.LatestTime - Total);
                     if (ActualTotal.LatestTime > 0)
-                        RateSlow(missing, ActualSlow);
+                        RateSlow(new Timer(null, ActualSlow.Text, ActualTotal.Color, ActualTotal.LatestTime - Total), ActualSlow);
                     else
                     {
                         // With no measured total time, the Missing entry reads 0.
